@@ -1,0 +1,36 @@
+/// <summary>
+/// NONE is 0, so it is the value of any unset ActorId field.
+/// </summary>
+public enum ActorId
+{
+    NONE,
+    DAMAGE_COLLISION,
+    ANNIE_SPECIAL_MOVE,
+    ATHLETE_SPECIAL_MOVE,
+    BONEHEAD_SPECIAL_MOVE,
+    BOSS_SPECIAL_MOVE,
+    BODYGUARD,
+    MOVING_PLATFORM,
+    BOUNCING_PLATFORM,
+    DEATH_COLLISION,
+    HIT_COLLISION,
+    WALL_COLLISION,
+    ROPE,
+    HANG_COLLISION,
+    CROWD,
+    BONUS_SMALL,
+    BONUS_MEDIUM,
+    BONUS_BIG,
+    HEART,
+    BIG_HEART,
+    SPEED_UP,
+    TURBO,
+    STAR,
+    INVINCIBILITY,
+    END_LEVEL,
+    COLUMN,
+    BUBBLE,
+    START_LEVEL,
+    MOVING_TRIGGER,
+    DESERT_MOVING_PLATFORM
+};

@@ -1,0 +1,42 @@
+/// <summary>
+/// Numbered 0 to 34 in declared order. Adding a clip at the end keeps the numbers of existing
+/// clips.
+/// </summary>
+public enum ClipId
+{
+    CRAB,
+    LOBSTER,
+    SEAL_SLIDE,
+    SEAL_BOUNCE,
+    ALBATROS,
+    ICE_COLUMN,
+    STONE_COLUMN,
+    PIRANHA_ATTACK,
+    PIRANHA_BITE,
+    BOUNCING_PLATFORM,
+    CROCODILE_GUARD,
+    SHAMAN_MAGIC,
+    TOTEM_FIREBALL,
+    MONKEY_BULLET,
+    MONKEY_BULLET_IDLE,
+    MONKEY_BULLET_BROKEN,
+    COBRA_IDLE,
+    COBRA_ATTACK,
+    CONDOR,
+    FRIDGE_FALLING,
+    FRIDGE_TOUCHING,
+    ENEMY_EXPLOSION,
+    COLLECTIBLE,
+    STAR_COLLECTIBLE,
+    HEART_COLLECTIBLE,
+    TOTEM_HIT,
+    STONE_PLATFORM_SHAKING,
+    FALLING_PLATFORM,
+    BLADES_UP,
+    BLADES_DOWN,
+    FADE,
+    GAME_OVER_JINGLE,
+    LEVEL_CLEAR_JINGLE,
+    NEW_RECORD_JINGLE,
+    SHIELD_HIT
+}

@@ -1,0 +1,56 @@
+using UnityEngine;
+
+public class MonkeyBullet : Bullet
+{
+	private ForgeAnimation2d animation;
+	public float angularSpeed = 50;
+	
+	private ForgeAnimationInfo idle;
+	private float soundStepTimer;
+	
+	void Start () 
+	{
+		base.Start();
+		
+		animation = GetComponent<ForgeAnimation2d>();
+		
+		idle = ForgeAnimationManager.GetAnimation("monkey_vase");
+		
+		animation.PlayAnimation(idle);
+		
+		// Starting at the step time makes the first flying frame play the sound at once.
+		soundStepTimer = 1f;
+	}
+	
+	private const float SOUND_STEP_TIME = 1.0f;
+	
+	// Update is called once per frame
+	void Update () 
+	{
+		base.Update();
+		
+		if (this.state == BulletState.FLYING)
+		{
+			transform.Rotate(0, 0, Time.deltaTime * angularSpeed);
+			this.soundStepTimer += Time.deltaTime;
+			
+			if (this.soundStepTimer >= SOUND_STEP_TIME)
+			{
+				this.soundStepTimer = 0;
+				
+				// Uses the same distance falloff as the throw sound in Monkey: full volume within
+				// 10 units, silent beyond 30.
+				float daux = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
+				
+				// Play sound sonido
+				AlohaFSM.audioHub.Play(ClipId.MONKEY_BULLET_IDLE, true, false, Mathf.Lerp(1, 0, daux));
+			}
+		}
+	}
+	
+	void OnPlayerHit ()
+	{
+		base.OnPlayerHit();
+	}
+	
+}

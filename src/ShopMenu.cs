@@ -1,0 +1,734 @@
+using UnityEngine;
+
+/// <summary>
+/// Shop screen with six fixed items. Item1 to Item4 are one-time purchases, Item5 and Item6 are
+/// revive packs that can be bought again and show the owned count.
+/// </summary>
+public class ShopMenu : AnimatedMenuState
+{
+   protected enum ShopItemState
+   {
+      BUYABLE,
+      BOUGHT,
+      UNBUYABLE,
+      LOCKED,
+      REBUYABLE
+   }
+
+   protected bool shouldInit;
+
+   protected bool isAlive;
+
+   protected ForgeTextBase buyText1;
+
+   protected ForgeTextBase buyText2;
+
+   protected ForgeTextBase buyText3;
+
+   protected ForgeTextBase buyText4;
+
+   protected ForgeTextBase buyText5;
+
+   protected ForgeTextBase buyText6;
+
+   protected ForgeTextBase numberText5;
+
+   protected ForgeTextBase numberText6;
+
+   protected Renderer messageBackgroundRenderer;
+
+   protected ForgeTextEffect loadingTextEffect;
+
+   protected Renderer loadingImageRenderer;
+
+   protected ForgeTextBase errorText;
+
+   protected ForgeTextEffect errorTextEffect;
+
+   protected ForgeTwoStateButton errorButton;
+
+   protected Renderer errorButtonRenderer;
+
+   protected ForgeTextEffect errorButtonTextEffect;
+
+   protected bool isLoading;
+
+   protected bool paymentNotSupported;
+
+   protected ForgeActionDelegate errorDelegate;
+
+   protected GameObject sliderRoot;
+
+   protected GameObject item1;
+
+   protected GameObject item2;
+
+   protected GameObject item3;
+
+   protected GameObject item4;
+
+   protected GameObject item5;
+
+   protected GameObject item6;
+
+   protected float topPosition;
+
+   protected float bottomPosition;
+
+   protected float targetSliderPosition;
+
+   protected float slideSpeed;
+
+   protected bool sliding;
+
+   protected Color alphaColor;
+
+   protected bool inputIsActive;
+
+   protected bool isErrorInput;
+
+   public bool InputActive
+   {
+      get
+      {
+         return inputIsActive;
+      }
+      set
+      {
+         inputIsActive = value;
+      }
+   }
+
+   public ShopMenu(string name)
+      : base(name, null)
+   {
+      sceneWrapper = new MenuSceneWrapper("GuiShop", "GuiShopRoot", OnInit);
+      isAlive = false;
+      inputIsActive = true;
+      paymentNotSupported = false;
+   }
+
+   public override void OnEntry()
+   {
+      base.OnEntry();
+      isAlive = false;
+      inputIsActive = true;
+   }
+
+   public override void OnInit()
+   {
+      base.OnInit();
+      shouldInit = true;
+      isErrorInput = false;
+      alphaColor = new Color(1f, 1f, 1f, 0.5f);
+      string path = sceneWrapper.GetSceneRoot().name + "/Background";
+      GameObject gameObject = GameObject.Find(path + "/MessageBackground");
+      messageBackgroundRenderer = gameObject.renderer;
+      GameObject gameObject2 = GameObject.Find(path + "/MessageBackground/LoadingText");
+      loadingTextEffect = gameObject2.GetComponent<ForgeTextEffect>();
+      GameObject gameObject3 = GameObject.Find(path + "/MessageBackground/LoadingImageRoot/LoadingImage");
+      loadingImageRenderer = gameObject3.renderer;
+      GameObject gameObject4 = GameObject.Find(path + "/MessageBackground/ErrorText");
+      errorText = gameObject4.GetComponent<ForgeTextBase>();
+      GameObject gameObject5 = GameObject.Find(path + "/MessageBackground/ErrorButton");
+      errorButton = gameObject5.GetComponent<ForgeTwoStateButton>();
+      errorButtonRenderer = gameObject5.renderer;
+      GameObject gameObject6 = GameObject.Find(path + "/MessageBackground/ErrorButton/ErrorButtonText");
+      errorButtonTextEffect = gameObject6.GetComponent<ForgeTextEffect>();
+      GameObject gameObject7 = GameObject.Find(path + "/MessageBackground/ErrorButton/ErrorButtonText");
+      CCText component = gameObject7.GetComponent<CCText>();
+      component.Text = ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_BUTTON_TEXT);
+      GameObject gameObject8 = GameObject.Find(path + "/ShopBackButton");
+      ForgeTwoStateButton forgeTwoStateButton = gameObject8.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton.releasedAction = new ForgeDelegateAction(OnBackPressed);
+      sceneWrapper.AddGuiElement(forgeTwoStateButton);
+      sliderRoot = GameObject.Find(path + "/SlidingRoot");
+      item1 = GameObject.Find(path + "/SlidingRoot/Item1");
+      item2 = GameObject.Find(path + "/SlidingRoot/Item2");
+      item3 = GameObject.Find(path + "/SlidingRoot/Item3");
+      item4 = GameObject.Find(path + "/SlidingRoot/Item4");
+      item5 = GameObject.Find(path + "/SlidingRoot/Item5");
+      item6 = GameObject.Find(path + "/SlidingRoot/Item6");
+      sliding = false;
+      GameObject gameObject9 = GameObject.Find(path + "/SlidingRoot/Item1/BuyButton");
+      ForgeTwoStateButton forgeTwoStateButton2 = gameObject9.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton2.releasedAction = new ForgeDelegateAction(OnBuy1Pressed);
+      buyText1 = forgeTwoStateButton2.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      GameObject gameObject10 = GameObject.Find(path + "/SlidingRoot/Item2/BuyButton");
+      ForgeTwoStateButton forgeTwoStateButton3 = gameObject10.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton3.releasedAction = new ForgeDelegateAction(OnBuy2Pressed);
+      buyText2 = forgeTwoStateButton3.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      GameObject gameObject11 = GameObject.Find(path + "/SlidingRoot/Item3/BuyButton");
+      ForgeTwoStateButton forgeTwoStateButton4 = gameObject11.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton4.releasedAction = new ForgeDelegateAction(OnBuy3Pressed);
+      buyText3 = forgeTwoStateButton4.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      GameObject gameObject12 = GameObject.Find(path + "/SlidingRoot/Item4/BuyButton");
+      ForgeTwoStateButton forgeTwoStateButton5 = gameObject12.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton5.releasedAction = new ForgeDelegateAction(OnBuy4Pressed);
+      buyText4 = forgeTwoStateButton5.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      GameObject gameObject13 = GameObject.Find(path + "/SlidingRoot/Item5/BuyButton");
+      ForgeTwoStateButton forgeTwoStateButton6 = gameObject13.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton6.releasedAction = new ForgeDelegateAction(OnBuy5Pressed);
+      buyText5 = forgeTwoStateButton6.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      GameObject gameObject14 = GameObject.Find(path + "/SlidingRoot/Item5/Number/NumberText");
+      numberText5 = gameObject14.GetComponent<ForgeTextBase>();
+      GameObject gameObject15 = GameObject.Find(path + "/SlidingRoot/Item6/BuyButton");
+      ForgeTwoStateButton forgeTwoStateButton7 = gameObject15.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton7.releasedAction = new ForgeDelegateAction(OnBuy6Pressed);
+      buyText6 = forgeTwoStateButton7.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      GameObject gameObject16 = GameObject.Find(path + "/SlidingRoot/Item6/Number/NumberText");
+      numberText6 = gameObject16.GetComponent<ForgeTextBase>();
+      GameObject gameObject17 = GameObject.Find(path + "/SlidingRoot/RestoreButton");
+      ForgeTwoStateButton forgeTwoStateButton8 = gameObject17.GetComponent<ForgeTwoStateButton>();
+      forgeTwoStateButton8.releasedAction = new ForgeDelegateAction(OnRestoreButtonPressed);
+      sceneWrapper.AddGuiElement(forgeTwoStateButton8);
+      // The screen starts as loading with input blocked until the store reports back through one
+      // of the callbacks below.
+      ShowLoading();
+      inputIsActive = false;
+      AlohaFSM.gameState.shop.InitAndroidStore();
+      UpdateInfo();
+   }
+
+   public override void OnExit()
+   {
+      base.OnExit();
+      isAlive = false;
+   }
+
+   public override void OnUpdate()
+   {
+      base.OnUpdate();
+      if (shouldInit)
+      {
+         topPosition = sliderRoot.transform.localPosition.y;
+         // Scroll range spans the distance from the first to the last item, so the list can move
+         // down until Item6 sits where Item1 started; the setup waits for the first update after
+         // OnInit so the scene transforms are in place.
+         bottomPosition = topPosition - (item1.transform.localPosition.y - item6.transform.localPosition.y);
+         targetSliderPosition = topPosition;
+         slideSpeed = 0.5f;
+         isAlive = true;
+         shouldInit = false;
+      }
+      Vector3 localPosition = sliderRoot.transform.localPosition;
+      // The clamp keeps the upper bound as the negated bottomPosition, so the target can never
+      // leave the range the list was measured for, even after a long fling.
+      targetSliderPosition = Mathf.Clamp(targetSliderPosition, topPosition, 0f - bottomPosition);
+      // Each frame covers half the remaining distance (slideSpeed 0.5), e.g. a gap of 8 units
+      // becomes 4, then 2, then 1, giving an easing stop.
+      localPosition.y += slideSpeed * (targetSliderPosition - localPosition.y);
+      localPosition.y = Mathf.Clamp(localPosition.y, topPosition, 0f - bottomPosition);
+      sliderRoot.transform.localPosition = localPosition;
+   }
+
+   protected void UpdateInfo()
+   {
+      // A disabled store takes priority over everything else and shows an error whose button
+      // leaves the shop.
+      if (!AlohaFSM.gameState.shop.CanMakePayments() || paymentNotSupported)
+      {
+         ShowErrorMessage(ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_SHOP_DISABLED), OnErrorBackPressed);
+         InputActive = true;
+      }
+      else if (!AlohaFSM.gameState.shop.HasProductInfo())
+      {
+         SetItemState(item1, ShopItemState.UNBUYABLE);
+         SetItemState(item2, ShopItemState.UNBUYABLE);
+         SetItemState(item3, ShopItemState.UNBUYABLE);
+         SetItemState(item4, ShopItemState.UNBUYABLE);
+         SetItemState(item5, ShopItemState.UNBUYABLE);
+         SetItemState(item6, ShopItemState.UNBUYABLE);
+      }
+      else
+      {
+         if (AlohaFSM.gameState.shop.JungleAndDesert)
+         {
+            buyText1.textString = ForgeTextManager.GetText(AppSettings.TEXT_ID_BOUGHT);
+            SetItemState(item1, ShopItemState.BOUGHT);
+         }
+         else
+         {
+            buyText1.textString = AlohaFSM.gameState.shop.GetProductPriceString("com.rennetra.aloha.jungleanddesert");
+            SetItemState(item1, ShopItemState.BUYABLE);
+         }
+         if (AlohaFSM.gameState.shop.AntarcticaEndless)
+         {
+            buyText2.textString = ForgeTextManager.GetText(AppSettings.TEXT_ID_BOUGHT);
+            SetItemState(item2, ShopItemState.BOUGHT);
+         }
+         else if (!AlohaFSM.gameState.shop.AntarcticaEndless && AlohaFSM.gameState.worlds[0].endless.Unlocked)
+         {
+            buyText2.textString = string.Empty;
+            SetItemState(item2, ShopItemState.UNBUYABLE);
+         }
+         else
+         {
+            buyText2.textString = AlohaFSM.gameState.shop.GetProductPriceString("com.rennetra.aloha.antarcticaendless");
+            SetItemState(item2, ShopItemState.BUYABLE);
+         }
+         if (AlohaFSM.gameState.shop.JungleEndless)
+         {
+            buyText3.textString = ForgeTextManager.GetText(AppSettings.TEXT_ID_BOUGHT);
+            SetItemState(item3, ShopItemState.BOUGHT);
+         }
+         else if (AlohaFSM.gameState.worlds[1].endless.Unlocked || !AlohaFSM.gameState.shop.JungleAndDesert)
+         {
+            buyText3.textString = string.Empty;
+            SetItemState(item3, ShopItemState.UNBUYABLE);
+         }
+         else
+         {
+            buyText3.textString = AlohaFSM.gameState.shop.GetProductPriceString("com.rennetra.aloha.jungleendless");
+            SetItemState(item3, ShopItemState.BUYABLE);
+         }
+         if (AlohaFSM.gameState.shop.DesertEndless)
+         {
+            buyText4.textString = ForgeTextManager.GetText(AppSettings.TEXT_ID_BOUGHT);
+            SetItemState(item4, ShopItemState.BOUGHT);
+         }
+         else if (AlohaFSM.gameState.worlds[2].endless.Unlocked || !AlohaFSM.gameState.shop.JungleAndDesert)
+         {
+            buyText4.textString = string.Empty;
+            SetItemState(item4, ShopItemState.UNBUYABLE);
+         }
+         else
+         {
+            buyText4.textString = AlohaFSM.gameState.shop.GetProductPriceString("com.rennetra.aloha.desertendless");
+            SetItemState(item4, ShopItemState.BUYABLE);
+         }
+         buyText5.textString = "3x " + AlohaFSM.gameState.shop.GetProductPriceString("com.rennetra.aloha.revive");
+         numberText5.textString = "x" + AlohaFSM.gameState.shop.Revive;
+         SetItemState(item5, ShopItemState.REBUYABLE);
+         buyText6.textString = "1x " + AlohaFSM.gameState.shop.GetProductPriceString("com.rennetra.aloha.reviveendless");
+         numberText6.textString = "x" + AlohaFSM.gameState.shop.ReviveEndless;
+         // Endless revives are only offered after at least one endless mode of the first three
+         // worlds is unlocked; otherwise the item shows a lock.
+         if (AlohaFSM.gameState.worlds[0].endless.Unlocked || AlohaFSM.gameState.worlds[1].endless.Unlocked || AlohaFSM.gameState.worlds[2].endless.Unlocked)
+         {
+            SetItemState(item6, ShopItemState.REBUYABLE);
+         }
+         else
+         {
+            SetItemState(item6, ShopItemState.LOCKED);
+         }
+      }
+   }
+
+   public void OnShopStateChanged()
+   {
+      if (isAlive)
+      {
+         UpdateInfo();
+      }
+   }
+
+   public void OnProductListReceived()
+   {
+      // Ignored if no loading message is up, so a late product list does not hide an error or
+      // message shown in the meantime.
+      if (isAlive && isLoading)
+      {
+         MenuFSM.shopMenu.InputActive = true;
+         ResetMessages();
+         UpdateInfo();
+      }
+   }
+
+   /// <summary>
+   /// Not limited by isAlive, so the flag still counts when the shop is next opened and UpdateInfo
+   /// then shows the disabled message.
+   /// </summary>
+   public void OnPaymentNotSupported()
+   {
+      MenuFSM.shopMenu.InputActive = true;
+      paymentNotSupported = true;
+      if (isAlive)
+      {
+         UpdateInfo();
+      }
+   }
+
+   public void OnProductListError()
+   {
+      if (isAlive)
+      {
+         MenuFSM.shopMenu.InputActive = true;
+         ShowErrorMessage(ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_CONNECTION), OnErrorBackPressed);
+         UpdateInfo();
+      }
+   }
+
+   public void OnPurchaseFailed()
+   {
+      if (isAlive)
+      {
+         MenuFSM.shopMenu.InputActive = true;
+         ShowErrorMessage(ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_PURCHASE_FAILED), OnErrorOkPressed);
+         UpdateInfo();
+      }
+   }
+
+   public void OnPurchaseCancelled()
+   {
+      if (isAlive)
+      {
+         MenuFSM.shopMenu.InputActive = true;
+         ShowErrorMessage(ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_PURCHASE_CANCELED), OnErrorOkPressed);
+         UpdateInfo();
+      }
+   }
+
+   public void OnPurchaseSuccessful()
+   {
+      if (isAlive)
+      {
+         MenuFSM.shopMenu.InputActive = true;
+         // UpdateInfo runs before ResetMessages here; if the store is disabled, the error it shows
+         // is hidden again straight away.
+         UpdateInfo();
+         ResetMessages();
+      }
+   }
+
+   public void OnTransactionsRestored()
+   {
+      if (isAlive)
+      {
+         InputActive = true;
+         ResetMessages();
+         UpdateInfo();
+      }
+   }
+
+   public void OnRestoreTransactionsFailed()
+   {
+      if (isAlive)
+      {
+         InputActive = true;
+         ShowErrorMessage(ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_CONNECTION), OnErrorOkPressed);
+         UpdateInfo();
+      }
+   }
+
+   public override bool OnConsumeInput(AppFSM.InputEvent e)
+   {
+      // Input stays blocked while a store request is pending; the store callbacks turn it back on.
+      if (!inputIsActive)
+      {
+         return true;
+      }
+      // Back works before error handling, so it can leave the shop even while an error message is
+      // open.
+      if (e is AppFSM.BackEvent)
+      {
+         OnBackPressed();
+         return true;
+      }
+      if (isErrorInput)
+      {
+         // While an error message is shown, any finished touch runs the error action, so the
+         // player does not need to hit the button itself; every other input is swallowed.
+         if (e is AppFSM.TouchEvent && ((AppFSM.TouchEvent)e).phase == TouchPhase.Ended)
+         {
+            errorDelegate();
+         }
+         return true;
+      }
+      bool flag = false;
+      // Buttons get no input once a drag has started, so releasing a finger over a buy button
+      // after scrolling does not buy it.
+      if (!sliding)
+      {
+         flag = sceneWrapper.OnConsumeInput(e);
+      }
+      if (flag)
+      {
+         return true;
+      }
+      if (e is AppFSM.TouchEvent)
+      {
+         AppFSM.TouchEvent touchEvent = e as AppFSM.TouchEvent;
+         // Multi-touch is swallowed so a second finger cannot move the list.
+         if (touchEvent.touchCountThisFrame > 1)
+         {
+            return true;
+         }
+         switch (touchEvent.phase)
+         {
+            case TouchPhase.Began:
+               sliding = true;
+               return true;
+            case TouchPhase.Ended:
+            {
+               sliding = false;
+               // Converts pixels to world units for an orthographic camera: a screen 960 pixels
+               // high with orthographicSize 5 gives 10 / 960 world units per pixel.
+               float num2 = (2f * Camera.mainCamera.orthographicSize) / Camera.mainCamera.GetScreenHeight();
+               // The delta is scaled by this frame's time over the touch's own delta time, so a
+               // drag moves the list about the same distance whatever the touch sampling rate; a
+               // touch deltaTime of zero makes this divide by zero.
+               targetSliderPosition += num2 * (touchEvent.deltaPosition.y * (Time.deltaTime / touchEvent.deltaTime));
+               return true;
+            }
+            case TouchPhase.Moved:
+            {
+               float num = (2f * Camera.mainCamera.orthographicSize) / Camera.mainCamera.GetScreenHeight();
+               targetSliderPosition += num * (touchEvent.deltaPosition.y * (Time.deltaTime / touchEvent.deltaTime));
+               return true;
+            }
+         }
+      }
+      return false;
+   }
+
+   protected void OnBuy1Pressed()
+   {
+      // Each buy blocks input and shows loading until a store callback reports success, failure or
+      // cancel.
+      InputActive = false;
+      ShowLoading();
+      AlohaFSM.gameState.shop.PurchaseProduct("com.rennetra.aloha.jungleanddesert", 1);
+      UpdateInfo();
+   }
+
+   protected void OnBuy2Pressed()
+   {
+      InputActive = false;
+      ShowLoading();
+      AlohaFSM.gameState.shop.PurchaseProduct("com.rennetra.aloha.antarcticaendless", 1);
+      UpdateInfo();
+   }
+
+   protected void OnBuy3Pressed()
+   {
+      InputActive = false;
+      ShowLoading();
+      AlohaFSM.gameState.shop.PurchaseProduct("com.rennetra.aloha.jungleendless", 1);
+      UpdateInfo();
+   }
+
+   protected void OnBuy4Pressed()
+   {
+      InputActive = false;
+      ShowLoading();
+      AlohaFSM.gameState.shop.PurchaseProduct("com.rennetra.aloha.desertendless", 1);
+      UpdateInfo();
+   }
+
+   protected void OnBuy5Pressed()
+   {
+      InputActive = false;
+      ShowLoading();
+      AlohaFSM.gameState.shop.PurchaseProduct("com.rennetra.aloha.revive", 1);
+      UpdateInfo();
+   }
+
+   protected void OnBuy6Pressed()
+   {
+      InputActive = false;
+      ShowLoading();
+      AlohaFSM.gameState.shop.PurchaseProduct("com.rennetra.aloha.reviveendless", 1);
+      UpdateInfo();
+   }
+
+   protected void OnRestoreButtonPressed()
+   {
+      InputActive = false;
+      ShowLoading();
+      // No UpdateInfo here; the item list is only refreshed once a restore callback arrives.
+      AlohaFSM.gameState.shop.RestoreTransactions();
+   }
+
+   protected void OnResetPressed()
+   {
+      AlohaFSM.gameState.shop.JungleAndDesert = false;
+      AlohaFSM.gameState.shop.AntarcticaEndless = false;
+      AlohaFSM.gameState.shop.JungleEndless = false;
+      AlohaFSM.gameState.shop.DesertEndless = false;
+      // Sets the purchase flags back to their starting values and refreshes the list; it is not
+      // hooked to any button here.
+      AlohaFSM.gameState.shop.Revive = 1;
+      AlohaFSM.gameState.shop.ReviveEndless = 0;
+      UpdateInfo();
+   }
+
+   protected void OnBackPressed()
+   {
+      // The transition is queued with the current return target before it is set back to the main
+      // menu, so a custom return target is only used for one visit.
+      parent.AddTransition(new AppFSM.Transition(name, MenuFSM.returnFromShopMenu, AppFSM.TransitionType.TAILCALL));
+      MenuFSM.returnFromShopMenu = "MainMenu";
+   }
+
+   /// <summary>
+   /// Applies one of the five display states to an item. Every state sets every visual part, so any
+   /// state can follow any other without leftovers.
+   /// </summary>
+   protected void SetItemState(GameObject item, ShopItemState itemState)
+   {
+      Transform gameObject = item.transform.FindChild("BuyButton");
+      ForgeTwoStateButton component = gameObject.GetComponent<ForgeTwoStateButton>();
+      Collider component2 = component.GetComponent<Collider>();
+      ForgeSprite component3 = component.GetComponent<ForgeSprite>();
+      Transform gameObject2 = component.transform.FindChild("ButtonText");
+      ForgeTextEffect component4 = gameObject2.GetComponent<ForgeTextEffect>();
+      ForgeSprite component5 = item.GetComponent<ForgeSprite>();
+      Transform gameObject3 = item.transform.FindChild("Patch");
+      ForgeSprite component6 = gameObject3.GetComponent<ForgeSprite>();
+      Transform gameObject4 = item.transform.FindChild("Icon");
+      ForgeSprite component7 = gameObject4.GetComponent<ForgeSprite>();
+      ForgeOnOffGuiImage component8 = component7.GetComponent<ForgeOnOffGuiImage>();
+      Transform gameObject5 = item.transform.FindChild("Lock");
+      MeshRenderer meshRenderer = (MeshRenderer)gameObject5.renderer;
+      Transform gameObject6 = item.transform.FindChild("Description");
+      CCText component9 = gameObject6.GetComponent<CCText>();
+      Transform gameObject7 = item.transform.FindChild("Number");
+      MeshRenderer meshRenderer2 = (MeshRenderer)gameObject7.renderer;
+      Transform gameObject8 = meshRenderer2.transform.FindChild("NumberText");
+      ForgeTextEffect component10 = gameObject8.GetComponent<ForgeTextEffect>();
+      switch (itemState)
+      {
+         case ShopItemState.BUYABLE:
+            // Removing before adding keeps the button from being registered twice when the list is
+            // refreshed several times.
+            sceneWrapper.RemoveGuiElement(component);
+            sceneWrapper.AddGuiElement(component);
+            component2.enabled = true;
+            component3.color = Color.white;
+            component3.renderer.enabled = true;
+            component4.visible = true;
+            component5.color = Color.white;
+            component6.color = Color.white;
+            component7.color = Color.white;
+            component8.SwitchOn();
+            meshRenderer.enabled = false;
+            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
+            meshRenderer2.enabled = false;
+            component10.visible = false;
+            break;
+         case ShopItemState.BOUGHT:
+            sceneWrapper.RemoveGuiElement(component);
+            component2.enabled = false;
+            component3.color = Color.white;
+            component3.renderer.enabled = true;
+            component4.visible = true;
+            component5.color = Color.white;
+            component6.color = Color.white;
+            component7.color = Color.white;
+            component8.SwitchOn();
+            meshRenderer.enabled = false;
+            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
+            meshRenderer2.enabled = false;
+            component10.visible = false;
+            break;
+         case ShopItemState.UNBUYABLE:
+            sceneWrapper.RemoveGuiElement(component);
+            component2.enabled = false;
+            component3.color = alphaColor;
+            component3.renderer.enabled = false;
+            component4.visible = false;
+            component5.color = alphaColor;
+            component6.color = alphaColor;
+            component7.color = alphaColor;
+            component8.SwitchOff();
+            meshRenderer.enabled = false;
+            // Greyed-out items keep their text color but drop the alpha to 0.455.
+            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 0.455f);
+            meshRenderer2.enabled = false;
+            component10.visible = false;
+            break;
+         case ShopItemState.LOCKED:
+            sceneWrapper.RemoveGuiElement(component);
+            component2.enabled = false;
+            component3.color = Color.white;
+            component3.renderer.enabled = true;
+            component4.visible = true;
+            component5.color = Color.white;
+            component6.color = Color.white;
+            component7.color = Color.white;
+            component8.SwitchOn();
+            meshRenderer.enabled = true;
+            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
+            meshRenderer2.enabled = false;
+            component10.visible = false;
+            break;
+         case ShopItemState.REBUYABLE:
+            sceneWrapper.RemoveGuiElement(component);
+            sceneWrapper.AddGuiElement(component);
+            component2.enabled = true;
+            component3.color = Color.white;
+            component3.renderer.enabled = true;
+            component4.visible = true;
+            component5.color = Color.white;
+            component6.color = Color.white;
+            component7.color = Color.white;
+            component8.SwitchOn();
+            meshRenderer.enabled = false;
+            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
+            meshRenderer2.enabled = true;
+            component10.visible = true;
+            break;
+      }
+   }
+
+   public void ShowLoading()
+   {
+      messageBackgroundRenderer.enabled = true;
+      loadingTextEffect.visible = true;
+      loadingImageRenderer.enabled = true;
+      errorText.textString = string.Empty;
+      errorButtonRenderer.enabled = false;
+      errorButtonTextEffect.visible = false;
+      sceneWrapper.RemoveGuiElement(errorButton);
+      isLoading = true;
+   }
+
+   public void ResetMessages()
+   {
+      messageBackgroundRenderer.enabled = false;
+      loadingTextEffect.visible = false;
+      loadingImageRenderer.enabled = false;
+      errorText.textString = string.Empty;
+      errorButtonRenderer.enabled = false;
+      errorButtonTextEffect.visible = false;
+      sceneWrapper.RemoveGuiElement(errorButton);
+      isLoading = false;
+   }
+
+   /// <summary>
+   /// Both the error button and a tap anywhere run the given action; isErrorInput stays set until
+   /// that action clears it.
+   /// </summary>
+   public void ShowErrorMessage(string errorMessage, ForgeActionDelegate ad)
+   {
+      messageBackgroundRenderer.enabled = true;
+      loadingTextEffect.visible = false;
+      loadingImageRenderer.enabled = false;
+      errorText.textString = errorMessage;
+      errorButtonRenderer.enabled = true;
+      errorButtonTextEffect.visible = true;
+      sceneWrapper.AddGuiElement(errorButton);
+      errorButton.releasedAction = new ForgeDelegateAction(ad);
+      isErrorInput = true;
+      isLoading = false;
+      errorDelegate = ad;
+   }
+
+   public void OnErrorOkPressed()
+   {
+      ResetMessages();
+      isErrorInput = false;
+   }
+
+   /// <summary>
+   /// Leaves the shop the same way as the back button, after clearing the error state.
+   /// </summary>
+   public void OnErrorBackPressed()
+   {
+      ResetMessages();
+      isErrorInput = false;
+      parent.AddTransition(new AppFSM.Transition(name, MenuFSM.returnFromShopMenu, AppFSM.TransitionType.TAILCALL));
+      MenuFSM.returnFromShopMenu = "MainMenu";
+   }
+}
