@@ -45,7 +45,7 @@ public class AchievementsMenu : AnimatedMenuState
 		
 		// Every AchievementButton in the loaded scenes is collected, and each gets a reference to
 		// this menu so its press handler can fill in the name and description fields.
-		AchievementButton[] buttons = (AchievementButton[])FindObjectsOfType(typeof(AchievementButton));
+		AchievementButton[] buttons = (AchievementButton[])GameObject.FindObjectsOfType(typeof(AchievementButton));
 		
 		foreach ( AchievementButton ab in buttons )
 		{

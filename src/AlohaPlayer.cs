@@ -2152,8 +2152,8 @@ public class AlohaPlayer : ActorFSM
 		/// </summary>
 		public override void onEntry()
 		{
-			// Only the sources that were playing are marked, so resume restarts just those. The
-			// flags are never cleared, so a source paused once is replayed on every later resume.
+			// Only the sources that were playing are marked, so resume restarts just those.
+			audioPaused = specialMoveAudioPaused = turboAudioPaused = false;
 			if (player.audioSource.isPlaying) {
 				player.audioSource.Pause ();
 				audioPaused = true;

@@ -170,22 +170,22 @@ public class AudioHub : MonoBehaviour {
 		nearestSourcePosition = new Vector2(float.PositiveInfinity, float.PositiveInfinity);
 
 		// General sounds
-		clips[(int) ClipId.FADE_EFFECT] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_endlevel_fade");
-		clips[(int) ClipId.FRIDGE_FALL] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_endlevel_fridge_fall");
-		clips[(int) ClipId.FRIDGE_HIT] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_endlevel_fridge_hit");
-		clips[(int) ClipId.ENEMY_EXPLODE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_enemy_explode");
-		clips[(int) ClipId.WARRIOR_STEP] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_warrior_step");
-		clips[(int) ClipId.PLATFORM_FALLING] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_platform_falling");
-		clips[(int) ClipId.PLATFORM_TRIGGER] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_platform_trigger");
-		clips[(int) ClipId.HEADBREAKER] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_headbreaker");
+		clips[(int) ClipId.FADE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_endlevel_fade");
+		clips[(int) ClipId.FRIDGE_FALLING] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_endlevel_fridge_fall");
+		clips[(int) ClipId.FRIDGE_TOUCHING] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_endlevel_fridge_hit");
+		clips[(int) ClipId.ENEMY_EXPLOSION] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_enemy_explode");
+		clips[(int) ClipId.CROCODILE_GUARD] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_warrior_step");
+		clips[(int) ClipId.FALLING_PLATFORM] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_platform_falling");
+		clips[(int) ClipId.STONE_PLATFORM_SHAKING] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_platform_trigger");
+		clips[(int) ClipId.STONE_COLUMN] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_headbreaker");
 		// Item sounds
-		clips[(int) ClipId.ICECREAM] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_item_icecream");
-		clips[(int) ClipId.STAR] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_item_star");
-		clips[(int) ClipId.HEART] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_item_heart");
+		clips[(int) ClipId.COLLECTIBLE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_item_icecream");
+		clips[(int) ClipId.STAR_COLLECTIBLE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_item_star");
+		clips[(int) ClipId.HEART_COLLECTIBLE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_item_heart");
 		// Effect sounds
-		clips[(int) ClipId.GAME_OVER_EFFECT] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_gameover");
-		clips[(int) ClipId.LEVEL_CLEAR_EFFECT] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_levelclear");
-		clips[(int) ClipId.NEW_RECORD_EFFECT] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_m_newrecord");
+		clips[(int) ClipId.GAME_OVER_JINGLE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_gameover");
+		clips[(int) ClipId.LEVEL_CLEAR_JINGLE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_levelclear");
+		clips[(int) ClipId.NEW_RECORD_JINGLE] = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_m_newrecord");
 		// Ice Shield sounds
 		clips[(int) ClipId.SHIELD_HIT]      = (AudioClip) Resources.Load("Common/Sounds/Effects/alh_s_shield_hit");
 			
@@ -193,33 +193,33 @@ public class AudioHub : MonoBehaviour {
 		if (LevelFSM.currentWorld.name == "Antarctic") {
 			// Creatures
 			clips[(int) ClipId.CRAB] = (AudioClip) Resources.Load("Worlds/Antarctic/Sounds/Effects/alh_s_crab");
-			clips[(int) ClipId.SEAL_ATTACK] = (AudioClip) Resources.Load("Worlds/Antarctic/Sounds/Effects/alh_s_seal_attack");
+			clips[(int) ClipId.SEAL_SLIDE] = (AudioClip) Resources.Load("Worlds/Antarctic/Sounds/Effects/alh_s_seal_attack");
 			clips[(int) ClipId.SEAL_BOUNCE] = (AudioClip) Resources.Load("Worlds/Antarctic/Sounds/Effects/alh_s_seal_bounce");
-			clips[(int) ClipId.PETREL] = (AudioClip) Resources.Load("Worlds/Antarctic/Sounds/Effects/alh_s_petrel");
+			clips[(int) ClipId.ALBATROS] = (AudioClip) Resources.Load("Worlds/Antarctic/Sounds/Effects/alh_s_petrel");
 			clips[(int) ClipId.LOBSTER] = (AudioClip) Resources.Load("Worlds/Antarctic/Sounds/Effects/alh_s_lobster");
 		}
 		// Jungle
 		else if (LevelFSM.currentWorld.name == "Jungle") {
 			// Creatures
-			clips[(int) ClipId.FISH_JUMP] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_piranha_jump");
-			clips[(int) ClipId.FISH_BITE] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_piranha_bite");
-			clips[(int) ClipId.SCIAMAN_SHOT] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_sciaman_shot");
-			clips[(int) ClipId.TOTEM_SHOT] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_totem_shot");
+			clips[(int) ClipId.PIRANHA_ATTACK] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_piranha_jump");
+			clips[(int) ClipId.PIRANHA_BITE] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_piranha_bite");
+			clips[(int) ClipId.SHAMAN_MAGIC] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_sciaman_shot");
+			clips[(int) ClipId.TOTEM_FIREBALL] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_totem_shot");
 			clips[(int) ClipId.TOTEM_HIT] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_totem_hit");
-			clips[(int) ClipId.FLOWER_BOUNCE] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_flower_bounce");
+			clips[(int) ClipId.BOUNCING_PLATFORM] = (AudioClip) Resources.Load("Worlds/Jungle/Sounds/Effects/alh_s_flower_bounce");
 		}
 		// Desert
 		else {
 			// Creatures
-			clips[(int) ClipId.MONKEY_SHOT] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_monkey_shot");
-			clips[(int) ClipId.MONKEY_LOOP] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_monkey_loop");
-			clips[(int) ClipId.MONKEY_BREAK] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_monkey_break");
-			clips[(int) ClipId.SNAKE_IDLE] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_snake_idle");
-			clips[(int) ClipId.SNAKE_ATTACK] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_snake_attack");
+			clips[(int) ClipId.MONKEY_BULLET] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_monkey_shot");
+			clips[(int) ClipId.MONKEY_BULLET_IDLE] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_monkey_loop");
+			clips[(int) ClipId.MONKEY_BULLET_BROKEN] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_monkey_break");
+			clips[(int) ClipId.COBRA_IDLE] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_snake_idle");
+			clips[(int) ClipId.COBRA_ATTACK] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_snake_attack");
 			clips[(int) ClipId.CONDOR] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_condor");
 			// Traps
-			clips[(int) ClipId.TRAP_OPEN] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_trap_open");
-			clips[(int) ClipId.TRAP_CLOSE] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_trap_close");
+			clips[(int) ClipId.BLADES_UP] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_trap_open");
+			clips[(int) ClipId.BLADES_DOWN] = (AudioClip) Resources.Load("Worlds/Desert/Sounds/Effects/alh_s_trap_close");
 		}
 	}
 
@@ -234,56 +234,56 @@ public class AudioHub : MonoBehaviour {
 			channels[i].Stop();
 		}
 		// General sounds
-		clips[(int) ClipId.FADE_EFFECT] = null;
-		clips[(int) ClipId.FRIDGE_FALL] = null;
-		clips[(int) ClipId.FRIDGE_HIT] = null;
-		clips[(int) ClipId.ENEMY_EXPLODE] = null;
-		clips[(int) ClipId.WARRIOR_STEP] = null;
-		clips[(int) ClipId.PLATFORM_FALLING] = null;
-		clips[(int) ClipId.PLATFORM_TRIGGER] = null;
-		clips[(int) ClipId.HEADBREAKER] = null;
+		clips[(int) ClipId.FADE] = null;
+		clips[(int) ClipId.FRIDGE_FALLING] = null;
+		clips[(int) ClipId.FRIDGE_TOUCHING] = null;
+		clips[(int) ClipId.ENEMY_EXPLOSION] = null;
+		clips[(int) ClipId.CROCODILE_GUARD] = null;
+		clips[(int) ClipId.FALLING_PLATFORM] = null;
+		clips[(int) ClipId.STONE_PLATFORM_SHAKING] = null;
+		clips[(int) ClipId.STONE_COLUMN] = null;
 		// Item sounds
-		clips[(int) ClipId.ICECREAM] = null;
-		clips[(int) ClipId.STAR] = null;
-		clips[(int) ClipId.HEART] = null;
+		clips[(int) ClipId.COLLECTIBLE] = null;
+		clips[(int) ClipId.STAR_COLLECTIBLE] = null;
+		clips[(int) ClipId.HEART_COLLECTIBLE] = null;
 		// Effect sounds
-		clips[(int) ClipId.GAME_OVER_EFFECT] = null;
-		clips[(int) ClipId.NEW_RECORD_EFFECT] = null;
+		clips[(int) ClipId.GAME_OVER_JINGLE] = null;
+		clips[(int) ClipId.NEW_RECORD_JINGLE] = null;
 		// Ice Shield sounds
 		clips[(int) ClipId.SHIELD_HIT]      = null;
-		clips[(int) ClipId.LEVEL_CLEAR_EFFECT] = null;
+		clips[(int) ClipId.LEVEL_CLEAR_JINGLE] = null;
 		
 		// Antarctic
 		if (LevelFSM.currentWorld.name == "Antarctic") {
 			// Creatures
 			clips[(int) ClipId.CRAB] = null;
-			clips[(int) ClipId.SEAL_ATTACK] = null;
+			clips[(int) ClipId.SEAL_SLIDE] = null;
 			clips[(int) ClipId.SEAL_BOUNCE] = null;
-			clips[(int) ClipId.PETREL] = null;
+			clips[(int) ClipId.ALBATROS] = null;
 			clips[(int) ClipId.LOBSTER] = null;
 		}
 		// Jungle
 		else if (LevelFSM.currentWorld.name == "Jungle") {
 			// Creatures
-			clips[(int) ClipId.FISH_JUMP] = null;
-			clips[(int) ClipId.FISH_BITE] = null;
-			clips[(int) ClipId.SCIAMAN_SHOT] = null;
-			clips[(int) ClipId.TOTEM_SHOT] = null;
+			clips[(int) ClipId.PIRANHA_ATTACK] = null;
+			clips[(int) ClipId.PIRANHA_BITE] = null;
+			clips[(int) ClipId.SHAMAN_MAGIC] = null;
+			clips[(int) ClipId.TOTEM_FIREBALL] = null;
 			clips[(int) ClipId.TOTEM_HIT] = null;
-			clips[(int) ClipId.FLOWER_BOUNCE] = null;
+			clips[(int) ClipId.BOUNCING_PLATFORM] = null;
 		}
 		// Desert
 		else {
 			// Creatures
-			clips[(int) ClipId.MONKEY_SHOT] = null;
-			clips[(int) ClipId.MONKEY_LOOP] = null;
-			clips[(int) ClipId.MONKEY_BREAK] = null;
-			clips[(int) ClipId.SNAKE_IDLE] = null;
-			clips[(int) ClipId.SNAKE_ATTACK] = null;
+			clips[(int) ClipId.MONKEY_BULLET] = null;
+			clips[(int) ClipId.MONKEY_BULLET_IDLE] = null;
+			clips[(int) ClipId.MONKEY_BULLET_BROKEN] = null;
+			clips[(int) ClipId.COBRA_IDLE] = null;
+			clips[(int) ClipId.COBRA_ATTACK] = null;
 			clips[(int) ClipId.CONDOR] = null;
 			// Traps
-			clips[(int) ClipId.TRAP_OPEN] = null;
-			clips[(int) ClipId.TRAP_CLOSE] = null;
+			clips[(int) ClipId.BLADES_UP] = null;
+			clips[(int) ClipId.BLADES_DOWN] = null;
 		}
 	}
 

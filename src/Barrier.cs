@@ -34,7 +34,7 @@ public class Barrier : Actor {
 				}
 	    		break;
 
-			case BarrierState.DESTROYED:
+			case BarrierState.PAUSED:
 	    		break;
 		}
 	}

@@ -441,10 +441,6 @@ public class GameCamera : MonoBehaviour
 		camera.orthographicSize = minSize;
 	}
 	
-	/// <summary>
-	/// Any ShakeInfoId not listed keeps the previous currentShakeInfo. After ResetCameraForGame
-	/// that is null until StartGame sets it.
-	/// </summary>
 	public void shake (ShakeInfoId id)
 	{
 		isShaking = true;
@@ -462,6 +458,9 @@ public class GameCamera : MonoBehaviour
 			break;
 		case ShakeInfoId.ENEMY_HIT:
 			currentShakeInfo = shakeEnemyHitInfo;
+			break;
+		case ShakeInfoId.FRIDGE:
+			currentShakeInfo = shakeFridgeInfo;
 			break;
 		}
 	}

@@ -55,8 +55,8 @@ public class IngameReviveEndless : AppFSM.GuiSceneState
 
 		reviveIconAnimation.PlayAnimation(saveMe2, true);
 
-		actionText = GameObject.Find("CounterText").GetComponent<ForgeTextBase>();
-		counterText = GameObject.Find("ReviveText").GetComponent<ForgeTextBase>();
+		actionText = GameObject.Find("ReviveText").GetComponent<ForgeTextBase>();
+		counterText = GameObject.Find("CounterText").GetComponent<ForgeTextBase>();
 		countdownText = GameObject.Find("CountdownText").GetComponent<ForgeTextBase>();
 
 		ForgeTwoStateButton die = (ForgeTwoStateButton)GameObject.Find("DieButton").GetComponent("ForgeTwoStateButton");

@@ -1,4 +1,5 @@
 using UnityEngine;
+using JackalState = CrocodileGuardState;
 
 /// <summary>
 /// A desert enemy that waits idle, is startled by activate(), runs left toward the player, and dies

@@ -53,7 +53,7 @@ public class Monkey : ActorBounceable
 		
 		shadow = transform.FindChild("ShadowD");
 		
-		animation.PlayAnimation(idle);
+		animation.PlayAnimation(idle, true);
 		
 		isRespawning = false;
 	}
@@ -105,7 +105,7 @@ public class Monkey : ActorBounceable
 				{
 					timer = 0;
 					state = MonkeyState.ATTACKING;
-					animation.PlayAnimation(attack);
+					animation.PlayAnimation(attack, false);
 				}
 				break;
 				
@@ -142,7 +142,7 @@ public class Monkey : ActorBounceable
 				if (!animation.IsPlaying())
 				{
 					state = MonkeyState.ATTACKING;
-					animation.PlayAnimation(attack);
+					animation.PlayAnimation(attack, false);
 				}
 				break;
 			
@@ -157,7 +157,7 @@ public class Monkey : ActorBounceable
 				{
 					timer = 0;
 					state = MonkeyState.ATTACKING;
-					animation.PlayAnimation(attack);
+					animation.PlayAnimation(attack, false);
 				}
 				break;
 				
@@ -177,7 +177,7 @@ public class Monkey : ActorBounceable
 		if (state == MonkeyState.IDLE)
 		{
 			state = MonkeyState.ASTONISHED;
-			animation.PlayAnimation(detect);
+			animation.PlayAnimation(detect, false);
 		}
 		// No efect if monkey is dead
 	}
@@ -192,7 +192,7 @@ public class Monkey : ActorBounceable
 		// Disable detection are
 		detectionArea.collider.enabled = false;
 		
-		animation.PlayAnimation(die);
+		animation.PlayAnimation(die, false);
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true, false, 1);
 		
 		GameObject proj = (GameObject)Instantiate(explosionPrefab,
@@ -287,7 +287,7 @@ public class Monkey : ActorBounceable
 			detectionArea.collider.enabled = true;
 			
 			// Restart animation
-			animation.PlayAnimation(idle);
+			animation.PlayAnimation(idle, true);
 		}
 		
 		// Además, destruir todos los hijos (balas)

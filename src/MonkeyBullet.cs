@@ -16,7 +16,7 @@ public class MonkeyBullet : Bullet
 		
 		idle = ForgeAnimationManager.GetAnimation("monkey_vase");
 		
-		animation.PlayAnimation(idle);
+		animation.PlayAnimation(idle, true);
 		
 		// Starting at the step time makes the first flying frame play the sound at once.
 		soundStepTimer = 1f;
@@ -29,7 +29,7 @@ public class MonkeyBullet : Bullet
 	{
 		base.Update();
 		
-		if (this.state == BulletState.FLYING)
+		if (this.state == BulletState.ON)
 		{
 			transform.Rotate(0, 0, Time.deltaTime * angularSpeed);
 			this.soundStepTimer += Time.deltaTime;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using StarCollectibleState = AnimatedCollectibleState;
 
 /// <summary>
 /// Star collectible that flies to the GUI star counter once triggered.

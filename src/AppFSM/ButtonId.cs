@@ -1,0 +1,7 @@
+namespace AppFSM
+{
+    public enum ButtonId
+    {
+        Unknown
+    }
+}

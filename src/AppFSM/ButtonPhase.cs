@@ -1,0 +1,10 @@
+namespace AppFSM
+{
+    public enum ButtonPhase
+    {
+        Unpressed,
+        Down,
+        Pressed,
+        Up
+    }
+}

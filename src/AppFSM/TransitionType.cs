@@ -1,0 +1,9 @@
+namespace AppFSM
+{
+    public enum TransitionType
+    {
+        CALL,
+        RETURN,
+        TAILCALL
+    }
+}

@@ -1,0 +1,10 @@
+enum LobsterState
+{
+    IDLE,
+    ASTONISHED,
+    CHARGE,
+    RUNNING,
+    DEAD,
+    BOUNCED,
+    PAUSED
+}

@@ -1,0 +1,8 @@
+public enum ShakeInfoId
+{
+    DAMAGE,
+    BONEHEAD_SPECIAL_MOVE,
+    INVINCIBILITY,
+    ENEMY_HIT,
+    FRIDGE
+}

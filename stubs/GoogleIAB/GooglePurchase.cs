@@ -1,0 +1,5 @@
+// Stands in for the Google Play in-app billing plugin's purchase record (GooglePurchase).
+public class GooglePurchase
+{
+	public string productId;
+}

@@ -1,0 +1,42 @@
+using AppFSM;
+using UnityEngine;
+using Xunit;
+
+public class EngineJoinTests : EngineTest
+{
+	[Fact]
+	public void GuiSceneStateLoadsItsSceneAndFindsTheRoot()
+	{
+		EngineHost.RegisterScene("GuiTest", () => new GameObject("GuiTestRoot"));
+		GameObject stale = new GameObject("OldSceneObject");
+		AppFsmTests.TestFsm fsm = new GameObject("App").AddComponent<AppFsmTests.TestFsm>();
+		EngineHost.Step();
+		GuiSceneState state = null;
+		GuiSceneWrapper wrapper = new GuiSceneWrapper("GuiTest", "GuiTestRoot", () => state.OnInit(), GuiSceneWrapper.LoadMode.REPLACE);
+		state = new GuiSceneState("Gui", wrapper);
+		fsm.Add(state);
+		EngineHost.Step();
+		Assert.False(state.IsReady());
+		EngineHost.Step();
+		Assert.True(state.IsReady());
+		Assert.Equal("GuiTestRoot", wrapper.GetSceneRoot().name);
+		Assert.True(stale == null);
+		Assert.True(fsm != null);
+	}
+
+	[Fact]
+	public void S2_MusicVolumeSurvivesAnEngineRestart()
+	{
+		new VolumeState().SetMusicVolume(0.25f);
+		EngineHost.Shutdown();
+		EngineHost.Reset(keepPrefs: true);
+		Assert.Equal(0.25f, new VolumeState().GetMusicVolume());
+	}
+
+	[Fact]
+	public void S3_TextsComeFromTheResourcesDatabase()
+	{
+		ForgeTextManager.ChangeLanguage(Application.systemLanguage);
+		Assert.Equal("Jungle", ForgeTextManager.GetText(103));
+	}
+}
