@@ -50,10 +50,9 @@ namespace UnityEngine
 			List<Collider> solids = new List<Collider>();
 			List<float> boxes = new List<float>();
 			float reach = Mathf.Abs(motion.x) + Mathf.Abs(motion.y) + Mathf.Abs(motion.z) + Skin * 2f;
-			foreach (Object o in Object.FindObjectsOfType(typeof(Collider)))
+			foreach (Collider c in Physics.colliders)
 			{
-				Collider c = o as Collider;
-				if (c == null || c == this || c.isTrigger || c is CharacterController || !c.IsLive || IsOwn(c))
+				if (c.destroyed || c == this || c.isTrigger || c is CharacterController || !c.IsLive || IsOwn(c))
 					continue;
 				Bounds b = c.WorldBounds();
 				Vector3 bl = b.min, bh = b.max;

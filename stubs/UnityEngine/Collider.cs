@@ -20,6 +20,11 @@ namespace UnityEngine
 			get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; }
 		}
 
+		internal override void EngineAwake()
+		{
+			Physics.colliders.Add(this);
+		}
+
 		internal virtual void GetLocalBox(out Vector3 center, out Vector3 size)
 		{
 			center = Vector3.zero;

@@ -63,14 +63,7 @@ namespace UnityEngine
 			go.isAsset = true;
 			Runtime.objects.Remove(go);
 			foreach (Component c in go.components)
-				if (c is MonoBehaviour)
-					Runtime.behaviours.Remove((MonoBehaviour)c);
-				else
-				{
-					Runtime.tickers.Remove(c);
-					if (c is Camera)
-						Runtime.cameras.Remove((Camera)c);
-				}
+				Runtime.Unregister(c);
 			foreach (Transform child in go.tr.children)
 				MakeAsset(child.go);
 		}

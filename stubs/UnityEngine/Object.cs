@@ -42,17 +42,18 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			List<Object> found = new List<Object>();
-			foreach (GameObject go in Runtime.objects)
-			{
-				if (go.destroyed || !go.activeInHierarchy)
-					continue;
-				if (type.IsInstanceOfType(go))
-					found.Add(go);
-				foreach (Component c in go.components)
-					if (type.IsInstanceOfType(c))
-						found.Add(c);
-			}
-			return found.ToArray();
+			if (type.IsAssignableFrom(typeof(GameObject)))
+				foreach (GameObject go in Runtime.objects)
+					if (!go.destroyed && go.activeInHierarchy)
+						found.Add(go);
+			foreach (KeyValuePair<Type, List<Component>> same in Runtime.byType)
+				if (type.IsAssignableFrom(same.Key))
+					foreach (Component c in same.Value)
+						if (!c.destroyed && c.go.activeInHierarchy)
+							found.Add(c);
+			Object[] typed = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 
 		public static Object FindObjectOfType(Type type)

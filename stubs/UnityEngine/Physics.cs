@@ -11,6 +11,10 @@ namespace UnityEngine
 		private static Vector3 m_Gravity = defaultGravity;
 		private static HashSet<Pair> touching = new HashSet<Pair>();
 		private static HashSet<Renderer> visible = new HashSet<Renderer>(new Same<Renderer>());
+		// Every collider, body and renderer woken in the scene (Object.FindObjectsOfType is too slow per Move).
+		internal static readonly List<Collider> colliders = new List<Collider>();
+		internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+		internal static readonly List<Renderer> renderers = new List<Renderer>();
 
 		public static Vector3 gravity { get { return m_Gravity; } set { m_Gravity = value; } }
 
@@ -30,10 +34,9 @@ namespace UnityEngine
 				return hits.ToArray();
 			float[] o = { origin.x, origin.y, origin.z };
 			float[] v = { dir.x, dir.y, dir.z };
-			foreach (Object obj in Object.FindObjectsOfType(typeof(Collider)))
+			foreach (Collider c in colliders)
 			{
-				Collider c = obj as Collider;
-				if (c == null || !c.IsLive || (layerMask & (1 << c.gameObject.layer)) == 0)
+				if (c.destroyed || !c.IsLive || (layerMask & (1 << c.gameObject.layer)) == 0)
 					continue;
 				Bounds b = c.WorldBounds();
 				float[] lo = { b.min.x, b.min.y, b.min.z };
@@ -74,14 +77,19 @@ namespace UnityEngine
 			m_Gravity = defaultGravity;
 			touching.Clear();
 			visible.Clear();
+			colliders.Clear();
+			bodies.Clear();
+			renderers.Clear();
 		}
 
 		internal static void Step()
 		{
-			foreach (Object obj in Object.FindObjectsOfType(typeof(Rigidbody)))
+			colliders.RemoveAll(c => c.destroyed);
+			bodies.RemoveAll(b => b.destroyed);
+			renderers.RemoveAll(r => r.destroyed);
+			foreach (Rigidbody body in bodies.ToArray())
 			{
-				Rigidbody body = obj as Rigidbody;
-				if (body != null)
+				if (!body.destroyed && body.gameObject.activeInHierarchy)
 					body.Advance(Time.deltaTime);
 			}
 			StepTriggers();
@@ -114,34 +122,33 @@ namespace UnityEngine
 		// Trigger pairs: at least one trigger, at least one side moved by a controller or rigid body, not both on the same one.
 		private static void StepTriggers()
 		{
-			List<Collider> colliders = new List<Collider>();
+			List<Collider> live = new List<Collider>();
 			List<Bounds> boxes = new List<Bounds>();
-			List<Component> bodies = new List<Component>();
-			foreach (Object obj in Object.FindObjectsOfType(typeof(Collider)))
+			List<Component> owners = new List<Component>();
+			foreach (Collider c in colliders)
 			{
-				Collider c = obj as Collider;
-				if (c == null || !c.IsLive)
+				if (c.destroyed || !c.IsLive)
 					continue;
-				colliders.Add(c);
+				live.Add(c);
 				boxes.Add(c.WorldBounds());
-				bodies.Add(BodyOf(c));
+				owners.Add(BodyOf(c));
 			}
 
 			HashSet<Pair> now = new HashSet<Pair>();
 			List<Pair> found = new List<Pair>();
-			for (int i = 0; i < colliders.Count; i++)
+			for (int i = 0; i < live.Count; i++)
 			{
-				if (bodies[i] == null)
+				if (owners[i] == null)
 					continue;
-				for (int j = 0; j < colliders.Count; j++)
+				for (int j = 0; j < live.Count; j++)
 				{
-					if (j == i || (bodies[j] != null && j < i) || ReferenceEquals(bodies[i], bodies[j]))
+					if (j == i || (owners[j] != null && j < i) || ReferenceEquals(owners[i], owners[j]))
 						continue;
-					if (!colliders[i].isTrigger && !colliders[j].isTrigger)
+					if (!live[i].isTrigger && !live[j].isTrigger)
 						continue;
 					if (!boxes[i].Intersects(boxes[j]))
 						continue;
-					Pair p = new Pair(colliders[i], colliders[j]);
+					Pair p = new Pair(live[i], live[j]);
 					if (now.Add(p))
 						found.Add(p);
 				}
@@ -198,10 +205,9 @@ namespace UnityEngine
 			HashSet<Renderer> now = new HashSet<Renderer>(new Same<Renderer>());
 			HashSet<Renderer> seen = new HashSet<Renderer>(new Same<Renderer>());
 			List<Renderer> gone = new List<Renderer>();
-			foreach (Object obj in Object.FindObjectsOfType(typeof(Renderer)))
+			foreach (Renderer r in renderers)
 			{
-				Renderer r = obj as Renderer;
-				if (r == null || !r.enabled)
+				if (r.destroyed || !r.enabled || !r.gameObject.activeInHierarchy)
 					continue;
 				seen.Add(r);
 				bool inView = false;

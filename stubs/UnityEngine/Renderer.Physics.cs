@@ -5,6 +5,11 @@ namespace UnityEngine
 	{
 		public bool isVisible { get { return enabled && Physics.IsVisible(this); } }
 
+		internal override void EngineAwake()
+		{
+			Physics.renderers.Add(this);
+		}
+
 		// The mesh's box through the transform; a renderer without a mesh is a point at its position.
 		internal Bounds WorldBounds()
 		{

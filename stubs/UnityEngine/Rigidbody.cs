@@ -20,6 +20,11 @@ namespace UnityEngine
 				m_Velocity += force * (ForceStep / m_Mass);
 		}
 
+		internal override void EngineAwake()
+		{
+			Physics.bodies.Add(this);
+		}
+
 		internal void Advance(float dt)
 		{
 			if (m_IsKinematic)

@@ -25,6 +25,8 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Component> tickers = new List<Component>();
 		internal static readonly List<Camera> cameras = new List<Camera>();
+		internal static readonly Dictionary<Type, List<Component>> byType = new Dictionary<Type, List<Component>>();
+		static bool pruneNeeded;
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly List<KeyValuePair<string, AsyncOperation>> pendingLoads = new List<KeyValuePair<string, AsyncOperation>>();
@@ -153,6 +155,10 @@ namespace UnityEngine
 
 		static void Register(Component c)
 		{
+			List<Component> same;
+			if (!byType.TryGetValue(c.GetType(), out same))
+				byType[c.GetType()] = same = new List<Component>();
+			same.Add(c);
 			MonoBehaviour mb = c as MonoBehaviour;
 			if (mb != null)
 			{
@@ -163,6 +169,18 @@ namespace UnityEngine
 				cameras.Add((Camera)c);
 			if (c is Animation || c is AudioSource)
 				tickers.Add(c);
+		}
+
+		internal static void Unregister(Component c)
+		{
+			List<Component> same;
+			if (byType.TryGetValue(c.GetType(), out same))
+				same.Remove(c);
+			if (c is MonoBehaviour)
+				behaviours.Remove((MonoBehaviour)c);
+			tickers.Remove(c);
+			if (c is Camera)
+				cameras.Remove((Camera)c);
 		}
 
 		static void Wake(Component c)
@@ -210,6 +228,7 @@ namespace UnityEngine
 				return;
 			GameObject go = obj as GameObject;
 			Component comp = obj as Component;
+			pruneNeeded = true;
 			if (go != null)
 			{
 				List<GameObject> list = new List<GameObject>();
@@ -251,11 +270,15 @@ namespace UnityEngine
 
 		static void Prune()
 		{
+			if (!pruneNeeded)
+				return;
+			pruneNeeded = false;
+			foreach (List<Component> same in byType.Values)
+				same.RemoveAll(o => o.destroyed);
 			objects.RemoveAll(o => o.destroyed);
 			behaviours.RemoveAll(o => o.destroyed);
 			tickers.RemoveAll(o => o.destroyed);
 			cameras.RemoveAll(o => o.destroyed);
-			coroutines.RemoveAll(c => c.done);
 		}
 
 		internal static void StepCoroutine(Coroutine c)
@@ -309,6 +332,7 @@ namespace UnityEngine
 					continue;
 				StepCoroutine(c);
 			}
+			coroutines.RemoveAll(c => c.done);
 		}
 
 		internal static AsyncOperation LoadLevelAsync(string name, bool additive)
@@ -411,6 +435,7 @@ namespace UnityEngine
 			behaviours.Clear();
 			tickers.Clear();
 			cameras.Clear();
+			byType.Clear();
 			coroutines.Clear();
 			scenes.Clear();
 			pendingLoads.Clear();

@@ -1,0 +1,92 @@
+using UnityEngine;
+using Xunit;
+
+public class ActorTests : EngineTest
+{
+	// A touch on the right half of the screen, as the in-game HUD gets it.
+	static void JumpTouch(TouchPhase phase)
+	{
+		AppFSM.TouchEvent e = new AppFSM.TouchEvent();
+		e.position = new Vector2(Screen.width * 0.75f, 100f);
+		e.phase = phase;
+		LevelFSM.ingameGuiState.OnConsumeInput(e);
+	}
+
+	[Fact]
+	public void G3_JumpPressJumpsASecondPressDoubleJumpsAndThePlayerLandsRunning()
+	{
+		LevelKit.Session();
+		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
+		AlohaPlayer player = LevelKit.Player(new Vector3(0f, 0.6f, 0f));
+		EngineHost.Step(30);
+		ActorState running = player.GetCurrentState();
+		float floorY = player.transform.position.y;
+		Assert.True(player.IsGrounded());
+
+		JumpTouch(TouchPhase.Began);
+		ActorState jumping = player.GetCurrentState();
+		Assert.NotSame(running, jumping);
+		Assert.Equal(player.maxJumpingVelocity, player.getVerticalSpeed());
+		EngineHost.Step(5);
+		float held = player.getVerticalSpeed();
+		JumpTouch(TouchPhase.Ended);
+		EngineHost.Step();
+		Assert.True(player.getVerticalSpeed() < held - 2f);
+		Assert.True(player.transform.position.y > floorY + 0.3f);
+
+		JumpTouch(TouchPhase.Began);
+		Assert.Equal(player.doubleJumpingInitialVelocity, player.getVerticalSpeed());
+		Assert.NotSame(jumping, player.GetCurrentState());
+		Assert.NotSame(running, player.GetCurrentState());
+		EngineHost.Step(10);
+		Assert.True(player.transform.position.y > floorY + 1f);
+		for (int i = 0; i < 120 && player.GetCurrentState() != running; i++)
+			EngineHost.Step();
+		Assert.Same(running, player.GetCurrentState());
+		Assert.Equal(floorY, player.transform.position.y, 2);
+		Assert.True(player.IsGrounded());
+	}
+
+	[Fact]
+	public void G4_EnteringAMovingTriggerCountsDownMovesItAlongItsLocatorsAndNotifiesItsBlades()
+	{
+		LevelKit.Session();
+		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
+
+		GameObject blades = new GameObject("Blades");
+		blades.transform.position = new Vector3(40f, 10f, 0f);
+		Collider damage = LevelKit.Box("Damage", blades.transform.position, Vector3.one, false, blades.transform).collider;
+		LevelKit.Child(blades, "BladesGfx1Pivot").AddComponent<Animation>();
+		LevelKit.Child(blades, "BladesGfx2Pivot").AddComponent<Animation>();
+		blades.AddComponent<Blades>().initialState = BladesState.DOWN;
+
+		Transform start = LevelKit.Child(new GameObject("Path"), "Start").transform;
+		start.position = new Vector3(6f, 1f, 0f);
+		Transform end = LevelKit.Child(start.parent.gameObject, "End").transform;
+		end.position = new Vector3(6f, 4f, 0f);
+		GameObject mover = LevelKit.Box("MovingTrigger", Vector3.zero, new Vector3(2f, 2f, 10f), true);
+		LevelKit.Box("Platform", new Vector3(0f, 6f, 0f), new Vector3(2f, 0.5f, 10f), false, mover.transform);
+		MovingTrigger trigger = mover.AddComponent<MovingTrigger>();
+		trigger.locators = new[] { start, end };
+		trigger.triggers = new[] { blades };
+		trigger.linearSpeed = 3f;
+		trigger.movingDelay = 0.5f;
+
+		AlohaPlayer player = LevelKit.Player(new Vector3(0f, 0.6f, 0f));
+		Assert.Equal(start.position, mover.transform.position);
+		Assert.False(damage.enabled);
+
+		for (int i = 0; i < 120 && player.getNumTriggerPlatforms() == 0; i++)
+			EngineHost.Step();
+		Assert.Equal(1, player.getNumTriggerPlatforms());
+		EngineHost.Step(20);
+		Assert.True(damage.enabled);
+		Assert.Equal(start.position, mover.transform.position);
+
+		EngineHost.Step(40);
+		Assert.InRange(mover.transform.position.y, 1.5f, 3.5f);
+		EngineHost.Step(60);
+		Assert.Equal(end.position, mover.transform.position);
+		Assert.Equal(1, player.getNumTriggerPlatforms());
+	}
+}
