@@ -134,7 +134,7 @@ public static class MenuKit
 	{
 		foreach (string scene in scenes)
 			EngineHost.RegisterScene(scene, Scenes[scene]);
-		EngineHost.EchoLog = true; new GameObject("AlohaFSM").AddComponent<AlohaFSM>();
+		new GameObject("AlohaFSM").AddComponent<AlohaFSM>();
 		EngineHost.Step();
 		EngineHost.PlaceResource(ForgeTextManager.GetLocalizedFontPath() + "materials/font", new Material(Shader.Find("font")));
 		MenuFSM.startingMenu = menu;

@@ -1,91 +1,30 @@
 using UnityEngine;
 using Xunit;
+using static MenuKit;
 
 public class ShopTests : EngineTest
 {
-	class ShopHost : AppFSM.AppFSMBase
+	static void Shop(GameObject root)
 	{
-		new void Start()
-		{
-			base.Start();
-			AppFSM.StateGroup menus = new AppFSM.StateGroup("Menus");
-			MenuFSM.shopMenu = new ShopMenu("ShopMenu");
-			LevelFSM.ingameGuiPurchase = new IngameGuiPurchase("IngameGuiPurchase");
-			menus.AddState(MenuFSM.shopMenu);
-			menus.AddState(LevelFSM.ingameGuiPurchase);
-			AddState(menus);
-		}
-
-		void Update()
-		{
-			UpdateFSM();
-		}
-	}
-
-	static GameObject Obj(string name, GameObject parent, float y = 0f)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		go.transform.localPosition = new Vector3(0f, y, 0f);
-		return go;
-	}
-
-	static GameObject Text(string name, GameObject parent, bool forge = true)
-	{
-		GameObject go = Obj(name, parent);
-		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("font"));
-		go.AddComponent<CCText>();
-		if (forge)
-			go.AddComponent<ForgeTextBase>();
-		go.AddComponent<ForgeTextEffect>();
-		return go;
-	}
-
-	static GameObject Button(string name, GameObject parent, float y)
-	{
-		GameObject go = Obj(name, parent, y);
-		go.AddComponent<MeshRenderer>();
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<ForgeSprite>();
-		go.AddComponent<ForgeTwoStateButton>();
-		return go;
-	}
-
-	static void BuildShopScene()
-	{
-		GameObject root = Obj("GuiShopRoot", null);
-		root.AddComponent<ForgeGuiRoot>();
 		GameObject bg = Obj("Background", root);
-		GameObject msg = Obj("MessageBackground", bg);
-		msg.AddComponent<MeshRenderer>();
-		Text("LoadingText", msg, false);
-		Obj("LoadingImage", Obj("LoadingImageRoot", msg)).AddComponent<MeshRenderer>();
+		GameObject msg = Obj("MessageBackground", bg).With<MeshRenderer>();
+		Text("LoadingText", msg).With<ForgeTextEffect>();
+		Obj("LoadingImage", Obj("LoadingImageRoot", msg)).With<MeshRenderer>();
 		Text("ErrorText", msg);
-		Text("ErrorButtonText", Button("ErrorButton", msg, 4f), false);
-		Button("ShopBackButton", bg, 4f);
+		Text("ErrorButtonText", Button("ErrorButton", msg, 0f, 4f)).With<ForgeTextEffect>();
+		Button("ShopBackButton", bg, -6f, 4f);
 		GameObject slider = Obj("SlidingRoot", bg);
-		Button("RestoreButton", slider, 3f);
+		Button("RestoreButton", slider, 6f, 4f);
 		for (int i = 1; i <= 6; i++)
 		{
-			GameObject item = Obj("Item" + i, slider, 1.5f - i);
-			item.AddComponent<ForgeSprite>();
-			Obj("Patch", item).AddComponent<ForgeSprite>();
-			GameObject icon = Obj("Icon", item);
-			icon.AddComponent<ForgeSprite>();
-			icon.AddComponent<ForgeOnOffGuiImage>();
-			Obj("Lock", item).AddComponent<MeshRenderer>();
-			Text("Description", item, false);
-			GameObject number = Obj("Number", item);
-			number.AddComponent<MeshRenderer>();
-			Text("NumberText", number);
-			Text("ButtonText", Button("BuyButton", item, 0f));
+			GameObject item = Obj("Item" + i, slider, 0f, 3f - i).With<ForgeSprite>();
+			Obj("Patch", item).With<ForgeSprite>();
+			Obj("Icon", item).With<ForgeSprite>().With<ForgeOnOffGuiImage>();
+			Obj("Lock", item).With<MeshRenderer>();
+			Text("Description", item);
+			Text("NumberText", Obj("Number", item).With<MeshRenderer>()).With<ForgeTextEffect>();
+			Text("ButtonText", Button("BuyButton", item, 0f, 0f).With<ForgeSprite>()).With<ForgeTextEffect>();
 		}
-	}
-
-	static void PlaceTextMaterial()
-	{
-		EngineHost.PlaceResource(ForgeTextManager.GetLocalizedFontPath() + "materials/font", new Material(Shader.Find("font")));
 	}
 
 	static string Shown(string path)
@@ -93,46 +32,31 @@ public class ShopTests : EngineTest
 		return GameObject.Find("GuiShopRoot/Background/" + path).GetComponent<CCText>().Text;
 	}
 
-	// Taps the buy button of item i (world y = 1.5 - i; camera of size 5 at 960x640: 64 pixels a unit).
-	static void TapItem(int i)
-	{
-		EngineHost.Tap(new Vector2(480f, 320f + 64f * (1.5f - i)));
-		EngineHost.Step(3);
-	}
-
 	[Fact]
 	public void M10_AnUnpaidPurchaseFailsAndOnlyATestSetSuccessCredits()
 	{
-		GameObject cam = new GameObject("Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.transform.position = new Vector3(0f, 0f, -10f);
-		AlohaFSM.gameState = ((GameObject)Object.Instantiate(Resources.Load("Common/App/GameState"))).GetComponent<GameState>();
-		Object.Instantiate(Resources.Load("Common/App/Advertisement"));
-		PlaceTextMaterial();
-		EngineHost.RegisterScene("GuiShop", BuildShopScene);
-		new GameObject("App").AddComponent<ShopHost>();
+		EngineHost.RegisterScene("GuiShop", Scene("GuiShopRoot", Shop));
+		App("ShopMenu");
 		EngineHost.Step(10);
 		ShopState shop = AlohaFSM.gameState.shop;
 		Assert.True(MenuFSM.shopMenu.InputActive);
 		Assert.Equal(GoogleIAB.StandInPrice, Shown("SlidingRoot/Item1/BuyButton/ButtonText"));
 
-		TapItem(1);
+		Press("GuiShopRoot/Background/SlidingRoot/Item1/BuyButton");
 		Assert.False(shop.JungleAndDesert);
 		Assert.True(AlohaFSM.gameState.worlds[1].Locked);
 		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_PURCHASE_FAILED), Shown("MessageBackground/ErrorText"));
 
-		EngineHost.Tap(new Vector2(10f, 10f));
-		EngineHost.Step(2);
+		Press("GuiShopRoot/Background/MessageBackground/ErrorButton");
 		GoogleIAB.SucceedNextPurchase();
-		TapItem(1);
+		Press("GuiShopRoot/Background/SlidingRoot/Item1/BuyButton");
 		Assert.True(shop.JungleAndDesert);
 		foreach (WorldState world in new[] { AlohaFSM.gameState.worlds[1], AlohaFSM.gameState.worlds[2] })
 			Assert.True(world.Purchased && !world.Locked);
 		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_BOUGHT), Shown("SlidingRoot/Item1/BuyButton/ButtonText"));
 
 		GoogleIAB.SucceedNextPurchase();
-		TapItem(5);
+		Press("GuiShopRoot/Background/SlidingRoot/Item5/BuyButton");
 		Assert.Equal(4, shop.Revive);
 		Assert.Equal("x4", Shown("SlidingRoot/Item5/Number/NumberText"));
 	}
@@ -140,11 +64,11 @@ public class ShopTests : EngineTest
 	[Fact]
 	public void S3_AForgeTextShowsTheTextOfItsIdWithTheCapitalsItsColorerMarks()
 	{
-		PlaceTextMaterial();
-		GameObject go = Text("Title", null, false);
-		CCTextRangeColorer colorer = go.AddComponent<CCTextRangeColorer>();
-		colorer.color = Color.red;
-		go.AddComponent<ForgeText>()._textId = 200;
+		EngineHost.PlaceResource(ForgeTextManager.GetLocalizedFontPath() + "materials/font", new Material(Shader.Find("font")));
+		GameObject go = Obj("Title", null).With<MeshRenderer>().With<CCText>().With<CCTextRangeColorer>().With<ForgeText>();
+		go.renderer.sharedMaterial = new Material(Shader.Find("font"));
+		go.GetComponent<CCTextRangeColorer>().color = Color.red;
+		go.GetComponent<ForgeText>()._textId = 200;
 		EngineHost.Step(2);
 
 		CCText text = go.GetComponent<CCText>();

@@ -1,0 +1,99 @@
+// Stand-in for the Unity engine: PlayerPrefs, kept in the file "PlayerPrefs.txt" of the working folder.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+
+namespace UnityEngine
+{
+	public static class PlayerPrefs
+	{
+		internal const string FileName = "PlayerPrefs.txt";
+		static Dictionary<string, object> values;
+
+		static Dictionary<string, object> Values
+		{
+			get
+			{
+				if (values == null)
+					Load();
+				return values;
+			}
+		}
+
+		internal static void Load()
+		{
+			values = new Dictionary<string, object>();
+			if (!File.Exists(FileName))
+				return;
+			foreach (string line in File.ReadAllLines(FileName, Encoding.UTF8))
+			{
+				string[] p = line.Split('\t');
+				if (p.Length != 3)
+					continue;
+				string key = Unescape(p[0]), val = Unescape(p[2]);
+				if (p[1] == "i")
+					values[key] = int.Parse(val, CultureInfo.InvariantCulture);
+				else if (p[1] == "f")
+					values[key] = float.Parse(val, CultureInfo.InvariantCulture);
+				else
+					values[key] = val;
+			}
+		}
+
+		internal static void Clear()
+		{
+			values = new Dictionary<string, object>();
+			if (File.Exists(FileName))
+				File.Delete(FileName);
+		}
+
+		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
+
+		static string Unescape(string s)
+		{
+			StringBuilder b = new StringBuilder();
+			for (int i = 0; i < s.Length; i++)
+			{
+				if (s[i] == '\\' && i + 1 < s.Length)
+				{
+					char c = s[++i];
+					b.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
+				}
+				else
+					b.Append(s[i]);
+			}
+			return b.ToString();
+		}
+
+		public static void Save()
+		{
+			StringBuilder b = new StringBuilder();
+			foreach (KeyValuePair<string, object> kv in Values)
+			{
+				string kind = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+				string val = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				b.Append(Escape(kv.Key)).Append('\t').Append(kind).Append('\t').Append(Escape(val)).Append('\n');
+			}
+			File.WriteAllText(FileName, b.ToString(), Encoding.UTF8);
+		}
+
+		static T Get<T>(string key, T defaultValue)
+		{
+			object v;
+			return Values.TryGetValue(key, out v) && v is T ? (T)v : defaultValue;
+		}
+
+		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
+		public static int GetInt(string key) { return Get(key, 0); }
+		public static void SetInt(string key, int value) { Values[key] = value; }
+		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
+		public static float GetFloat(string key) { return Get(key, 0f); }
+		public static void SetFloat(string key, float value) { Values[key] = value; }
+		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
+		public static string GetString(string key) { return Get(key, ""); }
+		public static void SetString(string key, string value) { Values[key] = value; }
+		public static bool HasKey(string key) { return Values.ContainsKey(key); }
+		public static void DeleteKey(string key) { Values.Remove(key); }
+	}
+}
