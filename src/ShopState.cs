@@ -126,6 +126,10 @@ public class ShopState
 					AlohaFSM.gameState.shop.DesertEndless = true;
 				}
 			}	
+			MenuFSM.shopMenu.OnTransactionsRestored();
+		}
+		else {
+			MenuFSM.shopMenu.OnRestoreTransactionsFailed();
 		}
 	}
 

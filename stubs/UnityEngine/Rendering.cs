@@ -6,7 +6,7 @@ namespace UnityEngine
 	public partial class Renderer : Component
 	{
 		Material mat;
-		bool unique;
+		[NonSerialized] bool unique;
 		public bool enabled = true;
 		public bool castShadows = true;
 		public bool receiveShadows = true;

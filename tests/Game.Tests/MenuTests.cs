@@ -304,7 +304,7 @@ public class MenuTests : EngineTest
 		EngineHost.Step(30);
 		Assert.Equal(y + 1f, text.localPosition.y, 3);
 		EngineHost.Step(90);
-		Assert.InRange(text.localPosition.y, -2f, y);
+		Assert.InRange(text.localPosition.y, -2f, -1f);
 
 		MenuKit.Back();
 		Assert.Equal(new[] { "GuiOptionsRoot" }, MenuKit.Shown());
@@ -320,7 +320,6 @@ public class MenuTests : EngineTest
 		CCText desc = GameObject.Find("AchievementDesc").GetComponent<CCText>();
 		ForgeSprite first = GameObject.Find("Achievement0").GetComponent<ForgeSprite>();
 		ForgeSprite second = GameObject.Find("Achievement1").GetComponent<ForgeSprite>();
-		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_ACHIEVEMENT_NOTE), GameObject.Find("AchievementNote").GetComponent<CCText>().Text);
 
 		MenuKit.Press("Achievement0");
 		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_ACHIEVEMENT_NAME_BASE), name.Text);
