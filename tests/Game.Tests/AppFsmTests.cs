@@ -65,7 +65,7 @@ public class AppFsmTests : EngineTest
 	}
 
 	[Fact]
-	public void S10_InputReachesOnlyTheTopState()
+	public void Fsm_InputReachesOnlyTheTopState()
 	{
 		StartFsm();
 		group.AddTransition(new Transition("A", "B", TransitionType.CALL));

@@ -25,7 +25,7 @@ public class EngineJoinTests : EngineTest
 	}
 
 	[Fact]
-	public void S2_MusicVolumeSurvivesAnEngineRestart()
+	public void VolumeStateKeepsTheMusicVolumeAcrossARestart()
 	{
 		new VolumeState().SetMusicVolume(0.25f);
 		EngineHost.Shutdown();
@@ -34,7 +34,7 @@ public class EngineJoinTests : EngineTest
 	}
 
 	[Fact]
-	public void S3_TextsComeFromTheResourcesDatabase()
+	public void TextsComeFromTheResourcesDatabase()
 	{
 		ForgeTextManager.ChangeLanguage(Application.systemLanguage);
 		Assert.Equal("Jungle", ForgeTextManager.GetText(103));

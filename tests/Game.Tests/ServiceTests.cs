@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using AppFSM;
 using StartApp;
 using UnityEngine;
@@ -134,9 +133,6 @@ public class ServiceTests : EngineTest
 	{
 		const string jungle = "Worlds/Jungle/Animations/jungle";
 		const string totemFrame = "en_totem_attack_17_0008";
-		// The managers are the game's singletons and outlive EngineHost.Reset.
-		typeof(ForgeAnimationManager).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		ForgeTextureManager.GetInstance().ReloadData();
 		ForgeAnimationManager.LoadLibrary(jungle);
 		ForgeAnimationManager.LoadLibrary(jungle);
 		ForgeAnimationManager.UnloadLibrary(jungle);

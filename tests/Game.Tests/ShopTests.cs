@@ -62,7 +62,7 @@ public class ShopTests : EngineTest
 	}
 
 	[Fact]
-	public void S3_AForgeTextShowsTheTextOfItsIdWithTheCapitalsItsColorerMarks()
+	public void ACCTextForgeTextShowsTheTextOfItsIdWithTheCapitalsItsColorerMarks()
 	{
 		EngineHost.PlaceResource(ForgeTextManager.GetLocalizedFontPath() + "materials/font", new Material(Shader.Find("font")));
 		GameObject go = Obj("Title", null).With<MeshRenderer>().With<CCText>().With<CCTextRangeColorer>().With<ForgeText>();
