@@ -46,7 +46,8 @@ namespace UnityEngine
 			float[] hi = { box.max.x, box.max.y, box.max.z };
 			float[] d = { motion.x, motion.y, motion.z };
 
-			// Solid boxes near the path: [min x,y,z, max x,y,z] per collider.
+			// Solid boxes near the path: [min x,y,z, max x,y,z] per collider. Its own children (an enemy's hit
+			// and damage boxes) and other controllers do not block: walkers meet the player through those children.
 			List<Collider> solids = new List<Collider>();
 			List<float> boxes = new List<float>();
 			float reach = Mathf.Abs(motion.x) + Mathf.Abs(motion.y) + Mathf.Abs(motion.z) + Skin * 2f;
@@ -146,7 +147,7 @@ namespace UnityEngine
 				p[axis] = forward ? hi[axis] : lo[axis];
 				p[a1] = (Mathf.Max(lo[a1], boxes[i * 6 + a1]) + Mathf.Min(hi[a1], boxes[i * 6 + 3 + a1])) * 0.5f;
 				p[a2] = (Mathf.Max(lo[a2], boxes[i * 6 + a2]) + Mathf.Min(hi[a2], boxes[i * 6 + 3 + a2])) * 0.5f;
-				hits.Add(new ControllerColliderHit(this, solids[i], new Vector3(n[0], n[1], n[2]), new Vector3(p[0], p[1], p[2]), moveDirection));
+				hits.Add(new ControllerColliderHit(solids[i], new Vector3(n[0], n[1], n[2]), new Vector3(p[0], p[1], p[2]), moveDirection));
 			}
 			return flags;
 		}

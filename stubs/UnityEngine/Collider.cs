@@ -17,7 +17,7 @@ namespace UnityEngine
 
 		internal bool IsLive
 		{
-			get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; }
+			get { return m_Enabled && gameObject != null && !gameObject.isAsset && gameObject.activeInHierarchy; }
 		}
 
 		internal override void EngineAwake()

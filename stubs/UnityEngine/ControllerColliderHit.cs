@@ -3,16 +3,14 @@ namespace UnityEngine
 {
 	public class ControllerColliderHit
 	{
-		internal ControllerColliderHit(CharacterController controller, Collider collider, Vector3 normal, Vector3 point, Vector3 moveDirection)
+		internal ControllerColliderHit(Collider collider, Vector3 normal, Vector3 point, Vector3 moveDirection)
 		{
-			this.controller = controller;
 			this.collider = collider;
 			this.normal = normal;
 			this.point = point;
 			this.moveDirection = moveDirection;
 		}
 
-		public CharacterController controller { get; private set; }
 		public Collider collider { get; private set; }
 		public GameObject gameObject { get { return collider.gameObject; } }
 		public Transform transform { get { return collider.transform; } }
