@@ -152,6 +152,7 @@ public static class LevelKit
 			GameObject.Find(name).AddComponent<MeshRenderer>();
 		GameObject.Find("SwitchButton").AddComponent<ForgeAnimation2d>();
 		GameObject.Find("PauseButton").AddComponent<BoxCollider>();
+		GameObject.Find("PauseButton").transform.localPosition = new Vector3(-6f, 4f, 0f);
 		GameObject.Find("PauseButton").AddComponent<ForgeTwoStateButton>();
 		GameObject.Find("FadeOut").AddComponent<FadeOutManager>().fadeTime = 0.5f;
 		GameObject.Find("FadeOut").renderer.enabled = false;

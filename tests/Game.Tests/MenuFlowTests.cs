@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static MenuKit;
@@ -96,6 +97,7 @@ public class MenuFlowTests : EngineTest
 				Obj("FoundStar", star);
 				Obj("NotFoundStar", star);
 			}
+			// After its stars and before the map: each Start reads what the earlier one set up.
 			level.AddComponent<LevelSelector>().levelName = level.name;
 			Marker("Antarctic_Bonus_0" + (i + 1), map, -5f + 2f * i, 2f).AddComponent<BonusLevelSelector>().levelName = "Antarctic_Bonus_0" + (i + 1);
 		}
@@ -112,6 +114,59 @@ public class MenuFlowTests : EngineTest
 		App("LevelSelectorAntarctic");
 		LevelFSM.currentWorld = AlohaFSM.gameState.worlds[0];
 		LevelFSM.currentLevel = AlohaFSM.gameState.GetLevel(level);
+	}
+
+	// The result screen: fade, score bar, the three stars (Star2 carries the others), the labels and
+	// buttons (labels wait below, at y -9, until shown), and the penguin that runs or falls in.
+	static void LevelClear(GameObject root, bool endless)
+	{
+		Obj("FadeIn", root).With<ForgeSprite>().With<FadeOutManager>().GetComponent<FadeOutManager>().fadeTime = 0.1f;
+		Obj("GreeButton", root).With<MeshRenderer>();
+		GameObject bg = Obj("Background", root);
+		GameObject bar = Obj("Bar", bg);
+		string[] texts = { "CurrentScore", "BestScore", "CurrentDistance", "BestDistance" };
+		for (int i = 0; i < (endless ? 4 : 2); i++)
+			Text(texts[i], Obj(texts[i] + "Position", bar));
+		Obj("NewRecord", bar.transform.Find("CurrentScorePosition").gameObject, 0f, -9f);
+		Obj("NewRecord2", bar, 0f, -9f);
+		GameObject star2 = Obj("Star2", bg).With<ForgeSprite>().With<ForgeOnOffGuiImage>();
+		foreach (string n in new[] { "Star1", "Star3" })
+			Obj(n, star2).With<ForgeSprite>().With<ForgeOnOffGuiImage>();
+		foreach (string n in new[] { "Endless", "Bonus" })
+			Obj(n, star2, 0f, -9f);
+		string[] buttons = { "ContinueButton", "ExitButton", "ExitButtonExchange", "ShopButton" };
+		for (int i = 0; i < 4; i++)
+			Button(buttons[i], Obj("GuiElement" + (i + 1), bg), -4.5f + 3f * i, -3f).With<Animation>().animation.clip = new AnimationClip { name = "LevelClearButtonEnter", length = 0.5f };
+		Obj("NewWorld", bg.transform.Find("GuiElement1/ContinueButton").gameObject, 0f, -9f);
+		GameObject penguin = Obj("Penguin", root).With<MeshRenderer>().With<ForgeAnimation2d>();
+		Obj("Flower", penguin).With<MeshRenderer>().With<ForgeAnimation2d>();
+		if (endless)
+			penguin.AddComponent<LevelClearPenguinEndless>();
+		else
+		{
+			LevelClearPenguin run = penguin.AddComponent<LevelClearPenguin>();
+			run.slideSpeed = 10f;
+			run.runLimitAnnie1 = run.runLimitAnnie2 = 3f;
+		}
+	}
+
+	// The app back on the result screen after a run of the level that scored the given points.
+	static void ClearScreen(string level, int points)
+	{
+		bool endless = level.EndsWith("Endless");
+		string state = "LevelClear" + level.Substring(0, level.IndexOf('_')) + (endless ? "Endless" : "");
+		EngineHost.RegisterScene("Gui" + state, Scene("LevelClearRoot", root => LevelClear(root, endless)));
+		App(state);
+		LevelFSM.currentLevel = AlohaFSM.gameState.GetLevel(level);
+		LevelFSM.currentWorld = AlohaFSM.gameState.GetWorld(level.Substring(0, level.IndexOf('_')));
+		GameObject player = new GameObject("Player");
+		player.SetActive(false);
+		LevelFSM.player = player.AddComponent<AlohaPlayer>();
+		// The points the run scored (the player keeps them in a private counter).
+		typeof(AlohaPlayer).GetField("numPoints", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(LevelFSM.player, points);
+		MenuFSM.lastUsedPenguinId = PenguinId.ANNIE;
+		LevelFSM.newBestScore = LevelFSM.newBestDistance = LevelFSM.unlockedEndlessLevel = LevelFSM.unlockedBonusLevel = false;
+		LevelFSM.unlockedNextWorld = LevelFSM.unlockedNextLevel = null;
 	}
 
 	[Fact]
@@ -141,20 +196,22 @@ public class MenuFlowTests : EngineTest
 		Assert.True(Played(ws.lockedTapSound));
 		Assert.False(Asked("GuiWorldMapJungle"));
 
+		EngineHost.RegisterScene("GuiShop", Scene("GuiShopRoot", ShopTests.Shop));
+		Press("JungleSign/ShopButton");
+		Assert.Equal(new[] { "GuiShopRoot" }, Shown());
+		EngineHost.Step(10);
+		Back();
+		EngineHost.Step(30);
+		Assert.Equal(new[] { "GuiWorldSelectionRoot" }, Shown());
+		globe = GameObject.Find("WorldBackground");
+		Assert.Equal(0f, globe.GetComponent<AlohaGuiWorldSelector>().jungleWorld.realAngle, 1);
+
 		Drag(globe, 200f);
 		EngineHost.Step(30);
 		Press("WorldBackground");
 		Assert.Same(ice, LevelFSM.currentWorld);
 		Assert.Same(ice.levels[1], LevelFSM.currentLevel);
 		Assert.True(Asked("GuiWorldMapIce"));
-
-		EngineHost.Reset();
-		EngineHost.RegisterScene("GuiWorldSelection", Scene("GuiWorldSelectionRoot", WorldSelection));
-		App("WorldSelectorMenu");
-		EngineHost.Step(6);
-		Press("JungleSign/ShopButton");
-		Assert.True(Asked("GuiShop"));
-		Assert.Equal("WorldSelectorMenu", MenuFSM.returnFromShopMenu);
 	}
 
 	[Fact]
@@ -185,10 +242,15 @@ public class MenuFlowTests : EngineTest
 
 		Press("Antarctic_Endless/LockedButton");
 		Assert.True(Lit("UnlockText") && Lit("BuyButton"));
+		EngineHost.RegisterScene("GuiShop", Scene("GuiShopRoot", ShopTests.Shop));
 		Press("BuyButton");
-		Assert.True(Asked("GuiShop"));
-		Assert.Equal("LevelSelectorAntarctic", MenuFSM.returnFromShopMenu);
+		Assert.Equal(new[] { "GuiShopRoot" }, Shown());
 		Assert.Same(ice.levels[2], LevelFSM.currentLevel);
+		EngineHost.Step(10);
+		Back();
+		Assert.Equal(new[] { "GuiWorldMapRoot" }, Shown());
+		Assert.True(GameObject.Find("Antarctic_03/SelectedButton").activeSelf);
+		Assert.Equal(GameObject.Find("Antarctic_03").transform.position, GameObject.Find("PlayerLocator").transform.position);
 
 		EngineHost.Reset();
 		OpenMap("Antarctic_Endless");
@@ -201,5 +263,108 @@ public class MenuFlowTests : EngineTest
 		Assert.Equal("321", Shows("DistText"));
 		Press("RunButton");
 		Assert.True(Asked("GuiLoadingLevel"));
+
+		EngineHost.Reset();
+		OpenMap("Antarctic_01");
+		EngineHost.Step(6);
+		Press("RunButton");
+		Assert.True(Asked("HowToPlay1"));
+		Assert.False(Asked("GuiLoadingLevel"));
+	}
+
+	[Fact]
+	public void M10_ItemsShowLockedUnbuyableAndBoughtStatesRestoreRelocksWhatTheStoreDoesNotListAndBackLeaves()
+	{
+		EngineHost.RegisterScene("GuiShop", Scene("GuiShopRoot", ShopTests.Shop));
+		App("ShopMenu");
+		ShopState shop = AlohaFSM.gameState.shop;
+		shop.JungleAndDesert = true;
+		EngineHost.Step(10);
+		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_BOUGHT), Shows("Item1/BuyButton/ButtonText"));
+		Assert.False(GameObject.Find("Item1/BuyButton").collider.enabled);
+		Assert.Equal(GoogleIAB.StandInPrice, Shows("Item3/BuyButton/ButtonText"));
+		Assert.True(Lit("Item6/Lock") && !Lit("Item5/Lock"));
+
+		Press("RestoreButton");
+		Assert.False(shop.JungleAndDesert);
+		Assert.False(AlohaFSM.gameState.worlds[1].Purchased);
+		Assert.Equal(GoogleIAB.StandInPrice, Shows("Item1/BuyButton/ButtonText"));
+		Assert.False(Lit("Item3/BuyButton") || Lit("Item3/BuyButton/ButtonText") || GameObject.Find("Item3/BuyButton").collider.enabled);
+		Assert.False(Lit("MessageBackground"));
+
+		Back();
+		Assert.True(Asked("GuiMainmenu"));
+	}
+
+	[Fact]
+	public void M11_TheClearScreenShowsScoreRecordStarsAndUnlocksContinueFollowsTheUnlocksExitAndTheShopTeaserLeave()
+	{
+		ClearScreen("Antarctic_05", 870);
+		WorldState ice = AlohaFSM.gameState.worlds[0];
+		AlohaFSM.gameState.shop.JungleAndDesert = true;
+		ice.levels[4].SetStarFound(0, true);
+		ice.levels[4].SetStarFound(2, true);
+		LevelFSM.newBestScore = LevelFSM.unlockedBonusLevel = true;
+		LevelFSM.oldBestScore = 500;
+		LevelFSM.unlockedNextWorld = "Jungle";
+		EngineHost.Step(12);
+		Assert.Equal("870", Shows("CurrentScore"));
+		Assert.Equal("500", Shows("BestScore"));
+		Assert.Equal(0f, GameObject.Find("NewRecord").transform.localPosition.y);
+		Assert.True(Lit("Star2") && Lit("Star2/Star1") && Lit("Star2/Star3"));
+		bool[] on = Array.ConvertAll(new[] { "Star2/Star1", "Star2", "Star2/Star3" }, n => GameObject.Find(n).GetComponent<ForgeOnOffGuiImage>().IsSwitchedOn());
+		Assert.Equal(new[] { true, false, true }, on);
+		Assert.Equal(0f, GameObject.Find("Bonus").transform.localPosition.y);
+		Assert.Equal(-9f, GameObject.Find("Endless").transform.localPosition.y);
+		Assert.True(GameObject.Find("ContinueButton").animation.IsPlaying("LevelClearButtonEnter"));
+		EngineHost.Step(40);
+		Assert.Equal(1.7f, GameObject.Find("NewWorld").transform.localPosition.y);
+		Assert.Equal(3f, GameObject.Find("Penguin").transform.localPosition.x);
+
+		Press("ContinueButton");
+		Assert.True(Asked("GuiWorldMapJungle"));
+		Assert.Same(AlohaFSM.gameState.worlds[1].levels[0], LevelFSM.currentLevel);
+
+		EngineHost.Reset();
+		ClearScreen("Antarctic_03", 870);
+		LevelFSM.unlockedNextLevel = "Antarctic_04";
+		EngineHost.Step(10);
+		Press("ExitButton");
+		Assert.True(Asked("GuiMainmenu"));
+		Assert.Null(LevelFSM.unlockedNextLevel);
+
+		EngineHost.Reset();
+		ClearScreen("Antarctic_05", 870);
+		EngineHost.Step(12);
+		Assert.True(GameObject.Find("ShopButton").animation.IsPlaying("LevelClearButtonEnter"));
+		Assert.False(GameObject.Find("ContinueButton").animation.isPlaying || GameObject.Find("ExitButton").animation.isPlaying);
+		Press("ShopButton");
+		Assert.Contains("PlayFullScreenMovie teaser.mp4", EngineHost.Log);
+		Assert.True(Asked("GuiShop"));
+		Assert.Equal("WorldSelectorMenu", MenuFSM.returnFromShopMenu);
+		Assert.Equal(1, MenuFSM.initialWorldSelectionTarget);
+	}
+
+	[Fact]
+	public void M12_TheEndlessResultShowsScoreAndDistanceWithBestsContinueReplaysAndExitReturnsToTheMap()
+	{
+		ClearScreen("Antarctic_Endless", 870);
+		AlohaFSM.gameState.worlds[0].endless.BestScore = 900;
+		LevelFSM.currentDistance = 420;
+		LevelFSM.newBestDistance = true;
+		LevelFSM.oldBestDistance = 300;
+		EngineHost.Step(6);
+		Assert.Equal(new[] { "870", "900", "420", "300" }, Array.ConvertAll(new[] { "CurrentScore", "BestScore", "CurrentDistance", "BestDistance" }, Shows));
+		Assert.Equal(new[] { -9f, 0f }, Array.ConvertAll(new[] { "NewRecord", "NewRecord2" }, n => GameObject.Find(n).transform.localPosition.y));
+		EngineHost.Step(30);
+		Assert.Equal(-AlohaFSM.gameCamera.camera.orthographicSize * 0.25f, GameObject.Find("Penguin").transform.localPosition.y);
+		Press("ContinueButton");
+		Assert.True(Asked("GuiLoadingLevel"));
+
+		EngineHost.Reset();
+		ClearScreen("Antarctic_Endless", 870);
+		EngineHost.Step(10);
+		Press("ExitButton");
+		Assert.True(Asked("GuiWorldMapIce"));
 	}
 }

@@ -4,7 +4,7 @@ using static MenuKit;
 
 public class ShopTests : EngineTest
 {
-	static void Shop(GameObject root)
+	internal static void Shop(GameObject root)
 	{
 		GameObject bg = Obj("Background", root);
 		GameObject msg = Obj("MessageBackground", bg).With<MeshRenderer>();

@@ -1,0 +1,287 @@
+using UnityEngine;
+using Xunit;
+
+public class GameplayHitTests : EngineTest
+{
+	// A level session as InitLevel starts it, with its camera, HUD and music.
+	static void Session()
+	{
+		LevelKit.Session();
+		LevelFSM.starCounter = 0;
+		LevelFSM.gameOver = false;
+		LevelFSM.resetOnRespawnList.Clear();
+		AlohaFSM.musicHandler = LevelKit.Spawn("Common/Sounds/MusicEmitter").GetComponent<MusicHandler>();
+		LevelKit.Hud();
+	}
+
+	static GameObject Floor(float from, float to)
+	{
+		return LevelKit.Box("Floor", new Vector3((from + to) * 0.5f, -0.5f, 0f), new Vector3(to - from, 1f, 10f));
+	}
+
+	// The player running on a floor from x = 0.
+	static AlohaPlayer Run(float y = 0.6f)
+	{
+		Session();
+		Floor(-10f, 190f);
+		return LevelKit.Player(new Vector3(0f, y, 0f));
+	}
+
+	// As the level and PlayLevel start play: a Level with its game layer, the crowd behind the player,
+	// the camera's intro skipped and its game started.
+	static AlohaPlayer Play(float crowdBehind)
+	{
+		GameObject level = new GameObject("Antarctic_02");
+		LevelKit.Child(level, "CameraYRef");
+		GameObject layer = LevelKit.Child(level, "Game");
+		LevelKit.Child(layer, "Instances");
+		layer.AddComponent<Parallax>().isGameLayer = true;
+		LevelFSM.level = level.AddComponent<Level>();
+		EngineHost.PlaceResource("Common/Actors/LightBeamGameOver", new GameObject("LightBeam").With<LightBeamGameOver>());
+		GameObject crowd = LevelKit.Box("Crowd", new Vector3(-crowdBehind, 1f, 0f), new Vector3(1f, 2f, 10f), true);
+		crowd.AddComponent<AudioSource>();
+		Crowd c = LevelFSM.crowd = crowd.AddComponent<Crowd>();
+		c.id = ActorId.CROWD;
+		c.playInitialOffset = crowdBehind;
+		c.minSpeed = 4f;
+		c.maxSpeed = c.turboSpeed = 10f;
+		AlohaPlayer player = LevelKit.Player(new Vector3(0f, 0.6f, 0f));
+		AlohaFSM.gameCamera.StartIntro();
+		AlohaFSM.gameCamera.StopIntro();
+		AlohaFSM.gameCamera.StartGame();
+		c.onGameStart();
+		return player;
+	}
+
+	// A child collider of an enemy: a damaging one (told through a HitRelay) or the stompable one.
+	static Transform Part(GameObject enemy, string name, ActorId id, Vector3 offset)
+	{
+		GameObject go = LevelKit.Box(name, enemy.transform.position + offset, Vector3.one, false, enemy.transform);
+		if (id == ActorId.HIT_COLLISION) {
+			go.AddComponent<ActorHitCollision>().jumpOnHit = 10f;
+		} else {
+			go.AddComponent<HitRelay>();
+			go.AddComponent<Actor>();
+		}
+		go.GetComponent<Actor>().id = id;
+		return go.transform;
+	}
+
+	static GameObject Enemy(string name, float x, float y, string shadow)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.position = new Vector3(x, y, 0f);
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<ForgeAnimation2d>();
+		LevelKit.Child(go, shadow).AddComponent<MeshRenderer>();
+		return go;
+	}
+
+	// A crab on the floor: its body in front, its stompable head above and behind the body's face.
+	static Crab Crab(float x)
+	{
+		GameObject go = Enemy("Crab", x, 0.55f, "ShadowA");
+		Crab crab = go.AddComponent<Crab>();
+		crab.restingTime = 100f;
+		crab.damage = Part(go, "Damage", ActorId.DAMAGE_COLLISION, Vector3.zero);
+		crab.damageHead = Part(go, "DamageHead", ActorId.DAMAGE_COLLISION, Vector3.zero);
+		crab.hitHead = Part(go, "HitHead", ActorId.HIT_COLLISION, new Vector3(0.5f, 0.3f, 0f));
+		crab.detectionArea = LevelKit.Box("DetectionArea", go.transform.position, Vector3.one, true, go.transform).transform;
+		return crab;
+	}
+
+	// A monkey on the floor that sees areaWidth units ahead of it and throws vases from its left.
+	static Monkey Monkey(float x, float areaWidth)
+	{
+		GameObject vase = new GameObject("MonkeyBullet");
+		CapsuleCollider capsule = vase.AddComponent<CapsuleCollider>();
+		capsule.radius = capsule.height = 0.25f;
+		vase.tag = "Bullet";
+		vase.AddComponent<MeshRenderer>();
+		vase.AddComponent<ForgeAnimation2d>();
+		vase.AddComponent<MonkeyBullet>().bulletSpeed = 5f;
+		vase.GetComponent<Actor>().id = ActorId.DAMAGE_COLLISION;
+		EngineHost.PlaceResource("Worlds/Desert/Actors/MonkeyBullet", vase);
+
+		GameObject go = Enemy("Monkey", x, 0.6f, "ShadowD");
+		GameObject area = LevelKit.Box("DetectionArea", new Vector3(x - areaWidth * 0.5f, 2f, 0f), new Vector3(areaWidth, 4f, 10f), true, go.transform);
+		area.AddComponent<DetectionArea>();
+		Monkey monkey = go.AddComponent<Monkey>();
+		monkey.damage = Part(go, "Damage", ActorId.DAMAGE_COLLISION, Vector3.zero);
+		monkey.hit = Part(go, "Hit", ActorId.HIT_COLLISION, new Vector3(0f, 0.6f, 0f));
+		monkey.bulletSpawnPoint = LevelKit.Child(go, "BulletSpawnPoint").transform;
+		monkey.bulletSpawnPoint.localPosition = new Vector3(-1f, 0f, 0f);
+		return monkey;
+	}
+
+	// An actor standing on the floor at x, with a sprite animation on it and on each named part.
+	static T Actor<T>(ActorId id, float x, params string[] parts) where T : Actor
+	{
+		GameObject go = LevelKit.Box(typeof(T).Name, new Vector3(x, 0.5f, 0f), new Vector3(0.6f, 1f, 10f));
+		go.AddComponent<MeshRenderer>();
+		go.AddComponent<ForgeAnimation2d>();
+		foreach (string part in parts) {
+			GameObject child = LevelKit.Child(go, part);
+			child.AddComponent<MeshRenderer>();
+			child.AddComponent<ForgeAnimation2d>();
+		}
+		T actor = go.AddComponent<T>();
+		actor.id = id;
+		return actor;
+	}
+
+	[Fact]
+	public void G6_RunningIntoCollectiblesScoresCountsFindsAStarAddsHeartsAndMakesInvincible()
+	{
+		Actor<AnimatedCollectible>(ActorId.BONUS_BIG, 2f);
+		Actor<StarCollectible>(ActorId.STAR, 4f, "StarBubble", "StarSprite");
+		GameObject spikes = Actor<Actor>(ActorId.DAMAGE_COLLISION, 6f).gameObject;
+		Actor<HeartCollectible>(ActorId.HEART, 8f, "HeartBubble", "HeartSprite");
+		Actor<HeartCollectible>(ActorId.HEART, 9f, "HeartBubble", "HeartSprite");
+		Actor<StaticCollectible>(ActorId.INVINCIBILITY, 11f, "BarrierBubble", "BarrierSprite");
+		AlohaPlayer player = Run();
+		player.invincibilityTime = 2f;
+
+		LevelKit.StepUntil(() => player.GetNumPoints() == 300);
+		Assert.Equal(1, player.getNumCollectibles());
+		LevelKit.StepUntil(() => player.isStarFound(0));
+		Assert.Equal(800, player.GetNumPoints());
+		LevelKit.StepUntil(() => player.GetHeartCount() == 2);
+		Object.Destroy(spikes);
+
+		LevelKit.StepUntil(() => player.GetNumPoints() == 1150);
+		Assert.Equal(3, player.GetHeartCount());
+		LevelKit.StepUntil(() => player.GetNumPoints() == 1500);
+		Assert.Equal(3, player.GetHeartCount());
+
+		GameObject bubble = player.bubbleTransform.gameObject;
+		Assert.False(bubble.activeSelf);
+		LevelKit.StepUntil(() => player.GetNumPoints() == 1850);
+		Assert.True(bubble.activeSelf);
+		EngineHost.Step(110);
+		Assert.True(bubble.activeSelf);
+		EngineHost.Step(20);
+		Assert.False(bubble.activeSelf);
+		Assert.Equal(1, player.getNumCollectibles());
+	}
+
+	[Fact]
+	public void G7_StompsKillAndBounceSideHitsHurtTheInvincibleKnockEnemiesAwayAndAWokenMonkeyThrowsVases()
+	{
+		EngineHost.PlaceResource("Worlds/Antarctic/Particles/Explosion art", new GameObject("Explosion"));
+		ForgeAnimationManager.LoadLibrary("Worlds/Antarctic/Animations/antartic_1");
+		ForgeAnimationManager.LoadLibrary("Worlds/Desert/Animations/desert_2");
+		Crab(-0.8f);
+		Crab(3.3f);
+		Crab(12f);
+		Actor<StaticCollectible>(ActorId.INVINCIBILITY, 16f, "BarrierBubble", "BarrierSprite");
+		Crab bounced = Crab(19f);
+		Monkey monkey = Monkey(34f, 8f);
+		AlohaPlayer player = Run(3f);
+		// Still blinking when it reaches the crab that hurt it; no longer invincible near the monkey.
+		player.respawnTime = 3f;
+		player.invincibilityTime = 1f;
+
+		LevelKit.StepUntil(() => player.GetNumPoints() == AppSettings.CRAB_POINTS);
+		Assert.True(player.getVerticalSpeed() > 5f);
+		Assert.False(AlohaFSM.gameState.GetAchievement(AchievementId.C_C_C_COMBO).Unlocked);
+		LevelKit.StepUntil(() => player.GetNumPoints() == 2 * AppSettings.CRAB_POINTS);
+		Assert.True(player.getVerticalSpeed() > 5f);
+		Assert.True(AlohaFSM.gameState.GetAchievement(AchievementId.C_C_C_COMBO).Unlocked);
+		Assert.Equal(3, player.GetHeartCount());
+
+		LevelKit.StepUntil(() => player.isInDamage());
+		Assert.Equal(2, player.GetHeartCount());
+
+		Vector3 crabAt = bounced.transform.position;
+		LevelKit.StepUntil(() => player.GetNumPoints() == 2 * AppSettings.CRAB_POINTS + 350);
+		LevelKit.StepUntil(() => player.GetNumPoints() == 3 * AppSettings.CRAB_POINTS + 350);
+		EngineHost.Step(10);
+		Assert.True(bounced.transform.position.x > crabAt.x + 1f);
+		Assert.True(bounced.transform.position.y > crabAt.y + 1f);
+		Assert.Equal(2, player.GetHeartCount());
+
+		LevelKit.StepUntil(() => player.transform.position.x > 25f);
+		Assert.Null(monkey.GetComponentInChildren<MonkeyBullet>());
+		LevelKit.StepUntil(() => monkey.GetComponentInChildren<MonkeyBullet>() != null, 60);
+		GameObject vase = monkey.GetComponentInChildren<MonkeyBullet>().gameObject;
+		LevelKit.StepUntil(() => player.isInDamage(), 120);
+		Assert.Equal(1, player.GetHeartCount());
+		Assert.False(vase.activeSelf);
+	}
+
+	[Fact]
+	public void G8_DamageCostsAHeartBlinksStunsOnLandingAndRunsAgainAndAWallOnlyKnocksBack()
+	{
+		GameObject spikes = Actor<Actor>(ActorId.DAMAGE_COLLISION, 3f).gameObject;
+		LevelKit.Box("Wall", new Vector3(12f, 1f, 0f), new Vector3(1f, 2f, 10f));
+		AlohaPlayer player = Run();
+		Renderer look = player.renderer;
+		EngineHost.Step(10);
+		ActorState running = player.GetCurrentState();
+
+		LevelKit.StepUntil(() => player.isInDamage());
+		Assert.Equal(2, player.GetHeartCount());
+		Assert.True(player.isRespawning());
+		Assert.True(player.getSpeed() < 0f);
+		Object.Destroy(spikes);
+		LevelKit.StepUntil(() => !look.enabled, 10);
+		LevelKit.StepUntil(() => look.enabled, 10);
+
+		LevelKit.StepUntil(() => !player.isInDamage(), 60);
+		Assert.NotSame(running, player.GetCurrentState());
+		Assert.True(player.IsGrounded());
+		float stunnedAt = player.transform.position.x;
+		EngineHost.Step(60);
+		Assert.Equal(stunnedAt, player.transform.position.x, 3);
+		LevelKit.StepUntil(() => player.GetCurrentState() == running, 30);
+
+		LevelKit.StepUntil(() => !player.isRespawning(), 120);
+		Assert.True(look.enabled);
+		LevelKit.StepUntil(() => player.isInDamage());
+		Assert.Equal(2, player.GetHeartCount());
+		Assert.False(player.isRespawning());
+		Assert.True(player.getSpeed() < 0f);
+	}
+
+	[Fact]
+	public void G9_FallingIntoADeathColliderRespawnsAfterTheFadeTheLastHeartEndsTheRunAndSoDoesTheCrowdOffScreen()
+	{
+		Session();
+		Floor(-10f, 10f);
+		Floor(16f, 60f);
+		GameObject pit = LevelKit.Box("DeathCollision", new Vector3(13f, -3.5f, 0f), new Vector3(10f, 1f, 10f));
+		DeathCollision death = pit.AddComponent<DeathCollision>();
+		death.id = ActorId.DEATH_COLLISION;
+		death.respawnPoint = LevelKit.Child(pit, "RespawnPoint").transform;
+		death.respawnPoint.position = new Vector3(2f, 0.6f, 0f);
+		AlohaPlayer player = Play(8f);
+		ActorState running = player.GetCurrentState();
+
+		LevelKit.StepUntil(() => player.GetHeartCount() == 2);
+		int fellAt = Time.frameCount;
+		LevelKit.StepUntil(() => player.transform.position.x < 3f);
+		Assert.True(Time.frameCount - fellAt >= 90);
+		Assert.Equal(new Vector3(2f, 0.6f, 0f), player.transform.position);
+		Assert.Same(running, player.GetCurrentState());
+
+		LevelKit.StepUntil(() => player.GetHeartCount() == 0);
+		LevelKit.StepUntil(() => LevelFSM.gameOver);
+		Assert.NotSame(running, player.GetCurrentState());
+
+		EngineHost.Reset();
+		Session();
+		Floor(-10f, 60f);
+		player = Play(3f);
+		running = player.GetCurrentState();
+		Renderer look = player.renderer;
+		LevelKit.StepUntil(() => player.GetCurrentState() != running);
+		Assert.True(look.isVisible);
+		Assert.True(LevelFSM.fadeOutManager.isDisabled());
+		LevelKit.StepUntil(() => !look.isVisible);
+		Assert.False(LevelFSM.fadeOutManager.isDisabled());
+		Assert.Equal(3, player.GetHeartCount());
+		Assert.False(LevelFSM.gameOver);
+		LevelKit.StepUntil(() => LevelFSM.gameOver);
+	}
+}
