@@ -3,11 +3,6 @@ using Xunit;
 
 public class GameplayStartTests : EngineTest
 {
-	static int Blocks()
-	{
-		return Object.FindObjectsOfType(typeof(Block)).Length;
-	}
-
 	[Fact]
 	public void G1_ALevelLoadsInitsPlaysItsIntroAndATapStartsPlayWithPlayerCrowdAndHudJoined()
 	{
@@ -28,7 +23,7 @@ public class GameplayStartTests : EngineTest
 		LevelKit.StepUntil(() => GameObject.Find("SkipButton") == null);
 		EngineHost.Step(30);
 		Assert.InRange(player.getSpeed(), 0.1f, player.speed1);
-		Assert.True(Blocks() > 0);
+		Assert.NotNull(Object.FindObjectOfType(typeof(Block)));
 		Assert.Null(GameObject.Find("InGameGuiMainRoot"));
 
 		EngineHost.Tap(new Vector2(480f, 320f));
@@ -49,6 +44,7 @@ public class GameplayStartTests : EngineTest
 		Transform crowd = LevelFSM.crowd.transform, camera = AlohaFSM.gameCamera.transform;
 		float x = player.transform.position.x, crowdX = crowd.position.x;
 		Object first = Object.FindObjectOfType(typeof(Block));
+		// Spikes flush with the floor, taken away once they have hurt.
 		GameObject spikes = LevelKit.Box("Spikes", new Vector3(x + 40f, -0.25f, 0f), new Vector3(1f, 0.5f, 10f));
 		spikes.AddComponent<Actor>().id = ActorId.DAMAGE_COLLISION;
 

@@ -63,7 +63,9 @@ public static class LevelKit
 				EngineHost.PlaceResource("Worlds/" + world[i], trail);
 			}
 		}
-		EngineHost.PlaceResource("Common/Actors/AnnieFlower", new GameObject("AnnieFlower"));
+		GameObject flower = new GameObject("AnnieFlower");
+		flower.AddComponent<ForgeAnimation2d>();
+		EngineHost.PlaceResource("Common/Actors/AnnieFlower", flower);
 
 		GameObject player = new GameObject("Player");
 		player.tag = "Player";
