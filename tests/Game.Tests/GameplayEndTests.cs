@@ -5,27 +5,11 @@ using static MenuKit;
 
 public class GameplayEndTests : EngineTest
 {
-	static int blocks;
-
-	// A 20-unit floor piece (an asset, as the level's prefabs are) with its locators and what fill adds.
-	static GameObject Block(int difficulty = 0, Action<GameObject> fill = null)
+	// An actor of the level standing dx ahead of the player.
+	static T Ahead<T>(ActorId id, float dx, float y = 0.5f, bool trigger = false) where T : Actor
 	{
-		GameObject go = new GameObject("Block" + difficulty);
-		Block block = go.AddComponent<Block>();
-		block.difficulty = difficulty;
-		block.startLocator = Obj("Start", go).transform;
-		block.endLocator = Obj("End", go, 20f).transform;
-		block.spawnPoint = Obj("Spawn", go, 2f, 0.6f).transform;
-		LevelKit.Box("Floor", new Vector3(10f, -0.5f, 0f), new Vector3(20f, 1f, 10f), false, go.transform);
-		if (fill != null)
-			fill(go);
-		EngineHost.PlaceResource("Blocks/" + ++blocks, go);
-		return go;
-	}
-
-	static T Actor<T>(GameObject block, ActorId id, float x, float y, bool trigger = false) where T : Actor
-	{
-		GameObject go = LevelKit.Box(typeof(T).Name, new Vector3(x, y, 0f), new Vector3(0.6f, 1f, 10f), trigger, block.transform);
+		Vector3 at = new Vector3(LevelFSM.player.transform.position.x + dx, y, 0f);
+		GameObject go = LevelKit.Box(typeof(T).Name, at, new Vector3(0.6f, 1f, 10f), trigger);
 		go.AddComponent<MeshRenderer>();
 		go.AddComponent<ForgeAnimation2d>();
 		T actor = go.AddComponent<T>();
@@ -33,52 +17,9 @@ public class GameplayEndTests : EngineTest
 		return actor;
 	}
 
-	static void Coin(GameObject block, float x)
+	static void Coin(float dx)
 	{
-		Actor<AnimatedCollectible>(block, ActorId.BONUS_SMALL, x, 0.5f);
-	}
-
-	static void Star(GameObject block, float x)
-	{
-		GameObject star = Actor<StarCollectible>(block, ActorId.STAR, x, 0.5f).gameObject;
-		foreach (string part in new[] { "StarBubble", "StarSprite" })
-			Obj(part, star).With<MeshRenderer>().With<ForgeAnimation2d>();
-	}
-
-	// The fridge the ending drops; the player runs into it past its locator.
-	static void EndTrigger(GameObject block)
-	{
-		EndLevelTrigger end = Actor<EndLevelTrigger>(block, ActorId.END_LEVEL, 4f, 1f, true);
-		end.fridgeTriggerLocator = Obj("FridgeTrigger", block, 6f).transform;
-		end.fridgePlaceholder = Obj("FridgePlace", block, 12f, 3f).transform;
-	}
-
-	// The level scene: a spawn point, the camera's height reference and the game layer, whose steps
-	// hand out the given blocks in turn; an endless level's one step draws from all of them forever.
-	static void Level(string name, bool endless, params GameObject[] parts)
-	{
-		EngineHost.RegisterScene(name, () => {
-			GameObject level = new GameObject(name);
-			level.SetActive(false);
-			level.AddComponent<Level>();
-			Obj("StartSpawnPoint", level, 5f, 0.6f);
-			Obj("CameraYRef", level);
-			GameObject layer = Obj("Game", level);
-			Obj("Instances", layer);
-			Parallax parallax = layer.AddComponent<Parallax>();
-			parallax.isGameLayer = true;
-			parallax.introBlocks = new[] { Block() };
-			ParallaxStep next = null;
-			for (int i = endless ? 0 : parts.Length - 1; i >= 0; i--) {
-				ParallaxStep step = Obj("Step" + i, Obj("Steps", layer)).AddComponent<ParallaxStep>();
-				GameObject[] choices = endless ? parts : new[] { parts[i] };
-				step.choices = Array.ConvertAll(choices, b => new ParallaxStep.Choice { block = b, p = b.GetComponent<Block>().difficulty == 3 ? 1000 : 1 });
-				step.next = endless ? step : next;
-				next = step;
-			}
-			parallax.start = next;
-			level.SetActive(true);
-		});
+		Ahead<AnimatedCollectible>(ActorId.BONUS_SMALL, dx);
 	}
 
 	static GameObject Label(string name, GameObject parent)
@@ -86,34 +27,20 @@ public class GameplayEndTests : EngineTest
 		return Text(name, parent).With<ForgeTextEffect>();
 	}
 
-	static GameObject Sprite(string name, GameObject parent)
-	{
-		return Obj(name, parent).With<ForgeSprite>().With<ForgeAnimation2d>();
-	}
-
 	static void Gui(string scene, string root, Action<GameObject> fill)
 	{
 		EngineHost.RegisterScene(scene, Scene(root, fill));
 	}
 
-	// What the level states load: the crowd at the given speed and distance behind, the player at top
-	// speed speed3, and the in-game screens.
-	static void Scenes(float crowdSpeed, float crowdOffset = 8f, float speed3 = 12f)
+	// What a level loads besides LevelKit.Scenes: the other HUDs, the screens over play, the game-over
+	// light and the world's fridge and snow.
+	static void Screens()
 	{
-		LevelKit.PlacePlayer();
-		((GameObject)Resources.Load("Common/Actors/Player")).GetComponent<AlohaPlayer>().speed3 = speed3;
-		GameObject crowd = LevelKit.Box("Crowd", Vector3.zero, new Vector3(1f, 2f, 10f), true);
-		crowd.AddComponent<AudioSource>();
-		Crowd c = crowd.AddComponent<Crowd>();
-		c.id = ActorId.CROWD;
-		c.introInitialOffset = 8f;
-		c.playInitialOffset = crowdOffset;
-		c.minOffset = 0f;
-		c.minSpeed = c.maxSpeed = c.turboSpeed = crowdSpeed;
-		c.verticalSpeed = 5f;
-		c.minEndlessDistance = 270f;
-		c.maxEndlessDistance = 280f;
-		EngineHost.PlaceResource("Worlds/Antarctic/Actors/Crowd", crowd);
+		EngineHost.RegisterScene("InGameGuiMainBonus", LevelKit.HudScene);
+		EngineHost.RegisterScene("InGameGuiMainEndless", () => {
+			LevelKit.HudScene();
+			Text("Distance", GameObject.Find("InGameGuiMainRoot")).With<InGamePointDisplay>();
+		});
 		EngineHost.PlaceResource("Common/Actors/LightBeamGameOver", new GameObject("LightBeam").With<LightBeamGameOver>());
 		GameObject fridge = new GameObject("Fridge").With<Fridge>();
 		fridge.AddComponent<CharacterController>().height = 2f;
@@ -123,38 +50,6 @@ public class GameplayEndTests : EngineTest
 		EngineHost.PlaceResource("Worlds/Antarctic/Actors/Fridge", fridge);
 		EngineHost.PlaceResource("Worlds/Antarctic/Particles/ICE_nevischio_modified", new GameObject("Snow"));
 
-		Gui("GuiLoadingLevel", "GuiLoadingLevelRoot", root => {
-			Obj("ProgressBar", root).With<ForgeSprite>();
-			Obj("TapText", Obj("LoadingTapToStart", root, 0f, -9f).With<MeshRenderer>()).With<Animation>();
-			for (int i = 1; i <= 3; i++)
-				Obj("Tips" + i, root).With<MeshRenderer>();
-		});
-		Gui("InGameGuiIntro", "InGameGuiIntroRoot", root => {
-			Button("SkipButton", root, 6f, 4f);
-			Button("TapToStart", root, 0f, 0f);
-			Obj("FadeIn", root).With<ForgeSprite>().With<FadeOutManager>().GetComponent<FadeOutManager>().fadeTime = 0.1f;
-		});
-		foreach (string hud in new[] { "InGameGuiMain", "InGameGuiMainBonus", "InGameGuiMainEndless" })
-			Gui(hud, "InGameGuiMainRoot", root => {
-				Button("PauseButton", root, -6f, 4f);
-				foreach (string n in new[] { "JumpText", "SwitchText" })
-					Text(n, root);
-				foreach (string n in new[] { "CurrentPoints", "Distance" })
-					Text(n, root).With<InGamePointDisplay>();
-				foreach (string n in new[] { "Bonus1", "Bonus2", "BonusPerfect" })
-					Text("BonusText", Obj(n, root)).With<Animation>();
-				foreach (string n in new[] { "JumpButton", "SwitchButton", "heart2", "heart3", "Star2", "Star3" })
-					Sprite(n, root);
-				foreach (string n in new[] { "heart2", "heart3", "Star2", "Star3" })
-					root.transform.Find(n).gameObject.AddComponent<ForgeOnOffGuiImage>();
-				InGameGuiHearts hearts = Sprite("heart1", root).With<InGameGuiHearts>().GetComponent<InGameGuiHearts>();
-				hearts.heart2 = root.transform.Find("heart2").gameObject;
-				hearts.heart3 = root.transform.Find("heart3").gameObject;
-				InGameGuiStars stars = Sprite("Star1", root).With<InGameGuiStars>().GetComponent<InGameGuiStars>();
-				stars.star2 = root.transform.Find("Star2").gameObject;
-				stars.star3 = root.transform.Find("Star3").gameObject;
-				Obj("FadeOut", root).With<ForgeSprite>().With<FadeOutManager>().GetComponent<FadeOutManager>().fadeTime = 0.1f;
-			});
 		Gui("InGameGuiGameOver", "InGameGuiGameOverRoot", root => {
 			GameObject bg = Obj("Background", root);
 			Obj("GuiImage", bg).With<ForgeSprite>();
@@ -192,61 +87,30 @@ public class GameplayEndTests : EngineTest
 			GameObject revive = Button("ReviveButton", root, -2f, 0f);
 			Label("ReviveText", revive);
 			Label("CounterText", revive);
-			Sprite("ReviveIcon", root);
+			Obj("ReviveIcon", root).With<ForgeSprite>().With<ForgeAnimation2d>();
 			Label("CountdownText", root);
 			Button("DieButton", root, 2f, 0f);
 		});
 	}
 
-	// From the world map's how-to-play page into the level: the loading screen is tapped through
-	// and the intro skipped with back.
-	static void Play(string level, Action<GameState> progress = null)
+	// The app entering the level (LevelKit's plain blocks) up to its loading screen.
+	static void Enter(string level)
 	{
-		App("HowToPlay3", "HowToPlay3");
-		if (progress != null)
-			progress(AlohaFSM.gameState);
-		MenuFSM.SetHowToPlayFromWorldMap();
-		LevelFSM.currentLevel = AlohaFSM.gameState.GetLevel(level);
-		LevelFSM.currentWorld = AlohaFSM.gameState.GetWorld("Antarctic");
-		EngineHost.Step(5);
-		EngineHost.Tap(new Vector2(100f, 500f));
-		var sw = System.Diagnostics.Stopwatch.StartNew(); int f0 = Time.frameCount;
-		Launch();
-		Console.WriteLine("DBG launch " + sw.ElapsedMilliseconds + "ms " + (Time.frameCount - f0) + " frames");
+		LevelKit.PlacePlayer();
+		LevelKit.Scenes(level, 12);
+		Screens();
+		LevelKit.EnterBuilt(level);
 	}
 
-	static void Launch()
+	static AlohaPlayer Play(string level)
 	{
-		StepUntil(() => GameObject.Find("LoadingTapToStart") != null && GameObject.Find("LoadingTapToStart").transform.localPosition.y == 0f);
-		EngineHost.Tap(new Vector2(100f, 500f));
-		StepUntil(() => GameObject.Find("SkipButton") == null && GameObject.Find("TapToStart") != null);
-		Touch("TapToStart");
-		StepUntil(() => GameObject.Find("PauseButton") != null);
-		EngineHost.Step(2);
-	}
-
-	static void Stars(GameObject block)
-	{
-		for (int i = 0; i < 3; i++)
-			Star(block, 4f + 3f * i);
-	}
-
-	static void Spikes(GameObject block)
-	{
-		Actor<Actor>(block, ActorId.DAMAGE_COLLISION, 10f, 0.5f);
+		Enter(level);
+		return LevelKit.Begin();
 	}
 
 	static string Says(int id)
 	{
 		return ForgeTextManager.GetText(id);
-	}
-
-	static void StepUntil(Func<bool> done, int frames = 600)
-	{
-		for (int i = 0; i < frames && !done(); i++)
-			EngineHost.Step();
-		if (!done()) Console.WriteLine("DBG " + string.Join(",", Shown()) + GameObject.Find("LoadingTapToStart")?.transform.localPosition + string.Join("\n", EngineHost.Log.FindAll(l => !l.StartsWith("Loading"))));
-		Assert.True(done());
 	}
 
 	// Where the game camera, at any zoom, shows the widget.
@@ -279,49 +143,165 @@ public class GameplayEndTests : EngineTest
 		return GameObject.Find(path).GetComponent<CCText>().Text;
 	}
 
-	[Fact]
-	public void G16_ThePrototypeComponentPlaysATestBuiltLevelWithoutTheStateMachine()
+	static void Star(float dx)
 	{
-		LevelKit.Session("Antarctic_03");
-		Scenes(5f);
-		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
-		GameObject level = new GameObject("Antarctic_03");
-		level.SetActive(false);
-		level.AddComponent<Prototype>().worldName = "Antarctic";
-		level.AddComponent<Level>();
-		Obj("CameraYRef", level);
-		GameObject prefab = (GameObject)Resources.Load("Common/Actors/Player");
-		UnityEngine.Object.Instantiate(prefab, new Vector3(0f, 0.6f, 0f), prefab.transform.rotation);
-		level.SetActive(true);
-		EngineHost.Step(90);
+		GameObject star = Ahead<StarCollectible>(ActorId.STAR, dx).gameObject;
+		foreach (string part in new[] { "StarBubble", "StarSprite" })
+			Obj(part, star).With<MeshRenderer>().With<ForgeAnimation2d>();
+	}
 
-		AlohaPlayer player = LevelFSM.player;
-		Console.WriteLine("DBG " + player.transform.position + " " + player.GetCurrentState() + " " + player.getSpeed() + " " + string.Join("\n", EngineHost.Log.FindAll(l => !l.StartsWith("Loading"))));
-		Assert.NotNull(player);
-		Assert.True(player.transform.position.x > 5f);
-		Assert.True(player.IsGrounded());
-		Assert.True(LevelFSM.crowd.transform.position.x <= player.transform.position.x - 8f);
-		Transform camera = AlohaFSM.gameCamera.transform;
-		Assert.InRange(camera.position.x - player.transform.position.x, 0f, 10f);
-		Assert.Equal(-1000f, camera.Find("BlockDestroyer").localPosition.x, 0);
-		Assert.Same(AlohaFSM.gameState.GetLevel("Antarctic_03"), LevelFSM.currentLevel);
+	// The end of the level dx ahead: the fridge drops 7 units on and the player runs into it.
+	static void End(float dx)
+	{
+		EndLevelTrigger end = Ahead<EndLevelTrigger>(ActorId.END_LEVEL, dx, 1f, true);
+		end.fridgeTriggerLocator = Obj("FridgeTrigger", end.gameObject, 2f).transform;
+		end.fridgePlaceholder = Obj("FridgePlace", end.gameObject, 7f, 2f).transform;
+	}
+
+	static Block Under(float x)
+	{
+		foreach (Block b in UnityEngine.Object.FindObjectsOfType(typeof(Block)))
+			if (b.startLocator.position.x <= x && x <= b.endLocator.position.x)
+				return b;
+		return null;
+	}
+
+	[Fact]
+	public void G10_GameOverRevivesWithAReviveOrOpensAnUnpaidPurchaseRestartsAndExits()
+	{
+		AlohaPlayer player = Play("Antarctic_03");
+		// Spikes in the way, which end the run here before and after a revive.
+		Ahead<Actor>(ActorId.DAMAGE_COLLISION, 15f);
+		ShopState shop = AlohaFSM.gameState.shop;
+		LevelKit.StepUntil(() => GameObject.Find("ReviveButton") != null);
+		Assert.Equal("x1", Shows("CounterText"));
+		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ActionText"));
+		Vector3 spawn = Under(player.transform.position.x).spawnPoint.position;
+		Touch("ReviveButton");
+		Assert.Equal(0, shop.Revive);
+		Assert.Equal(new[] { "InGameGuiMainRoot" }, Shown());
+		Assert.Equal("Running", player.GetCurrentState().GetType().Name);
+		Assert.Equal(player.maxNumHearts, player.GetHeartCount());
+		Assert.InRange(player.transform.position.x - spawn.x, 0f, 1f);
+
+		LevelKit.StepUntil(() => GameObject.Find("ReviveButton") != null);
+		Assert.Equal(Says(AppSettings.TEXT_ID_BUY), Shows("ActionText"));
+		Touch("ReviveButton");
+		LevelKit.StepUntil(() => GameObject.Find("OkButton") != null);
+		Assert.Equal(Says(AppSettings.TEXT_ID_STORE_ERROR_PURCHASE_FAILED), Shows("ErrorText"));
+		Touch("OkButton");
+		Assert.Equal(new[] { "InGameGuiGameOverRoot" }, Array.FindAll(Shown(), r => r != "InGameGuiMainRoot"));
+		Assert.Equal(0, shop.Revive);
+		Assert.True(LevelFSM.gameOver);
+		GoogleIAB.SucceedNextPurchase();
+		Touch("ReviveButton");
+		LevelKit.StepUntil(() => shop.Revive == 3 && Shows("CounterText") == "x3");
+		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ActionText"));
+
+		Level level = LevelFSM.level;
+		Touch("RestartButton");
+		Assert.Contains("GuiLoadingLevelRoot", Shown());
+		LevelKit.StepUntil(() => GameObject.Find("LoadingTapToStart").transform.localPosition.y == 0f);
+		LevelKit.Begin();
+		Assert.NotSame(level, LevelFSM.level);
+		Ahead<Actor>(ActorId.DAMAGE_COLLISION, 15f);
+		LevelKit.StepUntil(() => GameObject.Find("ExitButton") != null);
+		Touch("ExitButton");
+		Assert.True(Asked("GuiWorldMapIce"));
+	}
+
+	[Fact]
+	public void G11_AnEndlessRunMeasuresDistanceWidensDifficultyOffersReviveOrDieAndKeepsBests()
+	{
+		LevelKit.PlacePlayer();
+		((GameObject)Resources.Load("Common/Actors/Player")).GetComponent<AlohaPlayer>().speed3 = 40f;
+		LevelKit.Scenes("Antarctic_Endless", 0);
+		Crowd closing = ((GameObject)Resources.Load("Worlds/Antarctic/Actors/Crowd")).GetComponent<Crowd>();
+		closing.minOffset = 0f;
+		closing.minEndlessDistance = 300f;
+		closing.maxEndlessDistance = 310f;
+		Screens();
+		// One step drawing forever from blocks of difficulty 0 to 3, the hardest weighing most; the
+		// run is measured from the start trigger.
+		ParallaxStep.Choice[] choices = new ParallaxStep.Choice[4];
+		for (int d = 0; d < 4; d++) {
+			GameObject block = LevelKit.Block("Difficulty" + d);
+			block.GetComponent<Block>().difficulty = d;
+			choices[d] = new ParallaxStep.Choice { block = block, p = d == 3 ? 10000 : 1 };
+		}
+		EngineHost.RegisterScene("Antarctic_Endless", () => {
+			GameObject go = new GameObject("Antarctic_Endless");
+			go.SetActive(false);
+			go.AddComponent<Level>();
+			Obj("StartSpawnPoint", go, 0f, 0.61f);
+			Obj("CameraYRef", go);
+			GameObject layer = Obj("Game", go);
+			Obj("Instances", layer);
+			Parallax parallax = layer.AddComponent<Parallax>();
+			parallax.isGameLayer = true;
+			parallax.introBlocks = new[] { (GameObject)Resources.Load("Blocks/Intro") };
+			parallax.start = Obj("Step", layer).AddComponent<ParallaxStep>();
+			parallax.start.choices = choices;
+			parallax.start.next = parallax.start;
+			LevelKit.Box("Start", new Vector3(10f, 1f, 0f), Vector3.one, true, go.transform).AddComponent<StartLevelTrigger>().id = ActorId.START_LEVEL;
+			go.SetActive(true);
+		});
+		LevelKit.EnterBuilt("Antarctic_Endless");
+		AlohaFSM.gameState.shop.ReviveEndless = 1;
+		AlohaPlayer player = LevelKit.Begin();
+		Coin(15f);
+		Level level = LevelFSM.level;
+		Transform blocks = GameObject.Find("Antarctic_Endless/Game/Instances").transform;
+		int hardest = 0;
+		Func<bool> hardestSeen = () => {
+			foreach (Block b in blocks.GetComponentsInChildren<Block>())
+				hardest = Math.Max(hardest, b.difficulty);
+			return hardest == 3;
+		};
+		LevelKit.StepUntil(() => hardestSeen() || level.GetPlayerDistance() > 240, 900);
+		Assert.Equal(2, hardest);
+		LevelKit.StepUntil(hardestSeen);
+		Assert.True(level.GetPlayerDistance() >= 250);
+		Assert.Equal(level.GetPlayerDistance().ToString(), Shows("Distance"));
+
+		LevelKit.StepUntil(() => GameObject.Find("DieButton") != null);
+		EngineHost.Step(70);
+		Assert.Equal("4", Shows("CountdownText"));
+		Assert.Equal(30, player.GetNumPoints());
+		Touch("ReviveButton");
+		EndlessLevelState endless = AlohaFSM.gameState.worlds[0].endless;
+		Assert.Equal(0, AlohaFSM.gameState.shop.ReviveEndless);
+		Assert.Equal(30, endless.BestScore);
+		Assert.Equal("Running", player.GetCurrentState().GetType().Name);
+		Coin(10f);
+		Coin(14f);
+
+		LevelKit.StepUntil(() => GameObject.Find("DieButton") != null, 1200);
+		LevelKit.StepUntil(() => Asked("GuiLevelClearAntarcticEndless"), 400);
+		Assert.True(LevelFSM.newBestDistance && LevelFSM.newBestScore);
+		Assert.Equal(level.GetPlayerDistance(), endless.BestDistance);
+		Assert.True(endless.BestDistance > 500);
+		Assert.Equal(60, endless.BestScore);
 	}
 
 	[Fact]
 	public void G12_PauseFreezesPlayActorsAndLevelOptionsSetVolumesRestartAndExitAskFirst()
 	{
-		Scenes(5f);
-		Level("Antarctic_03", false, Block(), Block(), Block(), Block(), Block(), Block(0, EndTrigger));
-		Play("Antarctic_03");
+		AlohaPlayer player = Play("Antarctic_03");
 		EngineHost.Step(30);
-		Transform[] moving = { LevelFSM.player.transform, LevelFSM.crowd.transform, Camera.mainCamera.transform };
-		Transform blocks = GameObject.Find("Antarctic_03/Game/Instances").transform;
+		Transform[] moving = { player.transform, LevelFSM.crowd.transform, Camera.mainCamera.transform };
+		Func<float> reach = () => {
+			float end = 0f;
+			foreach (Block b in UnityEngine.Object.FindObjectsOfType(typeof(Block)))
+				end = Mathf.Max(end, b.endLocator.position.x);
+			return end;
+		};
 		Touch("PauseButton");
 		Vector3[] frozen = Array.ConvertAll(moving, t => t.position);
-		int count = blocks.childCount;
+		float streamed = reach();
 		EngineHost.Step(60);
 		Assert.Equal(frozen, Array.ConvertAll(moving, t => t.position));
-		Assert.Equal(count, blocks.childCount);
+		Assert.Equal(streamed, reach());
 
 		Touch("OptionButton");
 		Slide("MusicSlider", 64f);
@@ -333,7 +313,7 @@ public class GameplayEndTests : EngineTest
 		Touch("ResumeButton");
 		Assert.Equal(new[] { "InGameGuiMainRoot" }, Shown());
 		Assert.InRange(moving[0].position.x - frozen[0].x, 0.1f, 2f);
-		StepUntil(() => blocks.childCount > count);
+		LevelKit.StepUntil(() => reach() > streamed);
 
 		Touch("PauseButton");
 		Touch("RestartButton");
@@ -347,66 +327,22 @@ public class GameplayEndTests : EngineTest
 	}
 
 	[Fact]
-	public void G10_GameOverRevivesWithAReviveOrOpensAnUnpaidPurchaseRestartsAndExits()
-	{
-		Scenes(5f, 3f);
-		Level("Antarctic_03", false, Block(0, Spikes), Block(), Block(), Block(0, EndTrigger));
-		Play("Antarctic_03");
-		ShopState shop = AlohaFSM.gameState.shop;
-		AlohaPlayer player = LevelFSM.player;
-		StepUntil(() => GameObject.Find("ReviveButton") != null);
-		Assert.Equal("x1", Shows("CounterText"));
-		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ActionText"));
-		Vector3 spawn = GameObject.Find("Actor").transform.parent.Find("Spawn").position;
-		Touch("ReviveButton");
-		Assert.Equal(0, shop.Revive);
-		Assert.Equal(new[] { "InGameGuiMainRoot" }, Shown());
-		Assert.Equal("Running", player.GetCurrentState().GetType().Name);
-		Assert.Equal(player.maxNumHearts, player.GetHeartCount());
-		Assert.InRange(player.transform.position.x - spawn.x, 0f, 1f);
-
-		StepUntil(() => GameObject.Find("ReviveButton") != null);
-		Assert.Equal(Says(AppSettings.TEXT_ID_BUY), Shows("ActionText"));
-		Touch("ReviveButton");
-		StepUntil(() => GameObject.Find("OkButton") != null);
-		Assert.Equal(Says(AppSettings.TEXT_ID_STORE_ERROR_PURCHASE_FAILED), Shows("ErrorText"));
-		Touch("OkButton");
-		Assert.Equal(new[] { "InGameGuiGameOverRoot" }, Array.FindAll(Shown(), r => r != "InGameGuiMainRoot"));
-		Assert.Equal(0, shop.Revive);
-		Assert.True(LevelFSM.gameOver);
-		GoogleIAB.SucceedNextPurchase();
-		Touch("ReviveButton");
-		StepUntil(() => shop.Revive == 3 && Shows("CounterText") == "x3");
-		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ActionText"));
-
-		Level level = LevelFSM.level;
-		Touch("RestartButton");
-		Assert.Contains("GuiLoadingLevelRoot", Shown());
-		Launch();
-		Assert.NotSame(level, LevelFSM.level);
-		StepUntil(() => GameObject.Find("ExitButton") != null);
-		Touch("ExitButton");
-		Assert.True(Asked("GuiWorldMapIce"));
-	}
-
-	[Fact]
 	public void G13_TheFridgeEndsTheLevelRecordingStarsUnlocksAndBestThenTheLevelClearScreen()
 	{
-		Scenes(5f);
-		Level("Antarctic_05", false, Block(0, Stars), Block(), Block(0, EndTrigger));
-		Play("Antarctic_05", state => {
-			for (int i = 0; i < 12; i++)
-				state.worlds[0].levels[i / 3].SetStarFound(i % 3, true);
-		});
+		Enter("Antarctic_05");
 		GameState state = AlohaFSM.gameState;
 		WorldState world = state.worlds[0];
-		var sw = System.Diagnostics.Stopwatch.StartNew(); int f0 = Time.frameCount;
-		StepUntil(() => Asked("GuiLevelClearAntarctic"), 900);
-		Console.WriteLine("DBG end " + sw.ElapsedMilliseconds + "ms " + (Time.frameCount - f0) + " frames");
+		for (int i = 0; i < 12; i++)
+			world.levels[i / 3].SetStarFound(i % 3, true);
+		AlohaPlayer player = LevelKit.Begin();
+		for (int i = 0; i < 3; i++)
+			Star(10f + 3f * i);
+		End(25f);
+		LevelKit.StepUntil(() => Asked("GuiLevelClearAntarctic"), 900);
 
 		Fridge fridge = (Fridge)UnityEngine.Object.FindObjectOfType(typeof(Fridge));
 		Assert.False(fridge.collider.enabled);
-		Assert.False(LevelFSM.player.renderer.enabled);
+		Assert.False(player.renderer.enabled);
 		Assert.True(world.levels[4].AllStarsFound());
 		Assert.True(state.GetLevel("Antarctic_Bonus_05").Unlocked && LevelFSM.unlockedBonusLevel);
 		Assert.True(world.endless.Unlocked && LevelFSM.unlockedEndlessLevel);
@@ -415,5 +351,79 @@ public class GameplayEndTests : EngineTest
 		Assert.Equal(1500, world.levels[4].BestScore);
 		Assert.True(LevelFSM.newBestScore);
 		Assert.True(state.GetAchievement(AchievementId.WARM_UP).Unlocked);
+
+		EngineHost.Reset();
+		Play("Antarctic_04");
+		End(15f);
+		LevelKit.StepUntil(() => Asked("GuiLevelClearAntarctic"), 900);
+		Assert.Equal("Antarctic_05", LevelFSM.unlockedNextLevel);
+		Assert.True(AlohaFSM.gameState.GetLevel("Antarctic_05").Unlocked);
+	}
+
+	[Fact]
+	public void G14_ABonusLevelSavesOnlyTheStatsAndTheBestScore()
+	{
+		Play("Antarctic_Bonus_02");
+		Coin(10f);
+		Coin(14f);
+		End(25f);
+		LevelKit.StepUntil(() => Asked("GuiLevelClearAntarctic"), 900);
+		GameState state = AlohaFSM.gameState;
+		Assert.Equal(60, state.GetLevel("Antarctic_Bonus_02").BestScore);
+		Assert.True(LevelFSM.newBestScore);
+		Assert.Equal(2, state.NumCollectibles);
+		Assert.False(state.GetLevel("Antarctic_02").Unlocked || state.worlds[0].endless.Unlocked);
+		Assert.True(LevelFSM.unlockedNextLevel == null && !LevelFSM.unlockedBonusLevel && !LevelFSM.unlockedEndlessLevel);
+		Assert.False(Array.Exists(state.GetAchievements(), a => a.Unlocked));
+	}
+
+	[Fact]
+	public void G15_PlayCountersAreSavedWhenTheRunEndsAndAnAchievementUnlocksAtItsThreshold()
+	{
+		Enter("Antarctic_03");
+		GameState game = AlohaFSM.gameState;
+		game.NumCollectibles = 98;
+		AlohaPlayer player = LevelKit.Begin();
+		Coin(10f);
+		Coin(16f);
+		AchievementState freshness = game.GetAchievement(AchievementId.FRESHNESS);
+		LevelKit.StepUntil(() => player.getNumCollectibles() == 99);
+		Assert.False(freshness.Unlocked);
+		LevelKit.StepUntil(() => player.getNumCollectibles() == 100);
+		Assert.True(freshness.Unlocked);
+		Assert.Equal(98, game.NumCollectibles);
+
+		Touch("PauseButton");
+		Touch("ExitButton");
+		Touch("YesButton");
+		Assert.Equal(100, game.NumCollectibles);
+		Assert.True(Asked("GuiWorldMapIce"));
+	}
+
+	[Fact]
+	public void G16_ThePrototypeComponentPlaysATestBuiltLevelWithoutTheStateMachine()
+	{
+		LevelKit.PlacePlayer();
+		LevelKit.Scenes("Antarctic_03", 0);
+		LevelFSM.ingameGuiState = new IngameGUI("InGameGui", IngameGUI.GuiType.NORMAL);
+		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
+		GameObject level = new GameObject("Antarctic_03");
+		level.SetActive(false);
+		level.AddComponent<Prototype>().worldName = "Antarctic";
+		level.AddComponent<Level>();
+		Obj("CameraYRef", level);
+		level.SetActive(true);
+		GameObject prefab = (GameObject)Resources.Load("Common/Actors/Player");
+		UnityEngine.Object.Instantiate(prefab, new Vector3(0f, 0.6f, 0f), prefab.transform.rotation);
+		EngineHost.Step(90);
+
+		AlohaPlayer player = LevelFSM.player;
+		Assert.True(player.transform.position.x > 5f);
+		Assert.True(player.IsGrounded());
+		Assert.True(LevelFSM.crowd.transform.position.x <= player.transform.position.x - 8f);
+		Transform camera = AlohaFSM.gameCamera.transform;
+		Assert.InRange(camera.position.x - player.transform.position.x, 0f, 10f);
+		Assert.Equal(-1000f, camera.Find("BlockDestroyer").localPosition.x, 0);
+		Assert.Same(AlohaFSM.gameState.GetLevel("Antarctic_03"), LevelFSM.currentLevel);
 	}
 }

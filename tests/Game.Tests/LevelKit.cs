@@ -254,6 +254,12 @@ public static class LevelKit
 	{
 		PlacePlayer();
 		Scenes(levelName, steps);
+		EnterBuilt(levelName);
+	}
+
+	// The same for a level whose scenes are registered.
+	public static void EnterBuilt(string levelName)
+	{
 		MenuKit.App("HowToPlay3", "HowToPlay3");
 		MenuFSM.SetHowToPlayFromWorldMap();
 		LevelFSM.currentWorld = AlohaFSM.gameState.GetWorld(levelName.Substring(0, levelName.IndexOf('_')));
@@ -267,6 +273,12 @@ public static class LevelKit
 	public static AlohaPlayer Play(string levelName = "Antarctic_01", int steps = 12)
 	{
 		Enter(levelName, steps);
+		return Begin();
+	}
+
+	// From the loading screen waiting for a tap to the level playing.
+	public static AlohaPlayer Begin()
+	{
 		EngineHost.Tap(new Vector2(480f, 320f));
 		StepUntil(() => GameObject.Find("InGameGuiIntroRoot") != null && GameObject.Find("SkipButton") == null);
 		EngineHost.Tap(new Vector2(480f, 320f));
