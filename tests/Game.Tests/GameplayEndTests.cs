@@ -113,31 +113,6 @@ public class GameplayEndTests : EngineTest
 		return ForgeTextManager.GetText(id);
 	}
 
-	// Where the game camera, at any zoom, shows the widget.
-	static Vector2 Pixel(string path)
-	{
-		Camera cam = Camera.mainCamera;
-		Vector3 d = (GameObject.Find(path).transform.position - cam.transform.position) * (320f / cam.orthographicSize);
-		return new Vector2(480f + d.x, 320f + d.y);
-	}
-
-	static void Touch(string path)
-	{
-		EngineHost.Tap(Pixel(path));
-		EngineHost.Step(6);
-	}
-
-	static void Slide(string path, float dx)
-	{
-		Vector2 p = Pixel(path);
-		EngineHost.AddTouch(0, TouchPhase.Began, p);
-		EngineHost.Step();
-		EngineHost.AddTouch(0, TouchPhase.Moved, p + new Vector2(dx, 0f));
-		EngineHost.Step();
-		EngineHost.AddTouch(0, TouchPhase.Ended, p + new Vector2(dx, 0f));
-		EngineHost.Step(2);
-	}
-
 	static string Shows(string path)
 	{
 		return GameObject.Find(path).GetComponent<CCText>().Text;
@@ -177,7 +152,7 @@ public class GameplayEndTests : EngineTest
 		Assert.Equal("x1", Shows("CounterText"));
 		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ActionText"));
 		Vector3 spawn = Under(player.transform.position.x).spawnPoint.position;
-		Touch("ReviveButton");
+		MenuKit.Press("ReviveButton");
 		Assert.Equal(0, shop.Revive);
 		Assert.Equal(new[] { "InGameGuiMainRoot" }, Shown());
 		Assert.Equal("Running", player.GetCurrentState().GetType().Name);
@@ -186,27 +161,27 @@ public class GameplayEndTests : EngineTest
 
 		LevelKit.StepUntil(() => GameObject.Find("ReviveButton") != null);
 		Assert.Equal(Says(AppSettings.TEXT_ID_BUY), Shows("ActionText"));
-		Touch("ReviveButton");
+		MenuKit.Press("ReviveButton");
 		LevelKit.StepUntil(() => GameObject.Find("OkButton") != null);
 		Assert.Equal(Says(AppSettings.TEXT_ID_STORE_ERROR_PURCHASE_FAILED), Shows("ErrorText"));
-		Touch("OkButton");
+		MenuKit.Press("OkButton");
 		Assert.Equal(new[] { "InGameGuiGameOverRoot" }, Array.FindAll(Shown(), r => r != "InGameGuiMainRoot"));
 		Assert.Equal(0, shop.Revive);
 		Assert.True(LevelFSM.gameOver);
 		GoogleIAB.SucceedNextPurchase();
-		Touch("ReviveButton");
+		MenuKit.Press("ReviveButton");
 		LevelKit.StepUntil(() => shop.Revive == 3 && Shows("CounterText") == "x3");
 		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ActionText"));
 
 		Level level = LevelFSM.level;
-		Touch("RestartButton");
+		MenuKit.Press("RestartButton");
 		Assert.Contains("GuiLoadingLevelRoot", Shown());
 		LevelKit.StepUntil(() => GameObject.Find("LoadingTapToStart").transform.localPosition.y == 0f);
 		LevelKit.Begin();
 		Assert.NotSame(level, LevelFSM.level);
 		Ahead<Actor>(ActorId.DAMAGE_COLLISION, 15f);
 		LevelKit.StepUntil(() => GameObject.Find("ExitButton") != null);
-		Touch("ExitButton");
+		MenuKit.Press("ExitButton");
 		Assert.True(Asked("GuiWorldMapIce"));
 	}
 
@@ -268,7 +243,7 @@ public class GameplayEndTests : EngineTest
 		EngineHost.Step(70);
 		Assert.Equal("4", Shows("CountdownText"));
 		Assert.Equal(30, player.GetNumPoints());
-		Touch("ReviveButton");
+		MenuKit.Press("ReviveButton");
 		EndlessLevelState endless = AlohaFSM.gameState.worlds[0].endless;
 		Assert.Equal(0, AlohaFSM.gameState.shop.ReviveEndless);
 		Assert.Equal(30, endless.BestScore);
@@ -296,33 +271,33 @@ public class GameplayEndTests : EngineTest
 				end = Mathf.Max(end, b.endLocator.position.x);
 			return end;
 		};
-		Touch("PauseButton");
+		MenuKit.Press("PauseButton");
 		Vector3[] frozen = Array.ConvertAll(moving, t => t.position);
 		float streamed = reach();
 		EngineHost.Step(60);
 		Assert.Equal(frozen, Array.ConvertAll(moving, t => t.position));
 		Assert.Equal(streamed, reach());
 
-		Touch("OptionButton");
-		Slide("MusicSlider", 64f);
-		Slide("SfxSlider", -64f);
+		MenuKit.Press("OptionButton");
+		MenuKit.Drag(GameObject.Find("MusicSlider"), 64f);
+		MenuKit.Drag(GameObject.Find("SfxSlider"), -64f);
 		Assert.Equal(GameObject.Find("MusicSlider").GetComponent<ForgeSliderButton>().percentage * 0.01f, AlohaFSM.gameState.volume.GetMusicVolume(), 4);
 		Assert.Equal(AlohaFSM.gameState.volume.GetSfxVolume(), AudioListener.volume, 4);
 		Assert.True(AudioListener.volume < 1f);
-		Touch("BackButton");
-		Touch("ResumeButton");
+		MenuKit.Press("BackButton");
+		MenuKit.Press("ResumeButton");
 		Assert.Equal(new[] { "InGameGuiMainRoot" }, Shown());
 		Assert.InRange(moving[0].position.x - frozen[0].x, 0.1f, 2f);
 		LevelKit.StepUntil(() => reach() > streamed);
 
-		Touch("PauseButton");
-		Touch("RestartButton");
+		MenuKit.Press("PauseButton");
+		MenuKit.Press("RestartButton");
 		Assert.Contains("InGameGuiConfirmRoot", Shown());
-		Touch("NoButton");
+		MenuKit.Press("NoButton");
 		Assert.Contains("InGameGuiPauseRoot", Shown());
-		Touch("ExitButton");
+		MenuKit.Press("ExitButton");
 		Assert.False(Asked("GuiWorldMapIce"));
-		Touch("YesButton");
+		MenuKit.Press("YesButton");
 		Assert.True(Asked("GuiWorldMapIce"));
 	}
 
@@ -393,9 +368,9 @@ public class GameplayEndTests : EngineTest
 		Assert.True(freshness.Unlocked);
 		Assert.Equal(98, game.NumCollectibles);
 
-		Touch("PauseButton");
-		Touch("ExitButton");
-		Touch("YesButton");
+		MenuKit.Press("PauseButton");
+		MenuKit.Press("ExitButton");
+		MenuKit.Press("YesButton");
 		Assert.Equal(100, game.NumCollectibles);
 		Assert.True(Asked("GuiWorldMapIce"));
 	}

@@ -143,8 +143,9 @@ public static class MenuKit
 	// Camera of size 5 at 960x640: 64 pixels a unit around the camera's place.
 	public static Vector2 ScreenOf(GameObject go)
 	{
-		Vector3 d = go.transform.position - Camera.mainCamera.transform.position;
-		return new Vector2(480f + 64f * d.x, 320f + 64f * d.y);
+		Camera cam = Camera.mainCamera;
+		Vector3 d = (go.transform.position - cam.transform.position) * (320f / cam.orthographicSize);
+		return new Vector2(480f + d.x, 320f + d.y);
 	}
 
 	// Taps the widget and waits until the screen it leads to has loaded and run its first update.
