@@ -4,7 +4,7 @@ using Xunit;
 public class PhysicsTests : EngineTest
 {
 	[Fact]
-	public void G2_BlockDestroyerDestroysTheBlockWhoseEndEntersIt()
+	public void BlockDestroyerDestroysTheBlockWhoseEndEntersIt()
 	{
 		GameObject destroyer = new GameObject("BlockDestroyer");
 		destroyer.AddComponent<BoxCollider>().isTrigger = true;
@@ -27,7 +27,7 @@ public class PhysicsTests : EngineTest
 	}
 
 	[Fact]
-	public void G2_ShadowSettlesOnTheWalkableFloorBelowItsParent()
+	public void ShadowSettlesOnTheWalkableFloorBelowItsParent()
 	{
 		LevelFSM.currentWorld = new WorldState { name = "Jungle" };
 		GameObject floor = new GameObject("Floor");
@@ -54,7 +54,7 @@ public class PhysicsTests : EngineTest
 	}
 
 	[Fact]
-	public void G2_ThePlayerFallsOntoTheFloorRunsOnItAndAWallStopsIt()
+	public void ThePlayerFallsOntoTheFloorRunsOnItAndAWallStopsIt()
 	{
 		LevelKit.Session();
 		LevelKit.Box("Floor", new Vector3(10f, -0.5f, 0f), new Vector3(40f, 1f, 10f));
