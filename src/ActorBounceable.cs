@@ -1,9 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Enemy that the invincible player knocks away. It moves as the player does when the crowd
-/// catches it: flung along the bounce direction at a speed that fades to 0 over BOUNCING_TIME while
-/// spinning, then falling out of the screen, still spinning.
+/// Enemy that the invincible player knocks away; it flies off as the player does when the crowd
+/// catches it.
 /// </summary>
 public class ActorBounceable : Actor
 {

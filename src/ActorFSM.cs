@@ -26,8 +26,8 @@ public class ActorFSM : Actor
 	}
 
 	/// <summary>
-	/// The old state's onExit already sees the new state as current, and the new state's onEntry
-	/// sees the old one as previous. A state may transition to itself.
+	/// Both are set first: the states' onExit compares GetCurrentState() with the state being
+	/// entered, and their onEntry reads GetPreviousState().
 	/// </summary>
 	protected void stateTransition(ActorState state)
 	{

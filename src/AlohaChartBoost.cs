@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The second interstitial of the Advertisement object, shown from the splash and main menus; like
-/// AlohaRevMob it shows none once the JungleAndDesert shop unlock is bought.
+/// The interstitial of the splash and main menus, the twin of AlohaRevMob on the Advertisement
+/// object.
 /// </summary>
 public class AlohaChartBoost : MonoBehaviour {
 

@@ -8,7 +8,6 @@ namespace UnityEngine
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public bool loop { get; set; }
 	}
 
 	public sealed class AnimationState
@@ -137,8 +136,6 @@ namespace UnityEngine
 				if (!s.enabled)
 					continue;
 				s.time += Time.deltaTime * s.speed;
-				if (s.clip.loop && s.length > 0f)
-					continue;
 				if (s.time >= s.length || s.time < 0f)
 				{
 					s.enabled = false;

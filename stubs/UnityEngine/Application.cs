@@ -7,7 +7,7 @@ namespace UnityEngine
 	{
 		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; }
-		public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
 		public static AsyncOperation LoadLevelAsync(string name) { return Runtime.LoadLevelAsync(name, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Runtime.LoadLevelAsync(name, true); }
 		public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }

@@ -11,25 +11,19 @@ namespace UnityEngine
 
 		private float m_Height = 2f;
 		private float m_Radius = 0.5f;
-		private Vector3 m_Center = Vector3.zero;
 		private float m_StepOffset = 0.3f;
-		private float m_SlopeLimit = 45f;
 		private bool m_IsGrounded;
 		private Vector3 m_Velocity;
-		private CollisionFlags m_CollisionFlags;
 
 		public float height { get { return m_Height; } set { m_Height = value; } }
 		public float radius { get { return m_Radius; } set { m_Radius = value; } }
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public float stepOffset { get { return m_StepOffset; } set { m_StepOffset = value; } }
-		public float slopeLimit { get { return m_SlopeLimit; } set { m_SlopeLimit = value; } }
 		public bool isGrounded { get { return m_IsGrounded; } }
 		public Vector3 velocity { get { return m_Velocity; } }
-		public CollisionFlags collisionFlags { get { return m_CollisionFlags; } }
 
 		internal override void GetLocalBox(out Vector3 c, out Vector3 s)
 		{
-			c = m_Center;
+			c = Vector3.zero;
 			s = new Vector3(m_Radius * 2f, Mathf.Max(m_Height, m_Radius * 2f), m_Radius * 2f);
 		}
 
@@ -65,20 +59,19 @@ namespace UnityEngine
 				boxes.Add(bh.x); boxes.Add(bh.y); boxes.Add(bh.z);
 			}
 
-			Vector3 moveDirection = motion.normalized;
 			List<ControllerColliderHit> hits = new List<ControllerColliderHit>();
 			List<Collider> touched = new List<Collider>();
 			CollisionFlags flags = CollisionFlags.None;
 			float[] moved = new float[3];
 			// As Unity: up, then sideways, then down (a zero vertical move looks down for what it rests on).
 			if (d[1] > 0)
-				flags |= Sweep(1, d[1], lo, hi, moved, solids, boxes, hits, touched, moveDirection);
+				flags |= Sweep(1, d[1], lo, hi, moved, solids, boxes, hits, touched);
 			if (d[0] != 0)
-				flags |= Sweep(0, d[0], lo, hi, moved, solids, boxes, hits, touched, moveDirection);
+				flags |= Sweep(0, d[0], lo, hi, moved, solids, boxes, hits, touched);
 			if (d[2] != 0)
-				flags |= Sweep(2, d[2], lo, hi, moved, solids, boxes, hits, touched, moveDirection);
+				flags |= Sweep(2, d[2], lo, hi, moved, solids, boxes, hits, touched);
 			if (d[1] <= 0)
-				flags |= Sweep(1, d[1], lo, hi, moved, solids, boxes, hits, touched, moveDirection);
+				flags |= Sweep(1, d[1], lo, hi, moved, solids, boxes, hits, touched);
 
 			Vector3 delta = new Vector3(moved[0], moved[1], moved[2]);
 			t.position = start + delta;
@@ -90,7 +83,6 @@ namespace UnityEngine
 				gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
 			}
 
-			m_CollisionFlags = flags;
 			m_IsGrounded = (flags & CollisionFlags.Below) != 0;
 			m_Velocity = Time.deltaTime > 0 ? delta / Time.deltaTime : Vector3.zero;
 			return flags;
@@ -111,7 +103,7 @@ namespace UnityEngine
 		// A solid counts as ahead when the box's middle has not passed its near face, so a box that sank
 		// into it (a collider switched on around it, a platform moving up) is pushed back out.
 		private CollisionFlags Sweep(int axis, float d, float[] lo, float[] hi, float[] moved, List<Collider> solids,
-			List<float> boxes, List<ControllerColliderHit> hits, List<Collider> touched, Vector3 moveDirection)
+			List<float> boxes, List<ControllerColliderHit> hits, List<Collider> touched)
 		{
 			int a1 = (axis + 1) % 3, a2 = (axis + 2) % 3;
 			bool forward = d > 0;
@@ -142,12 +134,9 @@ namespace UnityEngine
 				if (touched.Contains(solids[i]))
 					continue;
 				touched.Add(solids[i]);
-				float[] n = new float[3], p = new float[3];
+				float[] n = new float[3];
 				n[axis] = forward ? -1f : 1f;
-				p[axis] = forward ? hi[axis] : lo[axis];
-				p[a1] = (Mathf.Max(lo[a1], boxes[i * 6 + a1]) + Mathf.Min(hi[a1], boxes[i * 6 + 3 + a1])) * 0.5f;
-				p[a2] = (Mathf.Max(lo[a2], boxes[i * 6 + a2]) + Mathf.Min(hi[a2], boxes[i * 6 + 3 + a2])) * 0.5f;
-				hits.Add(new ControllerColliderHit(solids[i], new Vector3(n[0], n[1], n[2]), new Vector3(p[0], p[1], p[2]), moveDirection));
+				hits.Add(new ControllerColliderHit(solids[i], new Vector3(n[0], n[1], n[2])));
 			}
 			return flags;
 		}

@@ -10,7 +10,6 @@ namespace UnityEngine
 		public static readonly List<string> SocialReports = new List<string>();
 		public static bool EchoLog;
 		public static bool QuitRequested;
-		public static SystemLanguage Language = SystemLanguage.English;
 
 		internal static void AddLog(object message)
 		{
@@ -29,7 +28,6 @@ namespace UnityEngine
 			Log.Clear();
 			SocialReports.Clear();
 			Random.seed = 0;
-			Language = SystemLanguage.English;
 			Screen.w = 960;
 			Screen.h = 640;
 			AudioListener.volume = 1f;
@@ -80,13 +78,6 @@ namespace UnityEngine
 		{
 			Input.next.keysDown.Add(key);
 			Input.afterNext.keysUp.Add(key);
-		}
-
-		public static void SetButton(string name, bool down, bool held, bool up)
-		{
-			if (down) Input.next.buttonsDown.Add(name);
-			if (held) Input.next.buttonsHeld.Add(name);
-			if (up) Input.next.buttonsUp.Add(name);
 		}
 
 		public static void Shutdown()

@@ -5,11 +5,11 @@ namespace UnityEngine
 {
 	public enum Space { World, Self }
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum KeyCode { None = 0, Escape = 27 }
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-	public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
+	public enum KeyCode { Escape = 27 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
+	public enum FullScreenMovieControlMode { CancelOnInput, Hidden }
+	public enum FullScreenMovieScalingMode { AspectFit, AspectFill }
 	public enum SystemLanguage { Chinese, English, French, German, Italian, Japanese, Korean, Russian, Spanish, Thai, Unknown }
 
 	[AttributeUsage(AttributeTargets.Class)]

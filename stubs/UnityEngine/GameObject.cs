@@ -14,8 +14,6 @@ namespace UnityEngine
 		string goName;
 		string goTag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name)
 		{
 			goName = name;

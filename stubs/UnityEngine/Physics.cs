@@ -65,7 +65,6 @@ namespace UnityEngine
 				hit.point = origin + dir * enter;
 				hit.normal = new Vector3(n[0], n[1], n[2]);
 				hit.distance = enter;
-				hit.collider = c;
 				hits.Add(hit);
 			}
 			hits.Sort((x, y) => x.distance.CompareTo(y.distance));
@@ -101,7 +100,6 @@ namespace UnityEngine
 			return visible.Contains(r);
 		}
 
-		// A world box from a local box (center, size) through the transform's position, rotation and lossy scale.
 		internal static Bounds ToWorld(Transform t, Vector3 c, Vector3 s, bool upright)
 		{
 			Vector3 scale = t.lossyScale;

@@ -32,9 +32,7 @@ namespace UnityEngine
 				if (p.Length != 3)
 					continue;
 				string key = Unescape(p[0]), val = Unescape(p[2]);
-				if (p[1] == "i")
-					values[key] = int.Parse(val, CultureInfo.InvariantCulture);
-				else if (p[1] == "f")
+				if (p[1] == "f")
 					values[key] = float.Parse(val, CultureInfo.InvariantCulture);
 				else
 					values[key] = val;
@@ -71,7 +69,7 @@ namespace UnityEngine
 			StringBuilder b = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Values)
 			{
-				string kind = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
+				string kind = kv.Value is float ? "f" : "s";
 				string val = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				b.Append(Escape(kv.Key)).Append('\t').Append(kind).Append('\t').Append(Escape(val)).Append('\n');
 			}
@@ -84,16 +82,9 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out v) && v is T ? (T)v : defaultValue;
 		}
 
-		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static int GetInt(string key) { return Get(key, 0); }
-		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, ""); }
 		public static void SetString(string key, string value) { Values[key] = value; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 	}
 }

@@ -79,8 +79,7 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool enabled = true;
-		internal int emitted;
-		public void Emit() { emitted++; }
+		public void Emit() { }
 	}
 
 	public class Shader : Object
@@ -90,12 +89,11 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
 		Material() { }
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; name = source.name; }
+		public Material(Shader shader) { name = shader != null ? shader.name : ""; }
+		public Material(Material source) { color = source.color; mainTexture = source.mainTexture; name = source.name; }
 	}
 
 	public class Texture : Object { }
@@ -103,8 +101,7 @@ namespace UnityEngine
 
 	public class RenderTexture : Texture
 	{
-		public readonly int width, height, depth;
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
+		public RenderTexture(int width, int height, int depth) { }
 	}
 
 	public sealed class Mesh : Object

@@ -12,7 +12,7 @@ namespace UnityEngine
 		internal Vector3 m_Velocity;
 
 		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
-		public Vector3 centerOfMass { get { return m_CenterOfMass; } set { m_CenterOfMass = value; } }
+		public Vector3 centerOfMass { get { return m_CenterOfMass; } }
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position)
 		{
