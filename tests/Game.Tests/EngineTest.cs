@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 public abstract class EngineTest : IDisposable
 {
@@ -11,8 +12,11 @@ public abstract class EngineTest : IDisposable
 			manager.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 	}
 
+	// The engine logs an exception thrown inside a message and goes on, as Unity does; a test fails on it.
 	public void Dispose()
 	{
+		string[] log = EngineHost.Log.ToArray();
 		EngineHost.Reset();
+		Assert.DoesNotContain(log, line => line.Contains("Exception:"));
 	}
 }

@@ -12,41 +12,6 @@ public class ServiceTests : EngineTest
 		return AlohaFSM.gameState;
 	}
 
-	static GameObject Obj(string name, GameObject parent)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.parent = parent.transform;
-		return go;
-	}
-
-	static GameObject Sprite(string name, GameObject parent)
-	{
-		GameObject go = Obj(name, parent);
-		go.AddComponent<MeshRenderer>();
-		go.AddComponent<ForgeSprite>();
-		return go;
-	}
-
-	static void Button(string name, GameObject parent)
-	{
-		GameObject go = Sprite(name, parent);
-		go.AddComponent<BoxCollider>();
-		go.AddComponent<ForgeTwoStateButton>();
-	}
-
-	// The app as the host starts it, with the splash screen's scene.
-	static void StartApp()
-	{
-		EngineHost.RegisterScene("GuiSplash", () => {
-			GameObject gui = Obj("GuiElement", Obj("Background", Obj("GuiSplashRoot", null)));
-			Button("StartButton", gui);
-			Sprite("ButtonAnimation", gui).AddComponent<ForgeAnimation2d>();
-		});
-		new GameObject("AlohaFSM").AddComponent<AlohaFSM>();
-		EngineHost.Step(5);
-	}
-
 	[Fact]
 	public void S3_ALanguageWithoutADatabaseReadsEnglishAndAnUnknownIdShowsThePlaceholder()
 	{
@@ -58,7 +23,7 @@ public class ServiceTests : EngineTest
 		Assert.Equal("Jungle", ForgeTextManager.GetText(103));
 
 		EngineHost.PlaceResource("Common/Texts/Euro_ext/materials/font", new Material(Shader.Find("font")));
-		GameObject label = Obj("Label", null);
+		GameObject label = MenuKit.Obj("Label", null);
 		label.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("font"));
 		label.AddComponent<CCText>();
 		label.AddComponent<ForgeText>()._textId = 9999;
@@ -137,7 +102,7 @@ public class ServiceTests : EngineTest
 		ForgeAnimationManager.LoadLibrary(jungle);
 		ForgeAnimationManager.UnloadLibrary(jungle);
 
-		GameObject totem = Sprite("Totem", null);
+		GameObject totem = MenuKit.Obj("Totem", null).With<MeshRenderer>().With<ForgeSprite>();
 		ForgeSprite sprite = totem.GetComponent<ForgeSprite>();
 		ForgeAnimation2d animation = totem.AddComponent<ForgeAnimation2d>();
 		animation.PlayAnimation("totem_atk", false);
@@ -193,7 +158,8 @@ public class ServiceTests : EngineTest
 	public void S8_InterstitialsAreAskedForOnlyWhileTheGameIsUnbought()
 	{
 		int shown = StartAppWrapper.showAdRequests;
-		StartApp();
+		MenuKit.App("SplashMenu", "GuiSplash");
+		EngineHost.Step(4);
 		Assert.Contains("SplashMenu -> OnInit (request ChartBoost Ad)", EngineHost.Log);
 		Assert.Equal(shown + 1, StartAppWrapper.showAdRequests);
 		// As the pause and level-clear screens do on their init.
@@ -205,7 +171,8 @@ public class ServiceTests : EngineTest
 		EngineHost.Reset(keepPrefs: true);
 		shown = StartAppWrapper.showAdRequests;
 		int loaded = StartAppWrapper.loadAdRequests;
-		StartApp();
+		MenuKit.App("SplashMenu", "GuiSplash");
+		EngineHost.Step(4);
 		AlohaFSM.advRevMob.ShowInterstitial();
 		Assert.Contains("SplashMenu -> OnInit (request ChartBoost Ad)", EngineHost.Log);
 		Assert.Equal(shown, StartAppWrapper.showAdRequests);
@@ -219,12 +186,11 @@ public class ServiceTests : EngineTest
 		LevelKit.Spawn("Common/Actors/GameCamera");
 		MovieState movie = AlohaFSM.gameState.GetMovie("intermezzo1_DEF.mp4");
 		Assert.False(movie.Unlocked);
-		EngineHost.RegisterScene("InGameGuiIntro", () => {
-			GameObject root = Obj("InGameGuiIntroRoot", null);
-			Button("SkipButton", root);
-			Obj("TapToStart", root);
-			Sprite("FadeIn", root).AddComponent<FadeOutManager>();
-		});
+		EngineHost.RegisterScene("InGameGuiIntro", MenuKit.Scene("InGameGuiIntroRoot", root => {
+			MenuKit.Button("SkipButton", root, 0f, 0f);
+			MenuKit.Obj("TapToStart", root);
+			MenuKit.Obj("FadeIn", root).With<MeshRenderer>().With<ForgeSprite>().With<FadeOutManager>();
+		}));
 		AppFsmTests.TestFsm fsm = new GameObject("App").AddComponent<AppFsmTests.TestFsm>();
 		EngineHost.Step();
 		StateGroup level = new StateGroup("LevelFSM");
