@@ -290,7 +290,7 @@ public class GameplayEndTests : EngineTest
 		Assert.InRange(moving[0].position.x - frozen[0].x, 0.1f, 2f);
 		LevelKit.StepUntil(() => reach() > streamed);
 
-		MenuKit.Press("PauseButton");
+		MenuKit.Back();
 		MenuKit.Press("RestartButton");
 		Assert.Contains("InGameGuiConfirmRoot", Shown());
 		MenuKit.Press("NoButton");
