@@ -179,6 +179,7 @@ public class MenuFlowTests : EngineTest
 		ice.levels[0].SetStarFound(0, true);
 		ice.levels[0].SetStarFound(2, true);
 		ice.levels[1].SetStarFound(1, true);
+		AlohaFSM.gameState.worlds[1].Locked = false;
 		EngineHost.Step(6);
 		Assert.Equal("3/15", Shows("IceSign/StarNumber"));
 		Assert.True(Lit("IceSign/Star"));

@@ -19,6 +19,7 @@ public class ServiceTests : EngineTest
 		Assert.Equal("Common/Texts/Euro_cyril/", ForgeTextManager.GetLocalizedFontPath());
 		Assert.Equal("Jungle", ForgeTextManager.GetText(103));
 		ForgeTextManager.ChangeLanguage(SystemLanguage.Unknown);
+		Assert.Contains("Attempt to select language = 'Unknown', used language = 'English'", EngineHost.Log);
 		Assert.Equal("Common/Texts/Euro_ext/", ForgeTextManager.GetLocalizedFontPath());
 		Assert.Equal("Jungle", ForgeTextManager.GetText(103));
 
