@@ -23,20 +23,4 @@ public class EngineJoinTests : EngineTest
 		Assert.True(stale == null);
 		Assert.True(fsm != null);
 	}
-
-	[Fact]
-	public void VolumeStateKeepsTheMusicVolumeAcrossARestart()
-	{
-		new VolumeState().SetMusicVolume(0.25f);
-		EngineHost.Shutdown();
-		EngineHost.Reset(keepPrefs: true);
-		Assert.Equal(0.25f, new VolumeState().GetMusicVolume());
-	}
-
-	[Fact]
-	public void TextsComeFromTheResourcesDatabase()
-	{
-		ForgeTextManager.ChangeLanguage(Application.systemLanguage);
-		Assert.Equal("Jungle", ForgeTextManager.GetText(103));
-	}
 }

@@ -1,15 +1,41 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
 public abstract class EngineTest : IDisposable
 {
+	static Dictionary<FieldInfo, object> freshStatics;
+
 	protected EngineTest()
 	{
 		EngineHost.Reset();
-		foreach (Type manager in new[] { typeof(ForgeTextManager), typeof(ForgeTextureManager), typeof(ForgeAnimationManager) })
-			manager.GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		ResetGameStatics();
+	}
+
+	// The game's statics are read once, before any test has run the game, and each test starts from those
+	// values, with its own copy of each collection.
+	static void ResetGameStatics()
+	{
+		if (freshStatics == null) {
+			freshStatics = new Dictionary<FieldInfo, object>();
+			foreach (Type type in typeof(AlohaFSM).Assembly.GetTypes())
+				if (!type.IsDefined(typeof(CompilerGeneratedAttribute), false) && !type.ContainsGenericParameters)
+					foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly))
+						if (!field.IsLiteral && !field.IsInitOnly)
+							freshStatics[field] = field.GetValue(null);
+		}
+		foreach (KeyValuePair<FieldInfo, object> fresh in freshStatics) {
+			object value = fresh.Value;
+			if (value is Array)
+				value = ((Array)value).Clone();
+			else if (value is ICollection)
+				value = Activator.CreateInstance(value.GetType(), value);
+			fresh.Key.SetValue(null, value);
+		}
 	}
 
 	// The engine logs an exception thrown inside a message and goes on, as Unity does; a test fails on it.
