@@ -94,7 +94,7 @@ public class GameplayEndTests : EngineTest
 	}
 
 	// The app entering the level (LevelKit's plain blocks) up to its loading screen.
-	static void Enter(string level)
+	internal static void Enter(string level)
 	{
 		LevelKit.PlacePlayer();
 		LevelKit.Scenes(level, 12);
@@ -126,7 +126,7 @@ public class GameplayEndTests : EngineTest
 	}
 
 	// The end of the level dx ahead: the fridge drops 7 units on and the player runs into it.
-	static void End(float dx)
+	internal static void End(float dx)
 	{
 		EndLevelTrigger end = Ahead<EndLevelTrigger>(ActorId.END_LEVEL, dx, 1f, true);
 		end.fridgeTriggerLocator = Obj("FridgeTrigger", end.gameObject, 2f).transform;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AppFSM;
 using StartApp;
 using UnityEngine;
 using Xunit;
@@ -180,36 +179,31 @@ public class ServiceTests : EngineTest
 		Assert.Equal(loaded, StartAppWrapper.loadAdRequests);
 	}
 
+	// Each level is entered from the world map through LevelFSM, then the app quits and starts again on its saved prefs.
 	[Fact]
-	public void S9_AnIntroMovieNeverPlayedPlaysOnceAndIsThenUnlocked()
+	public void S9_TheIntroAndTheFinalSceneMoviesPlayOnceFromTheirLevelsAndAreThenUnlocked()
 	{
-		LoadGameState();
-		LevelKit.Spawn("Common/Actors/GameCamera");
-		MovieState movie = AlohaFSM.gameState.GetMovie("intermezzo1_DEF.mp4");
-		Assert.False(movie.Unlocked);
-		EngineHost.RegisterScene("InGameGuiIntro", MenuKit.Scene("InGameGuiIntroRoot", root => {
-			MenuKit.Button("SkipButton", root, 0f, 0f);
-			MenuKit.Obj("TapToStart", root);
-			MenuKit.Obj("FadeIn", root).With<MeshRenderer>().With<ForgeSprite>().With<FadeOutManager>();
-		}));
-		AppFsmTests.TestFsm fsm = new GameObject("App").AddComponent<AppFsmTests.TestFsm>();
-		EngineHost.Step();
-		StateGroup level = new StateGroup("LevelFSM");
-		level.AddState(new LevelIntro("LevelIntro"));
 		for (int run = 0; run < 2; run++)
 		{
-			// As InitLevel does before the intro.
-			LevelFSM.playMovieBeforeIntro = ((LevelState)AlohaFSM.gameState.GetLevel("Jungle_01")).introMovie;
-			if (run == 0)
-				fsm.Add(level);
-			else
-				level.AddTransition(new Transition("LevelIntro", "LevelIntro", TransitionType.TAILCALL));
-			EngineHost.Step(4);
-			Assert.Null(LevelFSM.playMovieBeforeIntro);
+			LevelKit.Enter("Jungle_01");
+			Assert.Equal(run == 1, AlohaFSM.gameState.GetMovie(AppSettings.MOVIE_1B).Unlocked);
+			EngineHost.Tap(new Vector2(480f, 320f));
+			LevelKit.StepUntil(() => GameObject.Find("InGameGuiIntroRoot") != null);
+			Assert.Equal(1 - run, EngineHost.Log.FindAll(l => l.Contains(AppSettings.MOVIE_1A)).Count);
+			Assert.True(AlohaFSM.gameState.GetMovie(AppSettings.MOVIE_1A).Unlocked);
+			EngineHost.Shutdown();
+			EngineHost.Reset(keepPrefs: true);
+
+			GameplayEndTests.Enter("Desert_05");
+			EngineHost.PlaceResource("Worlds/Desert/Actors/Fridge", Resources.Load("Worlds/Antarctic/Actors/Fridge"));
+			LevelKit.Begin();
+			GameplayEndTests.End(15f);
+			LevelKit.StepUntil(() => MenuKit.Asked("GuiLevelClearDesert"), 900);
+			Assert.Equal(1 - run, EngineHost.Log.FindAll(l => l.Contains(AppSettings.MOVIE_1B)).Count);
+			Assert.True(AlohaFSM.gameState.GetMovie(AppSettings.MOVIE_1B).Unlocked);
+			EngineHost.Shutdown();
+			EngineHost.Reset(keepPrefs: true);
 		}
-		Assert.Single(EngineHost.Log, l => l.Contains("intermezzo1_DEF.mp4"));
-		Assert.True(movie.Unlocked);
-		Assert.False(movie.NeverPlayed);
 	}
 
 	[Fact]
