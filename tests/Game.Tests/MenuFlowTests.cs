@@ -87,7 +87,6 @@ public class MenuFlowTests : EngineTest
 		foreach (string n in new[] { "LevelNameText", "EndlessNameText", "BestText", "BestLabel", "BestTextEndless", "BestLabelEndless", "DistText", "DistLabel", "UnlockText", "UnlockLevelText", "UnlockBonusText" })
 			Label(n, status);
 		GameObject map = Obj("WorldMap", bg);
-		Obj("Tracks", map);
 		for (int i = 0; i < 5; i++)
 		{
 			GameObject level = Marker("Antarctic_0" + (i + 1), map, -5f + 2f * i, 0f);
@@ -98,7 +97,10 @@ public class MenuFlowTests : EngineTest
 				Obj("NotFoundStar", star);
 			}
 			// After its stars and before the map: each Start reads what the earlier one set up.
-			level.AddComponent<LevelSelector>().levelName = level.name;
+			LevelSelector selector = level.AddComponent<LevelSelector>();
+			selector.levelName = level.name;
+			selector.nextLevel = i < 4 ? "Antarctic_0" + (i + 2) : "";
+			selector.bonus = "Antarctic_Bonus_0" + (i + 1);
 			Marker("Antarctic_Bonus_0" + (i + 1), map, -5f + 2f * i, 2f).AddComponent<BonusLevelSelector>().levelName = "Antarctic_Bonus_0" + (i + 1);
 		}
 		Marker("Antarctic_Endless", map, 5f, -2f).With<Animation>().AddComponent<EndlessLevelSelector>().levelName = "Antarctic_Endless";
@@ -111,6 +113,11 @@ public class MenuFlowTests : EngineTest
 	static void OpenMap(string level)
 	{
 		EngineHost.RegisterScene("GuiWorldMapIce", Scene("GuiWorldMapRoot", WorldMapIce));
+		EngineHost.PlaceResource("Common/Gui/Aloha/WorldMap/Tracks", new GameObject("Tracks"));
+		EngineHost.PlaceResource("Common/Gui/Aloha/WorldMap/Track", new GameObject("Track"));
+		GameObject bar = new GameObject("TrackBar").With<ForgeSprite>();
+		bar.GetComponent<ForgeSprite>()._size = new Vector2(40f, 8f);
+		EngineHost.PlaceResource("Common/Gui/Aloha/WorldMap/TrackBar", bar);
 		App("LevelSelectorAntarctic");
 		LevelFSM.currentWorld = AlohaFSM.gameState.worlds[0];
 		LevelFSM.currentLevel = AlohaFSM.gameState.GetLevel(level);
@@ -225,6 +232,11 @@ public class MenuFlowTests : EngineTest
 		EngineHost.Step(6);
 		Transform marker = GameObject.Find("PlayerLocator").transform;
 		Assert.Equal(GameObject.Find("Antarctic_01").transform.position, marker.position);
+		Transform tracks = GameObject.Find("WorldMap/Tracks").transform;
+		Assert.Equal(9, tracks.childCount);
+		Transform track = tracks.Find("Antarctic_01__Antarctic_Bonus_01");
+		Assert.Equal(new Vector3(-5f, 1f, 0f), track.localPosition);
+		Assert.Equal(3, track.childCount);
 
 		Press("Antarctic_03/UnlockedButton");
 		Assert.Same(ice.levels[2], LevelFSM.currentLevel);
