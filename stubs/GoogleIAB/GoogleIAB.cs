@@ -1,11 +1,12 @@
 // Stands in for the Google Play in-app billing plugin's calls (GoogleIAB). No store is here and
 // nothing is paid: init answers billing supported, queryInventory answers the products asked for,
-// each at StandInPrice, with no purchases, and purchaseProduct answers failed. Answers come as the
-// events of GoogleIABManager, in a later frame, as the store's do.
+// each at StandInPrice, with the purchases it answered as succeeded (none unless a test set one),
+// and purchaseProduct answers failed. Answers come as the events of GoogleIABManager, in a later
+// frame, as the store's do.
 //
 // TEST-ONLY: GoogleIAB.SucceedNextPurchase() makes the next purchaseProduct answer succeeded. Only
 // tests call it; nothing in the game or the host does, and no start or setting sets it. It is
-// forgotten at EngineHost.Reset.
+// forgotten at EngineHost.Reset, and so are the purchases it let succeed.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,7 +22,7 @@ public static class GoogleIAB
 
 	public static void queryInventory(string[] skus)
 	{
-		Debug.Log("[GoogleIAB stand-in] queryInventory: " + skus.Length + " products, no purchases");
+		Debug.Log("[GoogleIAB stand-in] queryInventory: " + skus.Length + " products");
 		List<GoogleSkuInfo> products = new List<GoogleSkuInfo>();
 		foreach (string sku in skus)
 		{
@@ -30,7 +31,7 @@ public static class GoogleIAB
 			info.price = StandInPrice;
 			products.Add(info);
 		}
-		GoogleIABManager.AnswerInventory(new List<GooglePurchase>(), products);
+		GoogleIABManager.AnswerInventory(products);
 	}
 
 	public static void purchaseProduct(string sku)

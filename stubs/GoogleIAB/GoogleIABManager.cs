@@ -28,6 +28,7 @@ public class GoogleIABManager : MonoBehaviour
 
 	private List<Answer> answers = new List<Answer>();
 	private bool nextPurchaseSucceeds;
+	private List<GooglePurchase> purchases = new List<GooglePurchase>();
 
 	private static GoogleIABManager Get()
 	{
@@ -75,13 +76,15 @@ public class GoogleIABManager : MonoBehaviour
 		Queue(() => { billingSupportedEvent = Live(billingSupportedEvent); if (billingSupportedEvent != null) billingSupportedEvent(); });
 	}
 
-	internal static void AnswerInventory(List<GooglePurchase> purchases, List<GoogleSkuInfo> products)
+	internal static void AnswerInventory(List<GoogleSkuInfo> products)
 	{
+		List<GooglePurchase> purchases = new List<GooglePurchase>(Get().purchases);
 		Queue(() => { queryInventorySucceededEvent = Live(queryInventorySucceededEvent); if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(purchases, products); });
 	}
 
 	internal static void AnswerPurchaseSucceeded(GooglePurchase purchase)
 	{
+		Get().purchases.Add(purchase);
 		Queue(() => { purchaseSucceededEvent = Live(purchaseSucceededEvent); if (purchaseSucceededEvent != null) purchaseSucceededEvent(purchase); });
 	}
 

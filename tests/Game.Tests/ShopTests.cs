@@ -33,10 +33,10 @@ public class ShopTests : EngineTest
 	}
 
 	[Fact]
-	public void M10_AnUnpaidPurchaseFailsAndOnlyATestSetSuccessCredits()
+	public void M10_AnUnpaidPurchaseFailsOnlyATestSetSuccessCreditsAndRestoreKeepsWhatWasBought()
 	{
 		EngineHost.RegisterScene("GuiShop", Scene("GuiShopRoot", Shop));
-		App("ShopMenu");
+		App("ShopMenu", "GuiMainmenu");
 		EngineHost.Step(10);
 		ShopState shop = AlohaFSM.gameState.shop;
 		Assert.True(MenuFSM.shopMenu.InputActive);
@@ -59,6 +59,13 @@ public class ShopTests : EngineTest
 		Press("GuiShopRoot/Background/SlidingRoot/Item5/BuyButton");
 		Assert.Equal(4, shop.Revive);
 		Assert.Equal("x4", Shown("SlidingRoot/Item5/Number/NumberText"));
+
+		Back();
+		Press("GuiElement_moregames/MoreGamesButton");
+		EngineHost.Step(10);
+		Press("GuiShopRoot/Background/SlidingRoot/RestoreButton");
+		Assert.True(shop.JungleAndDesert);
+		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_BOUGHT), Shown("SlidingRoot/Item1/BuyButton/ButtonText"));
 	}
 
 	[Fact]
