@@ -1251,7 +1251,7 @@ public class AlohaPlayer : ActorFSM
 						player.transform.position = respawnPos;
 						player.reset ();
 						AlohaFSM.gameCamera.onRespawn ();
-						// A zero Move updates the controller's contacts at the new position before
+						// A zero Move senses no contact: the controller reads as not grounded until
 						// the first real frame.
 						player.controller.Move (Vector3.zero);
 						GameObject[] resetOnRespawnObjects = LevelFSM.resetOnRespawnList.ToArray ();
@@ -1615,7 +1615,7 @@ public class AlohaPlayer : ActorFSM
 				Vector3 auxPosition = player.hangLocators.locators [0].position;
 				auxPosition.z = player.playerZ;
 				player.transform.position = auxPosition;
-				// The zero Move snaps controller contacts to the teleported position.
+				// The zero Move senses no contact: the controller reads as not grounded.
 				player.controller.Move(Vector3.zero);
 				state = HangingState.HANGING;
 				LevelFSM.ingameGuiState.SetJumpButtonActive(true);

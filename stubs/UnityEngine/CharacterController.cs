@@ -63,14 +63,15 @@ namespace UnityEngine
 			List<Collider> touched = new List<Collider>();
 			CollisionFlags flags = CollisionFlags.None;
 			float[] moved = new float[3];
-			// As Unity: up, then sideways, then down (a zero vertical move looks down for what it rests on).
+			// As Unity: up, then sideways, then down (a zero vertical move looks down for what it rests on,
+			// a zero move touches nothing).
 			if (d[1] > 0)
 				flags |= Sweep(1, d[1], lo, hi, moved, solids, boxes, hits, touched);
 			if (d[0] != 0)
 				flags |= Sweep(0, d[0], lo, hi, moved, solids, boxes, hits, touched);
 			if (d[2] != 0)
 				flags |= Sweep(2, d[2], lo, hi, moved, solids, boxes, hits, touched);
-			if (d[1] <= 0)
+			if (d[1] < 0 || d[1] == 0 && (d[0] != 0 || d[2] != 0))
 				flags |= Sweep(1, d[1], lo, hi, moved, solids, boxes, hits, touched);
 
 			Vector3 delta = new Vector3(moved[0], moved[1], moved[2]);

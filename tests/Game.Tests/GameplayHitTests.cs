@@ -262,7 +262,7 @@ public class GameplayHitTests : EngineTest
 		int fellAt = Time.frameCount;
 		LevelKit.StepUntil(() => player.transform.position.x < 3f);
 		Assert.True(Time.frameCount - fellAt >= 90);
-		Assert.Equal(new Vector3(2f, 0.6f, 0f), player.transform.position);
+		Assert.Equal(death.respawnPoint.position, player.transform.position);
 		Assert.Same(running, player.GetCurrentState());
 
 		LevelKit.StepUntil(() => player.GetHeartCount() == 0);

@@ -132,15 +132,12 @@ public class GameplayStartTests : EngineTest
 		Assert.Equal(2.1f, p.position.y, 1);
 	}
 
-	[Fact]
-	public void G5_SwitchingOnASpecialMovePlatformPicksItsPenguinScoresPerfectAndPerformsTheMove()
+	// A special move a little ahead: the lights and effects its trigger spawns, its platform at x + 5
+	// and its trigger's zone from x - 2 to x + 8, ending at x + 16.
+	static T SpecialMove<T>(ActorId id, float x, string particles, params string[] fx) where T : SpecialMoveTrigger
 	{
-		AlohaPlayer player = LevelKit.Play();
-		ActorState running = player.GetCurrentState();
-		Transform p = player.transform;
-		float a = p.position.x + 20f;
-		foreach (string fx in new[] { "shine_special art", "star_specialmove art 2", "explosion_special_matto art" })
-			EngineHost.PlaceResource("Worlds/Antarctic/Particles/" + fx, new GameObject(fx));
+		foreach (string f in fx)
+			EngineHost.PlaceResource(particles + f, new GameObject(f));
 		foreach (string light in new[] { "SMLightBeam", "SMLightBase" }) {
 			GameObject go = new GameObject(light);
 			go.AddComponent<MeshRenderer>();
@@ -151,20 +148,31 @@ public class GameplayStartTests : EngineTest
 			EngineHost.PlaceResource("Common/Actors/SpecialMoves/" + light, go);
 		}
 		GameObject move = new GameObject("SpecialMove"), platform = LevelKit.Child(move, "actionPlatform");
-		platform.transform.position = new Vector3(a + 5f, 0f, 0f);
+		platform.transform.position = new Vector3(x + 5f, 0f, 0f);
 		CapsuleCollider radius = platform.AddComponent<CapsuleCollider>();
 		radius.radius = 1.5f;
 		radius.isTrigger = true;
 		foreach (string place in new[] { "emitterPlaceholder", "lightBeamPlaceholder", "LightBasePlaceholder", "perfectEmitterPlaceholder", "dustEmitterPlaceholder" })
 			LevelKit.Child(platform, place);
-		Column column = LevelKit.Box("Column", new Vector3(a + 11f, 1f, 0f), new Vector3(1f, 2f, 10f), false, move.transform).AddComponent<Column>();
-		column.id = ActorId.COLUMN;
-		column.fragments = new Transform[0];
-		BoneheadSMT zone = LevelKit.Box("Zone", new Vector3(a + 3f, 1f, 0f), new Vector3(10f, 2f, 10f), true, move.transform).AddComponent<BoneheadSMT>();
-		zone.id = ActorId.BONEHEAD_SPECIAL_MOVE;
+		T zone = LevelKit.Box("Zone", new Vector3(x + 3f, 1f, 0f), new Vector3(10f, 2f, 10f), true, move.transform).AddComponent<T>();
+		zone.id = id;
 		zone.actionPlatform = platform.transform;
 		zone.endPoint = LevelKit.Child(move, "End").transform;
-		zone.endPoint.position = new Vector3(a + 16f, 0f, 0f);
+		zone.endPoint.position = new Vector3(x + 16f, 0f, 0f);
+		return zone;
+	}
+
+	[Fact]
+	public void G5_SwitchingOnASpecialMovePlatformPicksItsPenguinScoresPerfectAndPerformsTheMove()
+	{
+		AlohaPlayer player = LevelKit.Play();
+		ActorState running = player.GetCurrentState();
+		Transform p = player.transform;
+		float a = p.position.x + 20f;
+		BoneheadSMT zone = SpecialMove<BoneheadSMT>(ActorId.BONEHEAD_SPECIAL_MOVE, a, "Worlds/Antarctic/Particles/", "shine_special art", "star_specialmove art 2", "explosion_special_matto art");
+		Column column = LevelKit.Box("Column", new Vector3(a + 11f, 1f, 0f), new Vector3(1f, 2f, 10f), false, zone.transform.parent).AddComponent<Column>();
+		column.id = ActorId.COLUMN;
+		column.fragments = new Transform[0];
 		zone.column = column.transform;
 
 		Assert.NotEqual(PenguinId.BONEHEAD, player.GetPenguinId());
@@ -180,5 +188,31 @@ public class GameplayStartTests : EngineTest
 		LevelKit.StepUntil(() => player.GetCurrentState() == running);
 		Assert.True(p.position.x > a + 16f);
 		Assert.False(column.collider.enabled);
+
+		// The athlete, in a desert, winds up on its platform and leaps a wall to the end.
+		EngineHost.Reset();
+		player = LevelKit.Play("Desert_01");
+		running = player.GetCurrentState();
+		p = player.transform;
+		a = p.position.x + 20f;
+		AthleteSMT leap = SpecialMove<AthleteSMT>(ActorId.ATHLETE_SPECIAL_MOVE, a, "Worlds/Desert/particles/", "shine_special des", "star_specialmove des 2");
+		leap.heightPoint = LevelKit.Child(leap.gameObject, "Height").transform;
+		leap.heightPoint.localPosition = new Vector3(0f, 0f, 4f);
+		LevelKit.Box("Wall", new Vector3(a + 11f, 1.5f, 0f), new Vector3(1f, 3f, 10f));
+
+		LevelKit.StepUntil(() => p.position.x > a + 4f);
+		EngineHost.Tap(new Vector2(240f, 160f));
+		EngineHost.Step();
+		Assert.Equal(PenguinId.ATHLETE, player.GetPenguinId());
+		Assert.Equal(AppSettings.SM_PERFECT_POINTS, player.GetNumPoints());
+		LevelKit.StepUntil(() => player.GetCurrentState() != running);
+		Assert.Equal("AthleteSpecialMove", player.GetCurrentState().GetType().Name);
+		float x = p.position.x;
+		EngineHost.Step(5);
+		Assert.Equal(x, p.position.x);
+		LevelKit.StepUntil(() => p.position.y > 3.5f);
+		LevelKit.StepUntil(() => player.GetCurrentState() == running);
+		Assert.InRange(p.position.x, a + 15f, a + 17f);
+		Assert.Equal(0.6f, p.position.y, 2);
 	}
 }

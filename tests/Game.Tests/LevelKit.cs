@@ -185,13 +185,14 @@ public static class LevelKit
 	}
 
 	// A 10-unit floor piece, an asset as the level's block prefabs are: its start and end locators
-	// (the end is what the BlockDestroyer catches) and a spawn point.
+	// (the end is what the BlockDestroyer catches) and a spawn point, as the level's, just above the floor.
 	public static GameObject Block(string name)
 	{
 		GameObject block = new GameObject(name);
 		Block b = block.AddComponent<Block>();
 		b.startLocator = Child(block, "Start").transform;
 		b.spawnPoint = Child(block, "SpawnPoint").transform;
+		b.spawnPoint.localPosition = new Vector3(0f, 0.61f, 0f);
 		b.endLocator = Box("End", new Vector3(10f, 0f, 0f), Vector3.one, true, block.transform).transform;
 		b.endLocator.tag = "BlockEnd";
 		Box("Floor", new Vector3(5f, -0.5f, 0f), new Vector3(10f, 1f, 10f), false, block.transform).layer = LayerMask.NameToLayer("WalkableLayer");
