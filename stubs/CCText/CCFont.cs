@@ -6,7 +6,4 @@ public class CCFont : Object
 {
 	public const float BlankAdvance = 0.5f;
 	public const float BlankLineHeight = 1f;
-
-	public float advance = BlankAdvance;
-	public float lineHeight = BlankLineHeight;
 }

@@ -1,8 +1,8 @@
 // Stands in for the CCText text-mesh library's text component (CCText). It lays the text out with
-// the blank metrics of its CCFont (no font: CCFont's blank ones): lines start at y = 0 and go down,
-// words wrap at Width, '\n' breaks a line. Each character above ' ' gets one quad of four vertices
-// (top left, top right, bottom left, bottom right), coloured Color; then every CCTextModifier on the
-// object runs. Setting Text, Color, Width or Font lays it out again at once.
+// CCFont's blank metrics: lines start at y = 0 and go down, words wrap at Width, '\n' breaks a line.
+// Each character above ' ' gets one quad of four vertices (top left, top right, bottom left, bottom
+// right), coloured Color; then every CCTextModifier on the object runs. Setting Text, Color, Width or
+// Font lays it out again at once.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -91,8 +91,8 @@ public class CCText : MonoBehaviour
 	public void UpdateText()
 	{
 		string s = text == null ? "" : text;
-		float advance = font != null ? font.advance : CCFont.BlankAdvance;
-		float lineHeight = font != null ? font.lineHeight : CCFont.BlankLineHeight;
+		float advance = CCFont.BlankAdvance;
+		float lineHeight = CCFont.BlankLineHeight;
 
 		List<Vector3> verts = new List<Vector3>();
 		float x = 0f;
@@ -131,24 +131,8 @@ public class CCText : MonoBehaviour
 
 		textVertices = verts.ToArray();
 		textColors = new Color[textVertices.Length];
-		int[] triangles = new int[textVertices.Length / 4 * 6];
-		Vector2[] uv = new Vector2[textVertices.Length];
 		min = Vector3.zero;
 		max = Vector3.zero;
-		for (int q = 0; q < textVertices.Length / 4; q++)
-		{
-			int v = q * 4;
-			triangles[q * 6] = v;
-			triangles[q * 6 + 1] = v + 1;
-			triangles[q * 6 + 2] = v + 2;
-			triangles[q * 6 + 3] = v + 2;
-			triangles[q * 6 + 4] = v + 1;
-			triangles[q * 6 + 5] = v + 3;
-			uv[v] = new Vector2(0f, 1f);
-			uv[v + 1] = new Vector2(1f, 1f);
-			uv[v + 2] = new Vector2(0f, 0f);
-			uv[v + 3] = new Vector2(1f, 0f);
-		}
 		for (int v = 0; v < textVertices.Length; v++)
 		{
 			textColors[v] = color;
@@ -165,8 +149,6 @@ public class CCText : MonoBehaviour
 		Mesh m = mesh;
 		m.Clear();
 		m.vertices = textVertices;
-		m.uv = uv;
-		m.triangles = triangles;
 		m.colors = textColors;
 		m.RecalculateBounds();
 

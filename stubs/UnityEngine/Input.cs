@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Input (touches, keys and buttons the host puts in for the next frame).
+// Stand-in for the Unity engine: Input (touches and keys the host puts in for the next frame; no button is ever pressed).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,7 +19,6 @@ namespace UnityEngine
 		{
 			public readonly List<Touch> touches = new List<Touch>();
 			public readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
-			public readonly HashSet<string> buttonsDown = new HashSet<string>(), buttonsHeld = new HashSet<string>(), buttonsUp = new HashSet<string>();
 		}
 
 		static FrameInput current = new FrameInput();
@@ -33,9 +32,9 @@ namespace UnityEngine
 		public static int touchCount { get { return touchArray.Length; } }
 		public static bool GetKeyDown(KeyCode key) { return current.keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return current.keysUp.Contains(key); }
-		public static bool GetButton(string name) { return current.buttonsHeld.Contains(name); }
-		public static bool GetButtonDown(string name) { return current.buttonsDown.Contains(name); }
-		public static bool GetButtonUp(string name) { return current.buttonsUp.Contains(name); }
+		public static bool GetButton(string name) { return false; }
+		public static bool GetButtonDown(string name) { return false; }
+		public static bool GetButtonUp(string name) { return false; }
 
 		internal static void AddTouch(FrameInput frame, int fingerId, TouchPhase phase, Vector2 position)
 		{

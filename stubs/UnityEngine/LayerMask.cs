@@ -1,10 +1,10 @@
-// Stand-in for the Unity engine: layer names of the project's fixed layer table.
+// Stand-in for the Unity engine: layer numbers of the project's layers that the game asks for by name.
 namespace UnityEngine
 {
 	public struct LayerMask
 	{
 		private static readonly string[] names = {
-			"Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
+			null, null, null, null, null, null, null, null,
 			"WalkableLayer", "CameraLayer"
 		};
 

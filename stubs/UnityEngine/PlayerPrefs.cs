@@ -31,11 +31,10 @@ namespace UnityEngine
 				string[] p = line.Split('\t');
 				if (p.Length != 3)
 					continue;
-				string key = Unescape(p[0]), val = Unescape(p[2]);
 				if (p[1] == "f")
-					values[key] = float.Parse(val, CultureInfo.InvariantCulture);
+					values[p[0]] = float.Parse(p[2], CultureInfo.InvariantCulture);
 				else
-					values[key] = val;
+					values[p[0]] = p[2];
 			}
 		}
 
@@ -46,24 +45,6 @@ namespace UnityEngine
 				File.Delete(FileName);
 		}
 
-		static string Escape(string s) { return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r"); }
-
-		static string Unescape(string s)
-		{
-			StringBuilder b = new StringBuilder();
-			for (int i = 0; i < s.Length; i++)
-			{
-				if (s[i] == '\\' && i + 1 < s.Length)
-				{
-					char c = s[++i];
-					b.Append(c == 't' ? '\t' : c == 'n' ? '\n' : c == 'r' ? '\r' : c);
-				}
-				else
-					b.Append(s[i]);
-			}
-			return b.ToString();
-		}
-
 		public static void Save()
 		{
 			StringBuilder b = new StringBuilder();
@@ -71,7 +52,7 @@ namespace UnityEngine
 			{
 				string kind = kv.Value is float ? "f" : "s";
 				string val = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
-				b.Append(Escape(kv.Key)).Append('\t').Append(kind).Append('\t').Append(Escape(val)).Append('\n');
+				b.Append(kv.Key).Append('\t').Append(kind).Append('\t').Append(val).Append('\n');
 			}
 			File.WriteAllText(FileName, b.ToString(), Encoding.UTF8);
 		}

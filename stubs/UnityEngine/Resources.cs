@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Resources (files under Resources/ beside the program; JSON prefabs) and TextAsset.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
@@ -93,18 +92,13 @@ namespace UnityEngine
 			switch (Path.GetExtension(file).ToLowerInvariant())
 			{
 				case ".xml":
-				case ".txt":
-				case ".bytes":
 					byte[] data = File.ReadAllBytes(file);
 					return new TextAsset { name = name, bytes = data, text = new StreamReader(new MemoryStream(data), Encoding.UTF8, true).ReadToEnd() };
 				case ".json":
 					return LoadPrefab(file);
 				case ".wav":
-				case ".ogg":
-				case ".mp3":
 					return new AudioClip { name = name };
 				case ".png":
-				case ".jpg":
 					return new Texture2D { name = name };
 			}
 			return null;
@@ -146,12 +140,8 @@ namespace UnityEngine
 			JsonElement v;
 			GameObject go = new GameObject(e.TryGetProperty("name", out v) ? v.GetString() : "");
 			if (e.TryGetProperty("tag", out v)) go.tag = v.GetString();
-			if (e.TryGetProperty("layer", out v)) go.layer = v.GetInt32();
-			if (e.TryGetProperty("active", out v)) go.active = v.GetBoolean();
 			if (parent != null) go.tr.SetParentLocal(parent);
 			if (e.TryGetProperty("position", out v)) go.tr.localPosition = (Vector3)Convert(v, typeof(Vector3), null);
-			if (e.TryGetProperty("rotation", out v)) go.tr.localRotation = Quaternion.Euler((Vector3)Convert(v, typeof(Vector3), null));
-			if (e.TryGetProperty("scale", out v)) go.tr.localScale = (Vector3)Convert(v, typeof(Vector3), null);
 			if (e.TryGetProperty("components", out v))
 			{
 				foreach (JsonElement c in v.EnumerateArray())
@@ -183,19 +173,6 @@ namespace UnityEngine
 				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
 				{
 					t = a.GetType(name);
-					if (t != null)
-						break;
-				}
-			}
-			if (t == null)
-			{
-				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-				{
-					Type[] types;
-					try { types = a.GetTypes(); } catch (ReflectionTypeLoadException ex) { types = ex.Types; }
-					foreach (Type c in types)
-						if (c != null && c.Name == name && typeof(Component).IsAssignableFrom(c))
-							t = c;
 					if (t != null)
 						break;
 				}
@@ -249,14 +226,8 @@ namespace UnityEngine
 				return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString()) : Enum.ToObject(type, v.GetInt64());
 			if (type.IsPrimitive)
 				return System.Convert.ChangeType(v.GetDouble(), type, System.Globalization.CultureInfo.InvariantCulture);
-			if (type == typeof(Vector2))
-				return new Vector2(F(v, 0), F(v, 1));
 			if (type == typeof(Vector3))
 				return new Vector3(F(v, 0), F(v, 1), F(v, 2));
-			if (type == typeof(Color))
-				return new Color(F(v, 0), F(v, 1), F(v, 2), v.GetArrayLength() > 3 ? F(v, 3) : 1f);
-			if (type == typeof(Quaternion))
-				return Quaternion.Euler(F(v, 0), F(v, 1), F(v, 2));
 			if (type.IsArray)
 			{
 				Type et = type.GetElementType();
@@ -265,13 +236,6 @@ namespace UnityEngine
 				foreach (JsonElement e in v.EnumerateArray())
 					a.SetValue(Convert(e, et, root), i++);
 				return a;
-			}
-			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-			{
-				IList list = (IList)Activator.CreateInstance(type);
-				foreach (JsonElement e in v.EnumerateArray())
-					list.Add(Convert(e, type.GetGenericArguments()[0], root));
-				return list;
 			}
 			JsonElement r;
 			if (typeof(Object).IsAssignableFrom(type) && v.TryGetProperty("path", out r))
@@ -282,8 +246,6 @@ namespace UnityEngine
 					throw new InvalidDataException("Prefab path '" + path + "' not found under " + root.name);
 				return type == typeof(GameObject) || type == typeof(Object) ? t.go : (object)t.go.GetComponent(type);
 			}
-			if (typeof(Object).IsAssignableFrom(type) && v.TryGetProperty("resource", out r))
-				return Load(r.GetString(), type == typeof(Object) ? typeof(Object) : type);
 			object o = Activator.CreateInstance(type, true);
 			SetFields(o, v, root);
 			return o;

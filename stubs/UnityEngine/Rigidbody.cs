@@ -3,12 +3,11 @@ namespace UnityEngine
 {
 	public class Rigidbody : Component
 	{
-		// Unity's fixed step: a force acts over one physics step.
+		// Unity's fixed step: a force acts over one physics step on a body of the default mass, 1.
 		private const float ForceStep = 0.02f;
 
 		private bool m_IsKinematic;
 		private Vector3 m_CenterOfMass = Vector3.zero;
-		private float m_Mass = 1f;
 		internal Vector3 m_Velocity;
 
 		public bool isKinematic { get { return m_IsKinematic; } set { m_IsKinematic = value; } }
@@ -17,7 +16,7 @@ namespace UnityEngine
 		public void AddForceAtPosition(Vector3 force, Vector3 position)
 		{
 			if (!m_IsKinematic)
-				m_Velocity += force * (ForceStep / m_Mass);
+				m_Velocity += force * ForceStep;
 		}
 
 		internal override void EngineAwake()

@@ -327,8 +327,7 @@ namespace UnityEngine
 					continue;
 				}
 				AsyncOperation op = c.waitFor as AsyncOperation;
-				Coroutine other = c.waitFor as Coroutine;
-				if ((op != null && !op.isDone) || (other != null && !other.done))
+				if (op != null && !op.isDone)
 					continue;
 				StepCoroutine(c);
 			}
