@@ -12,7 +12,7 @@ namespace UnityEngine
 		{
 			for (int i = 0; i < names.Length; i++)
 			{
-				if (names[i] != null && names[i] == layerName)
+				if (names[i] == layerName)
 					return i;
 			}
 			return -1;
