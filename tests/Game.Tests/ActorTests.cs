@@ -3,22 +3,17 @@ using Xunit;
 
 public class ActorTests : EngineTest
 {
-	// A touch on the right half of the screen, as the in-game HUD gets it.
+	// A touch on the right half of the screen, where the in-game HUD jumps.
 	static void JumpTouch(TouchPhase phase)
 	{
-		AppFSM.TouchEvent e = new AppFSM.TouchEvent();
-		e.position = new Vector2(Screen.width * 0.75f, 100f);
-		e.phase = phase;
-		LevelFSM.ingameGuiState.OnConsumeInput(e);
+		EngineHost.AddTouch(0, phase, new Vector2(720f, 160f));
+		EngineHost.Step();
 	}
 
 	[Fact]
 	public void G3_JumpPressJumpsASecondPressDoubleJumpsAndThePlayerLandsRunning()
 	{
-		LevelKit.Session();
-		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
-		AlohaPlayer player = LevelKit.Player(new Vector3(0f, 0.6f, 0f));
-		EngineHost.Step(30);
+		AlohaPlayer player = LevelKit.Play();
 		ActorState running = player.GetCurrentState();
 		float floorY = player.transform.position.y;
 		Assert.True(player.IsGrounded());
@@ -26,23 +21,20 @@ public class ActorTests : EngineTest
 		JumpTouch(TouchPhase.Began);
 		ActorState jumping = player.GetCurrentState();
 		Assert.NotSame(running, jumping);
-		Assert.Equal(player.maxJumpingVelocity, player.getVerticalSpeed());
+		Assert.InRange(player.getVerticalSpeed(), player.maxJumpingVelocity - 1f, player.maxJumpingVelocity);
 		EngineHost.Step(5);
 		float held = player.getVerticalSpeed();
 		JumpTouch(TouchPhase.Ended);
-		EngineHost.Step();
 		Assert.True(player.getVerticalSpeed() < held - 2f);
 		Assert.True(player.transform.position.y > floorY + 0.3f);
 
 		JumpTouch(TouchPhase.Began);
-		Assert.Equal(player.doubleJumpingInitialVelocity, player.getVerticalSpeed());
+		Assert.InRange(player.getVerticalSpeed(), player.doubleJumpingInitialVelocity - 1f, player.doubleJumpingInitialVelocity);
 		Assert.NotSame(jumping, player.GetCurrentState());
 		Assert.NotSame(running, player.GetCurrentState());
 		EngineHost.Step(10);
 		Assert.True(player.transform.position.y > floorY + 1f);
-		for (int i = 0; i < 120 && player.GetCurrentState() != running; i++)
-			EngineHost.Step();
-		Assert.Same(running, player.GetCurrentState());
+		LevelKit.StepUntil(() => player.GetCurrentState() == running, 120);
 		Assert.Equal(floorY, player.transform.position.y, 2);
 		Assert.True(player.IsGrounded());
 	}

@@ -3,56 +3,6 @@ using Xunit;
 
 public class GameplayHitTests : EngineTest
 {
-	// A level session as InitLevel starts it, with its camera, HUD and music.
-	static void Session()
-	{
-		LevelKit.Session();
-		LevelFSM.starCounter = 0;
-		LevelFSM.gameOver = false;
-		LevelFSM.resetOnRespawnList.Clear();
-		AlohaFSM.musicHandler = LevelKit.Spawn("Common/Sounds/MusicEmitter").GetComponent<MusicHandler>();
-		LevelKit.Hud();
-	}
-
-	static GameObject Floor(float from, float to)
-	{
-		return LevelKit.Box("Floor", new Vector3((from + to) * 0.5f, -0.5f, 0f), new Vector3(to - from, 1f, 10f));
-	}
-
-	// The player running on a floor from x = 0.
-	static AlohaPlayer Run(float y = 0.6f)
-	{
-		Session();
-		Floor(-10f, 190f);
-		return LevelKit.Player(new Vector3(0f, y, 0f));
-	}
-
-	// As the level and PlayLevel start play: a Level with its game layer, the crowd behind the player,
-	// the camera's intro skipped and its game started.
-	static AlohaPlayer Play(float crowdBehind)
-	{
-		GameObject level = new GameObject("Antarctic_02");
-		LevelKit.Child(level, "CameraYRef");
-		GameObject layer = LevelKit.Child(level, "Game");
-		LevelKit.Child(layer, "Instances");
-		layer.AddComponent<Parallax>().isGameLayer = true;
-		LevelFSM.level = level.AddComponent<Level>();
-		EngineHost.PlaceResource("Common/Actors/LightBeamGameOver", new GameObject("LightBeam").With<LightBeamGameOver>());
-		GameObject crowd = LevelKit.Box("Crowd", new Vector3(-crowdBehind, 1f, 0f), new Vector3(1f, 2f, 10f), true);
-		crowd.AddComponent<AudioSource>();
-		Crowd c = LevelFSM.crowd = crowd.AddComponent<Crowd>();
-		c.id = ActorId.CROWD;
-		c.playInitialOffset = crowdBehind;
-		c.minSpeed = 4f;
-		c.maxSpeed = c.turboSpeed = 10f;
-		AlohaPlayer player = LevelKit.Player(new Vector3(0f, 0.6f, 0f));
-		AlohaFSM.gameCamera.StartIntro();
-		AlohaFSM.gameCamera.StopIntro();
-		AlohaFSM.gameCamera.StartGame();
-		c.onGameStart();
-		return player;
-	}
-
 	// A child collider of an enemy: a damaging one (told through a HitRelay) or the stompable one.
 	static Transform Part(GameObject enemy, string name, ActorId id, Vector3 offset)
 	{
@@ -67,17 +17,23 @@ public class GameplayHitTests : EngineTest
 		return go.transform;
 	}
 
+	// A point x ahead of the player, at height y.
+	static Vector3 Ahead(float x, float y)
+	{
+		return new Vector3(LevelFSM.player.transform.position.x + x, y, 0f);
+	}
+
 	static GameObject Enemy(string name, float x, float y, string shadow)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.position = new Vector3(x, y, 0f);
+		go.transform.position = Ahead(x, y);
 		go.AddComponent<MeshRenderer>();
 		go.AddComponent<ForgeAnimation2d>();
 		LevelKit.Child(go, shadow).AddComponent<MeshRenderer>();
 		return go;
 	}
 
-	// A crab on the floor: its body in front, its stompable head above and behind the body's face.
+	// A crab x ahead on the floor: its body in front, its stompable head above and behind the body's face.
 	static Crab Crab(float x)
 	{
 		GameObject go = Enemy("Crab", x, 0.55f, "ShadowA");
@@ -90,7 +46,7 @@ public class GameplayHitTests : EngineTest
 		return crab;
 	}
 
-	// A monkey on the floor that sees areaWidth units ahead of it and throws vases from its left.
+	// A monkey x ahead on the floor that sees areaWidth units ahead of it and throws vases from its left.
 	static Monkey Monkey(float x, float areaWidth)
 	{
 		GameObject vase = new GameObject("MonkeyBullet");
@@ -104,7 +60,7 @@ public class GameplayHitTests : EngineTest
 		EngineHost.PlaceResource("Worlds/Desert/Actors/MonkeyBullet", vase);
 
 		GameObject go = Enemy("Monkey", x, 0.6f, "ShadowD");
-		GameObject area = LevelKit.Box("DetectionArea", new Vector3(x - areaWidth * 0.5f, 2f, 0f), new Vector3(areaWidth, 4f, 10f), true, go.transform);
+		GameObject area = LevelKit.Box("DetectionArea", go.transform.position + new Vector3(-areaWidth * 0.5f, 1.4f, 0f), new Vector3(areaWidth, 4f, 10f), true, go.transform);
 		area.AddComponent<DetectionArea>();
 		Monkey monkey = go.AddComponent<Monkey>();
 		monkey.damage = Part(go, "Damage", ActorId.DAMAGE_COLLISION, Vector3.zero);
@@ -114,10 +70,10 @@ public class GameplayHitTests : EngineTest
 		return monkey;
 	}
 
-	// An actor standing on the floor at x, with a sprite animation on it and on each named part.
+	// An actor standing on the floor x ahead, with a sprite animation on it and on each named part.
 	static T Actor<T>(ActorId id, float x, params string[] parts) where T : Actor
 	{
-		GameObject go = LevelKit.Box(typeof(T).Name, new Vector3(x, 0.5f, 0f), new Vector3(0.6f, 1f, 10f));
+		GameObject go = LevelKit.Box(typeof(T).Name, Ahead(x, 0.5f), new Vector3(0.6f, 1f, 10f));
 		go.AddComponent<MeshRenderer>();
 		go.AddComponent<ForgeAnimation2d>();
 		foreach (string part in parts) {
@@ -133,13 +89,13 @@ public class GameplayHitTests : EngineTest
 	[Fact]
 	public void G6_RunningIntoCollectiblesScoresCountsFindsAStarAddsHeartsAndMakesInvincible()
 	{
-		Actor<AnimatedCollectible>(ActorId.BONUS_BIG, 2f);
-		Actor<StarCollectible>(ActorId.STAR, 4f, "StarBubble", "StarSprite");
-		GameObject spikes = Actor<Actor>(ActorId.DAMAGE_COLLISION, 6f).gameObject;
-		Actor<HeartCollectible>(ActorId.HEART, 8f, "HeartBubble", "HeartSprite");
-		Actor<HeartCollectible>(ActorId.HEART, 9f, "HeartBubble", "HeartSprite");
-		Actor<StaticCollectible>(ActorId.INVINCIBILITY, 11f, "BarrierBubble", "BarrierSprite");
-		AlohaPlayer player = Run();
+		AlohaPlayer player = LevelKit.Play();
+		Actor<AnimatedCollectible>(ActorId.BONUS_BIG, 12f);
+		Actor<StarCollectible>(ActorId.STAR, 14f, "StarBubble", "StarSprite");
+		GameObject spikes = Actor<Actor>(ActorId.DAMAGE_COLLISION, 16f).gameObject;
+		Actor<HeartCollectible>(ActorId.HEART, 18f, "HeartBubble", "HeartSprite");
+		Actor<HeartCollectible>(ActorId.HEART, 19f, "HeartBubble", "HeartSprite");
+		Actor<StaticCollectible>(ActorId.INVINCIBILITY, 21f, "BarrierBubble", "BarrierSprite");
 		player.invincibilityTime = 2f;
 
 		LevelKit.StepUntil(() => player.GetNumPoints() == 300);
@@ -168,19 +124,22 @@ public class GameplayHitTests : EngineTest
 	[Fact]
 	public void G7_StompsKillAndBounceSideHitsHurtTheInvincibleKnockEnemiesAwayAndAWokenMonkeyThrowsVases()
 	{
+		AlohaPlayer player = LevelKit.Play();
 		EngineHost.PlaceResource("Worlds/Antarctic/Particles/Explosion art", new GameObject("Explosion"));
-		ForgeAnimationManager.LoadLibrary("Worlds/Antarctic/Animations/antartic_1");
 		ForgeAnimationManager.LoadLibrary("Worlds/Desert/Animations/desert_2");
-		Crab(-0.8f);
-		Crab(3.3f);
-		Crab(12f);
-		Actor<StaticCollectible>(ActorId.INVINCIBILITY, 16f, "BarrierBubble", "BarrierSprite");
-		Crab bounced = Crab(19f);
-		Monkey monkey = Monkey(34f, 8f);
-		AlohaPlayer player = Run(3f);
+		// A held jump lands on the first crab, whose bounce lands on the second.
+		Crab(6.5f);
+		Crab(13.8f);
+		Crab(28f);
+		Actor<StaticCollectible>(ActorId.INVINCIBILITY, 32f, "BarrierBubble", "BarrierSprite");
+		Crab bounced = Crab(35f);
+		Monkey monkey = Monkey(50f, 8f);
 		// Still blinking when it reaches the crab that hurt it; no longer invincible near the monkey.
 		player.respawnTime = 3f;
 		player.invincibilityTime = 1f;
+		EngineHost.AddTouch(0, TouchPhase.Began, new Vector2(720f, 160f));
+		EngineHost.Step(20);
+		EngineHost.AddTouch(0, TouchPhase.Ended, new Vector2(720f, 160f));
 
 		LevelKit.StepUntil(() => player.GetNumPoints() == AppSettings.CRAB_POINTS);
 		Assert.True(player.getVerticalSpeed() > 5f);
@@ -201,7 +160,7 @@ public class GameplayHitTests : EngineTest
 		Assert.True(bounced.transform.position.y > crabAt.y + 1f);
 		Assert.Equal(2, player.GetHeartCount());
 
-		LevelKit.StepUntil(() => player.transform.position.x > 25f);
+		LevelKit.StepUntil(() => player.transform.position.x > monkey.transform.position.x - 9f);
 		Assert.Null(monkey.GetComponentInChildren<MonkeyBullet>());
 		LevelKit.StepUntil(() => monkey.GetComponentInChildren<MonkeyBullet>() != null, 60);
 		GameObject vase = monkey.GetComponentInChildren<MonkeyBullet>().gameObject;
@@ -213,11 +172,10 @@ public class GameplayHitTests : EngineTest
 	[Fact]
 	public void G8_DamageCostsAHeartBlinksStunsOnLandingAndRunsAgainAndAWallOnlyKnocksBack()
 	{
-		GameObject spikes = Actor<Actor>(ActorId.DAMAGE_COLLISION, 3f).gameObject;
-		LevelKit.Box("Wall", new Vector3(12f, 1f, 0f), new Vector3(1f, 2f, 10f));
-		AlohaPlayer player = Run();
+		AlohaPlayer player = LevelKit.Play();
+		GameObject spikes = Actor<Actor>(ActorId.DAMAGE_COLLISION, 13f).gameObject;
+		LevelKit.Box("Wall", Ahead(22f, 1f), new Vector3(1f, 2f, 10f));
 		Renderer look = player.renderer;
-		EngineHost.Step(10);
 		ActorState running = player.GetCurrentState();
 
 		LevelKit.StepUntil(() => player.isInDamage());
@@ -247,22 +205,23 @@ public class GameplayHitTests : EngineTest
 	[Fact]
 	public void G9_FallingIntoADeathColliderRespawnsAfterTheFadeTheLastHeartEndsTheRunAndSoDoesTheCrowdOffScreen()
 	{
-		Session();
-		Floor(-10f, 10f);
-		Floor(16f, 60f);
-		GameObject pit = LevelKit.Box("DeathCollision", new Vector3(13f, -3.5f, 0f), new Vector3(10f, 1f, 10f));
-		DeathCollision death = pit.AddComponent<DeathCollision>();
+		AlohaPlayer player = LevelKit.Play();
+		EngineHost.PlaceResource("Common/Actors/LightBeamGameOver", new GameObject("LightBeam").With<LightBeamGameOver>());
+		// The first block past the intro's without its floor, over a death collider that respawns 8 before it.
+		Transform pit = GameObject.Find("Plain(Clone)").transform;
+		pit.Find("Floor").collider.enabled = false;
+		GameObject bottom = LevelKit.Box("DeathCollision", pit.position + new Vector3(5f, -3.5f, 0f), new Vector3(10f, 1f, 10f));
+		DeathCollision death = bottom.AddComponent<DeathCollision>();
 		death.id = ActorId.DEATH_COLLISION;
-		death.respawnPoint = LevelKit.Child(pit, "RespawnPoint").transform;
-		death.respawnPoint.position = new Vector3(2f, 0.6f, 0f);
-		AlohaPlayer player = Play(8f);
+		death.respawnPoint = new GameObject("RespawnPoint").transform;
+		death.respawnPoint.position = pit.position + new Vector3(-8f, 0.6f, 0f);
 		ActorState running = player.GetCurrentState();
 
 		LevelKit.StepUntil(() => player.GetHeartCount() == 2);
 		int fellAt = Time.frameCount;
-		LevelKit.StepUntil(() => player.transform.position.x < 3f);
+		LevelKit.StepUntil(() => player.transform.position.x < pit.position.x);
 		Assert.True(Time.frameCount - fellAt >= 90);
-		Assert.Equal(new Vector3(2f, 0.6f, 0f), player.transform.position);
+		Assert.Equal(death.respawnPoint.position, player.transform.position);
 		Assert.Same(running, player.GetCurrentState());
 
 		LevelKit.StepUntil(() => player.GetHeartCount() == 0);
@@ -270,12 +229,12 @@ public class GameplayHitTests : EngineTest
 		Assert.NotSame(running, player.GetCurrentState());
 
 		EngineHost.Reset();
-		Session();
-		Floor(-10f, 60f);
-		player = Play(3f);
-		running = player.GetCurrentState();
+		player = LevelKit.Play();
+		EngineHost.PlaceResource("Common/Actors/LightBeamGameOver", new GameObject("LightBeam").With<LightBeamGameOver>());
+		// A wall knocks the player back until the crowd runs it over.
+		LevelKit.Box("Wall", Ahead(10f, 1f), new Vector3(1f, 2f, 10f));
 		Renderer look = player.renderer;
-		LevelKit.StepUntil(() => player.GetCurrentState() != running);
+		LevelKit.StepUntil(() => player.transform.position.x < LevelFSM.crowd.transform.position.x);
 		Assert.True(look.isVisible);
 		Assert.True(LevelFSM.fadeOutManager.isDisabled());
 		LevelKit.StepUntil(() => !look.isVisible);

@@ -124,17 +124,6 @@ public static class LevelKit
 		return LevelFSM.player;
 	}
 
-	// The game camera AlohaFSM makes, reset for a level, and the in-game HUD scene (InGameGuiMain)
-	// with what IngameGUI.OnInit looks up, initialised as when that scene has loaded.
-	public static void Hud()
-	{
-		AlohaFSM.gameCamera = Spawn("Common/Actors/GameCamera").GetComponent<GameCamera>();
-		AlohaFSM.gameCamera.ResetCameraForGame();
-		ForgeAnimationManager.LoadLibrary("Common/Animations/animations_gui_ingame_lib");
-		HudScene();
-		LevelFSM.ingameGuiState.OnInit();
-	}
-
 	// What the in-game HUD scene (InGameGuiMain) holds.
 	public static void HudScene()
 	{
