@@ -42,29 +42,29 @@ public class ActorTests : EngineTest
 	[Fact]
 	public void G4_EnteringAMovingTriggerCountsDownMovesItAlongItsLocatorsAndNotifiesItsBlades()
 	{
-		LevelKit.Session();
-		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
+		AlohaPlayer player = LevelKit.Play();
+		float x = player.transform.position.x + 10f;
 
 		GameObject blades = new GameObject("Blades");
-		blades.transform.position = new Vector3(40f, 10f, 0f);
+		blades.transform.position = new Vector3(x + 40f, 10f, 0f);
 		Collider damage = LevelKit.Box("Damage", blades.transform.position, Vector3.one, false, blades.transform).collider;
 		LevelKit.Child(blades, "BladesGfx1Pivot").AddComponent<Animation>();
 		LevelKit.Child(blades, "BladesGfx2Pivot").AddComponent<Animation>();
 		blades.AddComponent<Blades>().initialState = BladesState.DOWN;
 
 		Transform start = LevelKit.Child(new GameObject("Path"), "Start").transform;
-		start.position = new Vector3(6f, 1f, 0f);
+		start.position = new Vector3(x + 6f, 1f, 0f);
 		Transform end = LevelKit.Child(start.parent.gameObject, "End").transform;
-		end.position = new Vector3(6f, 4f, 0f);
-		GameObject mover = LevelKit.Box("MovingTrigger", Vector3.zero, new Vector3(2f, 2f, 10f), true);
-		LevelKit.Box("Platform", new Vector3(0f, 6f, 0f), new Vector3(2f, 0.5f, 10f), false, mover.transform);
+		end.position = new Vector3(x + 6f, 4f, 0f);
+		GameObject mover = LevelKit.Box("MovingTrigger", new Vector3(x, 0f, 0f), new Vector3(2f, 2f, 10f), true);
+		LevelKit.Box("Platform", new Vector3(x, 6f, 0f), new Vector3(2f, 0.5f, 10f), false, mover.transform);
 		MovingTrigger trigger = mover.AddComponent<MovingTrigger>();
 		trigger.locators = new[] { start, end };
 		trigger.triggers = new[] { blades };
 		trigger.linearSpeed = 3f;
 		trigger.movingDelay = 0.5f;
 
-		AlohaPlayer player = LevelKit.Player(new Vector3(0f, 0.6f, 0f));
+		EngineHost.Step();
 		Assert.Equal(start.position, mover.transform.position);
 		Assert.False(damage.enabled);
 

@@ -1,20 +1,9 @@
 using UnityEngine;
 
-// Builds what gameplay tests need of a level: the statics LevelFSM sets for a session, boxes, and
-// the player prefab Level instantiates (Common/Actors/Player) with the assets its Start loads.
+// Builds what gameplay tests need of a level: boxes, the scenes LevelFSM loads, and the player
+// prefab Level instantiates (Common/Actors/Player) with the assets its Start loads.
 public static class LevelKit
 {
-	public static void Session(string levelName = "Antarctic_02")
-	{
-		AlohaFSM.gameState = Spawn("Common/App/GameState").GetComponent<GameState>();
-		AlohaFSM.audioHub = Spawn("Common/Sounds/AudioHub").GetComponent<AudioHub>();
-		LevelFSM.currentWorld = AlohaFSM.gameState.GetWorld(levelName.Substring(0, levelName.IndexOf('_')));
-		LevelFSM.currentLevel = AlohaFSM.gameState.GetLevel(levelName);
-		LevelFSM.ingameGuiState = new IngameGUI("InGameGui", IngameGUI.GuiType.NORMAL);
-		foreach (string lib in new[] { "boss", "athlete", "annie", "fool", "clear_1", "clear_2", "atlas0_lib", "special_move_frames_lib" })
-			ForgeAnimationManager.LoadLibrary("Common/Animations/" + lib);
-	}
-
 	public static GameObject Spawn(string path)
 	{
 		return (GameObject)Object.Instantiate(Resources.Load(path));
@@ -110,18 +99,6 @@ public static class LevelKit
 		p.stepTimeRun1 = p.foolStepTimeRun1 = 0.3f;
 		p.stepTimeRun2 = p.foolStepTimeRun2 = 0.2f;
 		EngineHost.PlaceResource("Common/Actors/Player", player);
-	}
-
-	// As Level does: instantiated under the spawn point, started, then resumed into running.
-	public static AlohaPlayer Player(Vector3 position)
-	{
-		PlacePlayer();
-		GameObject prefab = (GameObject)Resources.Load("Common/Actors/Player");
-		GameObject go = (GameObject)Object.Instantiate(prefab, position, prefab.transform.rotation);
-		LevelFSM.player = go.GetComponent<AlohaPlayer>();
-		EngineHost.Step();
-		LevelFSM.player.SendMessage("OnResume", SendMessageOptions.RequireReceiver);
-		return LevelFSM.player;
 	}
 
 	// What the in-game HUD scene (InGameGuiMain) holds.
