@@ -16,6 +16,14 @@ public abstract class EngineTest : IDisposable
 		ResetGameStatics();
 	}
 
+	// A restart of the program within a test: what ran so far logged no exception.
+	protected static void Restart(bool keepPrefs = false)
+	{
+		Assert.DoesNotContain(EngineHost.Log, line => line.Contains("Exception:"));
+		EngineHost.Reset(keepPrefs);
+		ResetGameStatics();
+	}
+
 	// The game's statics are read once, before any test has run the game, and each test starts from those
 	// values, with its own copy of each collection.
 	static void ResetGameStatics()

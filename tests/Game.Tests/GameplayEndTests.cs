@@ -327,7 +327,7 @@ public class GameplayEndTests : EngineTest
 		Assert.True(LevelFSM.newBestScore);
 		Assert.True(state.GetAchievement(AchievementId.WARM_UP).Unlocked);
 
-		EngineHost.Reset();
+		Restart();
 		Play("Antarctic_04");
 		End(15f);
 		LevelKit.StepUntil(() => Asked("GuiLevelClearAntarctic"), 900);

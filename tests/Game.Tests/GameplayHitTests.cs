@@ -228,7 +228,7 @@ public class GameplayHitTests : EngineTest
 		LevelKit.StepUntil(() => LevelFSM.gameOver);
 		Assert.NotSame(running, player.GetCurrentState());
 
-		EngineHost.Reset();
+		Restart();
 		player = LevelKit.Play();
 		EngineHost.PlaceResource("Common/Actors/LightBeamGameOver", new GameObject("LightBeam").With<LightBeamGameOver>());
 		// A wall knocks the player back until the crowd runs it over.

@@ -190,7 +190,7 @@ public class GameplayStartTests : EngineTest
 		Assert.False(column.collider.enabled);
 
 		// The athlete, in a desert, winds up on its platform and leaps a wall to the end.
-		EngineHost.Reset();
+		Restart();
 		player = LevelKit.Play("Desert_01");
 		running = player.GetCurrentState();
 		p = player.transform;

@@ -265,7 +265,7 @@ public class MenuFlowTests : EngineTest
 		Assert.True(GameObject.Find("Antarctic_03/SelectedButton").activeSelf);
 		Assert.Equal(GameObject.Find("Antarctic_03").transform.position, GameObject.Find("PlayerLocator").transform.position);
 
-		EngineHost.Reset();
+		Restart();
 		OpenMap("Antarctic_Endless");
 		ice = AlohaFSM.gameState.worlds[0];
 		ice.endless.Unlocked = true;
@@ -277,7 +277,7 @@ public class MenuFlowTests : EngineTest
 		Press("RunButton");
 		Assert.True(Asked("GuiLoadingLevel"));
 
-		EngineHost.Reset();
+		Restart();
 		OpenMap("Antarctic_01");
 		EngineHost.Step(6);
 		Press("RunButton");
@@ -338,7 +338,7 @@ public class MenuFlowTests : EngineTest
 		Assert.True(Asked("GuiWorldMapJungle"));
 		Assert.Same(AlohaFSM.gameState.worlds[1].levels[0], LevelFSM.currentLevel);
 
-		EngineHost.Reset();
+		Restart();
 		ClearScreen("Antarctic_03", 870);
 		LevelFSM.unlockedNextLevel = "Antarctic_04";
 		EngineHost.Step(10);
@@ -346,7 +346,7 @@ public class MenuFlowTests : EngineTest
 		Assert.True(Asked("GuiMainmenu"));
 		Assert.Null(LevelFSM.unlockedNextLevel);
 
-		EngineHost.Reset();
+		Restart();
 		ClearScreen("Antarctic_05", 870);
 		EngineHost.Step(12);
 		Assert.True(GameObject.Find("ShopButton").animation.IsPlaying("LevelClearButtonEnter"));
@@ -374,7 +374,7 @@ public class MenuFlowTests : EngineTest
 		Press("ContinueButton");
 		Assert.True(Asked("GuiLoadingLevel"));
 
-		EngineHost.Reset();
+		Restart();
 		ClearScreen("Antarctic_Endless", 870);
 		EngineHost.Step(10);
 		Press("ExitButton");

@@ -221,7 +221,7 @@ public class MenuTests : EngineTest
 		string[,] targets = { { "PlayButton", "GuiWorldSelection" }, { "OptionButton", "GuiOptions" }, { "ExtrasButton", "GuiExtras" }, { "MoreGamesButton", "GuiShop" } };
 		for (int i = 0; i < 4; i++)
 		{
-			EngineHost.Reset();
+			Restart();
 			MenuKit.App("MainMenu", "GuiMainmenu");
 			EngineHost.Step(5);
 			MenuKit.Press(targets[i, 0]);
@@ -275,7 +275,7 @@ public class MenuTests : EngineTest
 		MenuKit.Back();
 		Assert.Equal(new[] { "GuiOptionsRoot" }, MenuKit.Shown());
 
-		EngineHost.Reset();
+		Restart();
 		MenuKit.App("HowToPlay1", scenes);
 		MenuFSM.SetHowToPlayFromWorldMap();
 		LevelFSM.currentWorld = AlohaFSM.gameState.GetWorld("Antarctic");

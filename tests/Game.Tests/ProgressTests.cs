@@ -20,7 +20,7 @@ public class ProgressTests : EngineTest
 		state.shop.JungleAndDesert = true;
 		state.shop.Revive = 4;
 		EngineHost.Shutdown();
-		EngineHost.Reset(keepPrefs: true);
+		Restart(keepPrefs: true);
 
 		state = LoadGameState();
 		Assert.Equal(1234, state.GetLevel("Antarctic_02").BestScore);
@@ -31,7 +31,7 @@ public class ProgressTests : EngineTest
 
 		EngineHost.Shutdown();
 		File.WriteAllText("PlayerPrefs.txt", File.ReadAllText("PlayerPrefs.txt").Replace("Shop.Revive\ts\t4:", "Shop.Revive\ts\t99:").Replace("Antarctic_02.bestScore\ts\t1234:", "Antarctic_02.bestScore\ts\t9999:"));
-		EngineHost.Reset(keepPrefs: true);
+		Restart(keepPrefs: true);
 
 		state = LoadGameState();
 		Assert.Equal(1, state.shop.Revive);

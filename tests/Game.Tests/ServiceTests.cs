@@ -168,7 +168,7 @@ public class ServiceTests : EngineTest
 
 		AlohaFSM.gameState.shop.JungleAndDesert = true;
 		EngineHost.Shutdown();
-		EngineHost.Reset(keepPrefs: true);
+		Restart(keepPrefs: true);
 		shown = StartAppWrapper.showAdRequests;
 		int loaded = StartAppWrapper.loadAdRequests;
 		MenuKit.App("SplashMenu", "GuiSplash");
@@ -192,7 +192,7 @@ public class ServiceTests : EngineTest
 			Assert.Equal(1 - run, EngineHost.Log.FindAll(l => l.Contains(AppSettings.MOVIE_1A)).Count);
 			Assert.True(AlohaFSM.gameState.GetMovie(AppSettings.MOVIE_1A).Unlocked);
 			EngineHost.Shutdown();
-			EngineHost.Reset(keepPrefs: true);
+			Restart(keepPrefs: true);
 
 			GameplayEndTests.Enter("Desert_05");
 			EngineHost.PlaceResource("Worlds/Desert/Actors/Fridge", Resources.Load("Worlds/Antarctic/Actors/Fridge"));
@@ -202,7 +202,7 @@ public class ServiceTests : EngineTest
 			Assert.Equal(1 - run, EngineHost.Log.FindAll(l => l.Contains(AppSettings.MOVIE_1B)).Count);
 			Assert.True(AlohaFSM.gameState.GetMovie(AppSettings.MOVIE_1B).Unlocked);
 			EngineHost.Shutdown();
-			EngineHost.Reset(keepPrefs: true);
+			Restart(keepPrefs: true);
 		}
 	}
 
