@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 
 /// <summary>
 /// Also runs in edit mode, so Start loads resources and sets the global state when the scene is
@@ -56,6 +57,11 @@ public class Prototype : MonoBehaviour
 		
 		LevelFSM.currentLevel = AlohaFSM.gameState.GetLevel(LevelFSM.level.name);
 		LevelFSM.currentWorld = AlohaFSM.gameState.GetWorld(worldName);
+		
+		AlohaFSM.audioHub = ((GameObject) Instantiate(Resources.Load("Common/Sounds/AudioHub"))).GetComponent<AudioHub>();
+		AlohaFSM.audioHub.LoadSounds();
+		LevelFSM.ingameGuiState = new IngameGUI("IngameGUI", IngameGUI.GuiType.NORMAL);
+		StartCoroutine(LoadIngameGui());
 
 		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		LevelFSM.player = player.GetComponent<AlohaPlayer>();
@@ -86,6 +92,12 @@ public class Prototype : MonoBehaviour
 		// Moved back by the same 1000 units, presumably so the blocks are not destroyed while the
 		// crowd is kept away.
 		wallTrigger.Translate(-1000.0f, 0.0f, 0.0f);
+	}
+
+	IEnumerator LoadIngameGui()
+	{
+		yield return Application.LoadLevelAdditiveAsync("InGameGuiMain");
+		LevelFSM.ingameGuiState.OnInit();
 	}
 
 	void Update()

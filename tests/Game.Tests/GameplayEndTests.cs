@@ -380,7 +380,6 @@ public class GameplayEndTests : EngineTest
 	{
 		LevelKit.PlacePlayer();
 		LevelKit.Scenes("Antarctic_03", 0);
-		LevelFSM.ingameGuiState = new IngameGUI("InGameGui", IngameGUI.GuiType.NORMAL);
 		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
 		GameObject level = new GameObject("Antarctic_03");
 		level.SetActive(false);
@@ -400,5 +399,9 @@ public class GameplayEndTests : EngineTest
 		Assert.InRange(camera.position.x - player.transform.position.x, 0f, 10f);
 		Assert.Equal(-1000f, camera.Find("BlockDestroyer").localPosition.x, 0);
 		Assert.Same(AlohaFSM.gameState.GetLevel("Antarctic_03"), LevelFSM.currentLevel);
+		Coin(5f);
+		LevelKit.StepUntil(() => player.getNumCollectibles() == 1);
+		Assert.Equal("30", Shows("CurrentPoints"));
+		Assert.Contains(AlohaFSM.audioHub.GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "alh_s_item_icecream");
 	}
 }
