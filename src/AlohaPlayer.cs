@@ -1949,6 +1949,7 @@ public class AlohaPlayer : ActorFSM
 					AlohaFSM.musicHandler.SetCurrentMusic(null);
 					state = EndingLevelState.ENTERING_FRIDGE;
 					GameObject fridgeInstance = (GameObject)GameObject.Instantiate(Resources.Load("Worlds/" + LevelFSM.currentWorld.name + "/Actors/Fridge"), player.fridgeSpawnPosition, Quaternion.identity);
+					fridgeInstance.transform.parent = player.parent;
 					player.fridgeTriggerX = fridgeInstance.GetComponent<Fridge>().fridgeLocator.position.x;
 					AlohaFSM.gameCamera.onLevelEnd();
 				}

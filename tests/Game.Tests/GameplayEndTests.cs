@@ -290,11 +290,20 @@ public class GameplayEndTests : EngineTest
 		Assert.InRange(moving[0].position.x - frozen[0].x, 0.1f, 2f);
 		LevelKit.StepUntil(() => reach() > streamed);
 
+		// Paused again while the level's fridge drops.
+		End(3f);
+		LevelKit.StepUntil(() => UnityEngine.Object.FindObjectOfType(typeof(Fridge)) != null);
+		Transform fridge = ((Fridge)UnityEngine.Object.FindObjectOfType(typeof(Fridge))).transform;
 		MenuKit.Back();
+		float dropping = fridge.position.y;
 		MenuKit.Press("RestartButton");
 		Assert.Contains("InGameGuiConfirmRoot", Shown());
 		MenuKit.Press("NoButton");
 		Assert.Contains("InGameGuiPauseRoot", Shown());
+		Assert.Equal(dropping, fridge.position.y);
+		MenuKit.Press("ResumeButton");
+		Assert.True(fridge.position.y < dropping);
+		MenuKit.Back();
 		MenuKit.Press("ExitButton");
 		Assert.False(Asked("GuiWorldMapIce"));
 		MenuKit.Press("YesButton");
