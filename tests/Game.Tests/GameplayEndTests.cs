@@ -252,6 +252,11 @@ public class GameplayEndTests : EngineTest
 		Coin(14f);
 
 		LevelKit.StepUntil(() => GameObject.Find("DieButton") != null, 1200);
+		GoogleIAB.SucceedNextPurchase();
+		MenuKit.Press("ReviveButton");
+		LevelKit.StepUntil(() => Shows("CounterText") == "x1");
+		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ReviveText"));
+		MenuKit.Press("DieButton");
 		LevelKit.StepUntil(() => Asked("GuiLevelClearAntarcticEndless"), 400);
 		Assert.True(LevelFSM.newBestDistance && LevelFSM.newBestScore);
 		Assert.Equal(level.GetPlayerDistance(), endless.BestDistance);
@@ -262,8 +267,13 @@ public class GameplayEndTests : EngineTest
 	[Fact]
 	public void G12_PauseFreezesPlayActorsAndLevelOptionsSetVolumesRestartAndExitAskFirst()
 	{
+		foreach (string sfx in new[] { "Common/Sounds/Effects/alh_s_jump", "Worlds/Antarctic/Sounds/Effects/alh_s_land_ic" })
+			EngineHost.PlaceResource(sfx, new AudioClip { name = sfx, length = 0.3f });
 		AlohaPlayer player = Play("Antarctic_03");
 		EngineHost.Step(30);
+		// A jump, whose sound the first pause holds; its landing sound has ended by the second.
+		EngineHost.Tap(new Vector2(720f, 320f));
+		EngineHost.Step(2);
 		Transform[] moving = { player.transform, LevelFSM.crowd.transform, Camera.mainCamera.transform };
 		Func<float> reach = () => {
 			float end = 0f;
@@ -303,6 +313,7 @@ public class GameplayEndTests : EngineTest
 		Assert.Equal(dropping, fridge.position.y);
 		MenuKit.Press("ResumeButton");
 		Assert.True(fridge.position.y < dropping);
+		Assert.False(player.audio.isPlaying);
 		MenuKit.Back();
 		MenuKit.Press("ExitButton");
 		Assert.False(Asked("GuiWorldMapIce"));
