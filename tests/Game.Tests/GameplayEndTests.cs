@@ -252,6 +252,11 @@ public class GameplayEndTests : EngineTest
 		Coin(14f);
 
 		LevelKit.StepUntil(() => GameObject.Find("DieButton") != null, 1200);
+		GoogleIAB.SucceedNextPurchase();
+		MenuKit.Press("ReviveButton");
+		LevelKit.StepUntil(() => Shows("CounterText") == "x1");
+		Assert.Equal(Says(AppSettings.TEXT_ID_SAVE_ME), Shows("ReviveText"));
+		MenuKit.Press("DieButton");
 		LevelKit.StepUntil(() => Asked("GuiLevelClearAntarcticEndless"), 400);
 		Assert.True(LevelFSM.newBestDistance && LevelFSM.newBestScore);
 		Assert.Equal(level.GetPlayerDistance(), endless.BestDistance);
@@ -262,8 +267,13 @@ public class GameplayEndTests : EngineTest
 	[Fact]
 	public void G12_PauseFreezesPlayActorsAndLevelOptionsSetVolumesRestartAndExitAskFirst()
 	{
+		foreach (string sfx in new[] { "Common/Sounds/Effects/alh_s_jump", "Worlds/Antarctic/Sounds/Effects/alh_s_land_ic" })
+			EngineHost.PlaceResource(sfx, new AudioClip { name = sfx, length = 0.3f });
 		AlohaPlayer player = Play("Antarctic_03");
 		EngineHost.Step(30);
+		// A jump, whose sound the first pause holds; its landing sound has ended by the second.
+		EngineHost.Tap(new Vector2(720f, 320f));
+		EngineHost.Step(2);
 		Transform[] moving = { player.transform, LevelFSM.crowd.transform, Camera.mainCamera.transform };
 		Func<float> reach = () => {
 			float end = 0f;
@@ -290,11 +300,21 @@ public class GameplayEndTests : EngineTest
 		Assert.InRange(moving[0].position.x - frozen[0].x, 0.1f, 2f);
 		LevelKit.StepUntil(() => reach() > streamed);
 
+		// Paused again while the level's fridge drops.
+		End(3f);
+		LevelKit.StepUntil(() => UnityEngine.Object.FindObjectOfType(typeof(Fridge)) != null);
+		Transform fridge = ((Fridge)UnityEngine.Object.FindObjectOfType(typeof(Fridge))).transform;
 		MenuKit.Back();
+		float dropping = fridge.position.y;
 		MenuKit.Press("RestartButton");
 		Assert.Contains("InGameGuiConfirmRoot", Shown());
 		MenuKit.Press("NoButton");
 		Assert.Contains("InGameGuiPauseRoot", Shown());
+		Assert.Equal(dropping, fridge.position.y);
+		MenuKit.Press("ResumeButton");
+		Assert.True(fridge.position.y < dropping);
+		Assert.False(player.audio.isPlaying);
+		MenuKit.Back();
 		MenuKit.Press("ExitButton");
 		Assert.False(Asked("GuiWorldMapIce"));
 		MenuKit.Press("YesButton");
@@ -380,7 +400,6 @@ public class GameplayEndTests : EngineTest
 	{
 		LevelKit.PlacePlayer();
 		LevelKit.Scenes("Antarctic_03", 0);
-		LevelFSM.ingameGuiState = new IngameGUI("InGameGui", IngameGUI.GuiType.NORMAL);
 		LevelKit.Box("Floor", new Vector3(90f, -0.5f, 0f), new Vector3(200f, 1f, 10f));
 		GameObject level = new GameObject("Antarctic_03");
 		level.SetActive(false);
@@ -400,5 +419,9 @@ public class GameplayEndTests : EngineTest
 		Assert.InRange(camera.position.x - player.transform.position.x, 0f, 10f);
 		Assert.Equal(-1000f, camera.Find("BlockDestroyer").localPosition.x, 0);
 		Assert.Same(AlohaFSM.gameState.GetLevel("Antarctic_03"), LevelFSM.currentLevel);
+		Coin(5f);
+		LevelKit.StepUntil(() => player.getNumCollectibles() == 1);
+		Assert.Equal("30", Shows("CurrentPoints"));
+		Assert.Contains(AlohaFSM.audioHub.GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "alh_s_item_icecream");
 	}
 }
