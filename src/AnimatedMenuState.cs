@@ -23,6 +23,7 @@ public class AnimatedMenuState : GuiSceneState
         base.OnEntry();
         // Each entry starts with no input lock; only OnInit turns it on.
         this.animPhase = AnimatedMenuState.AnimationPhase.NO_ANIM;
+        this.sceneWrapper.AcceptInput(true);
     }
 
     public override void OnInit()

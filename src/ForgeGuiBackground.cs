@@ -43,16 +43,13 @@ public class ForgeGuiBackground : MonoBehaviour {
 	/// </returns>
 	protected Vector2 GetOriginalSize()
 	{
-		// Walks upward to the nearest ForgeGuiRoot. A parent is required, and reaching the top of
-		// the hierarchy with no root throws on the null parent instead of falling through to the
-		// zero vector.
-		GameObject parent = transform.parent.gameObject;
+		Transform parent = transform.parent;
 		while (parent != null) {
 			ForgeGuiRoot guiRoot = parent.GetComponent<ForgeGuiRoot>();
 			if (guiRoot != null) {
 				return new Vector2(guiRoot.referenceWidth, guiRoot.referenceHeight);
 			}
-			parent = parent.transform.parent.gameObject;
+			parent = parent.parent;
 		}
 
 		return new Vector2();

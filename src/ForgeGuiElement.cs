@@ -72,15 +72,13 @@ public class ForgeGuiElement : MonoBehaviour
 	/// </returns>
 	protected float GetOriginalAspectRatio()
 	{
-		// Like GetOriginalSize, this throws instead of returning 1 when no ForgeGuiRoot lies
-		// above.
-		GameObject parent = transform.parent.gameObject;
+		Transform parent = transform.parent;
 		while (parent != null) {
 			ForgeGuiRoot guiRoot = parent.GetComponent<ForgeGuiRoot>();
 			if (guiRoot != null) {
 				return guiRoot.referenceWidth / guiRoot.referenceHeight;
 			}
-			parent = parent.transform.parent.gameObject;
+			parent = parent.parent;
 		}
 		
 		return 1.0f;
@@ -94,13 +92,13 @@ public class ForgeGuiElement : MonoBehaviour
 	/// </returns>
 	protected Vector2 GetOriginalSize()
 	{
-		GameObject parent = transform.parent.gameObject;
+		Transform parent = transform.parent;
 		while (parent != null) {
 			ForgeGuiRoot guiRoot = parent.GetComponent<ForgeGuiRoot>();
 			if (guiRoot != null) {
 				return new Vector2(guiRoot.referenceWidth, guiRoot.referenceHeight);
 			}
-			parent = parent.transform.parent.gameObject;
+			parent = parent.parent;
 		}
 		
 		return new Vector2();

@@ -86,8 +86,6 @@ public class ForgeSliderButton : ForgeGuiElement
 			ourBackgroundParent = gameObject.transform.parent.gameObject.GetComponent<ForgeGuiBackground>();
 		}
 		
-		// Limits are set only when adaptPosition is on; otherwise both stay 0 and the slider
-		// cannot move.
 		if (adaptPosition) {
 			
 			if (ourParent == null && ourBackgroundParent == null) {
@@ -122,6 +120,11 @@ public class ForgeSliderButton : ForgeGuiElement
 				minHorizontalPosition = transform.localPosition.x;
 				maxHorizontalPosition = transform.localPosition.x + sliderLength * bgScale.x;
 			}
+		}
+		else
+		{
+			minHorizontalPosition = transform.localPosition.x;
+			maxHorizontalPosition = transform.localPosition.x + sliderLength;
 		}
 	}
 
@@ -178,8 +181,7 @@ public class ForgeSliderButton : ForgeGuiElement
 					}
 					break;
 				
-				// Cancelled touches are not handled, so a cancelled drag leaves the slider
-				// selected with the pressed texture.
+				case TouchPhase.Canceled:
 				case TouchPhase.Ended:
 					if(selected)
 					{

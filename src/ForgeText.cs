@@ -52,9 +52,8 @@ public class ForgeText : ForgeTextBase
 				}
 				
 				if (childText != null) {
-					// Children get the raw lookup result, which can be null, without the
-					// placeholder and without a call to UpdateText.
-					childText.Text = txt;
+					childText.Text = txt != null ? txt : "-- Invalid text ID --";
+					childText.UpdateText();
 				}
 			}
 		}

@@ -70,9 +70,9 @@ public class ForgeTextBoxResize : MonoBehaviour
             //Update text box width
             if (scaleFactor < 1.0f)
             {
-                // Text fits: restore the original box, but any scale set by an earlier longer text
-                // stays as it is.
+                // Text fits: restore the original box and the scale an earlier longer text shrank.
                 _text.Width = _startingBoxWidth;
+                transform.localScale = new Vector3(_startingScale, _startingScale, 1.0f);
                 return;
             }
             else

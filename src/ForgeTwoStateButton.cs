@@ -113,6 +113,7 @@ public class ForgeTwoStateButton : ForgeGuiElement
                     }
 
                     break;
+                case TouchPhase.Canceled:
                 case TouchPhase.Ended:
                     if (selected)
                     {
@@ -246,6 +247,7 @@ public class ForgeTwoStateButton : ForgeGuiElement
         // re-enable.
         selected = false;
         fingerIn = false;
+        ForceRelease();
     }
 
     void Update()

@@ -235,7 +235,19 @@ public class MenuTests : EngineTest
 		PlayerPrefs.SetFloat("MusicVolume", 0.4f);
 		PlayerPrefs.SetFloat("SfxVolume", 0.6f);
 		MenuKit.App("MainMenu", "GuiMainmenu", "GuiOptions");
+		// The first visit is left while its intro animation locks input; the second has no intro
+		// and an effects slider that keeps its designed place.
+		int builds = 0;
+		EngineHost.RegisterScene("GuiOptions", () => {
+			MenuKit.Scenes["GuiOptions"]();
+			if (builds++ == 0)
+				GameObject.Find("GuiOptionsRoot").AddComponent<InitialAnimationManager>().animationTime = 5f;
+			else
+				GameObject.Find("SfxSliderButton").GetComponent<ForgeSliderButton>().adaptPosition = false;
+		});
 		EngineHost.Step(5);
+		MenuKit.Press("OptionButton");
+		MenuKit.Back();
 		MenuKit.Press("OptionButton");
 		EngineHost.Step(30);
 		ForgeSliderButton music = GameObject.Find("MusicSliderButton").GetComponent<ForgeSliderButton>();
@@ -243,6 +255,7 @@ public class MenuTests : EngineTest
 		Assert.Equal(40f, music.percentage, 3);
 		Assert.Equal(-2f + 0.4f * 4f, music.transform.localPosition.x, 3);
 		Assert.Equal(60f, sfx.percentage, 3);
+		Assert.Equal(-2f + 0.6f * 4f, sfx.transform.localPosition.x, 3);
 
 		MenuKit.Drag(music.gameObject, 32f);
 		float stored = PlayerPrefs.GetFloat("MusicVolume", 0f);
@@ -321,6 +334,8 @@ public class MenuTests : EngineTest
 		CCText desc = GameObject.Find("AchievementDesc").GetComponent<CCText>();
 		ForgeSprite first = GameObject.Find("Achievement0").GetComponent<ForgeSprite>();
 		ForgeSprite second = GameObject.Find("Achievement1").GetComponent<ForgeSprite>();
+		name.Width = 5f;
+		name.gameObject.AddComponent<ForgeTextBoxResize>();
 
 		MenuKit.Press("Achievement0");
 		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_ACHIEVEMENT_NAME_BASE), name.Text);
@@ -333,6 +348,11 @@ public class MenuTests : EngineTest
 		Assert.Equal(ForgeTextManager.GetText(AppSettings.TEXT_ID_ACHIEVEMENT_DESC_BASE + 3), desc.Text);
 		Assert.Equal("a1_achieved", first.textureName);
 		Assert.Equal("a2_locked_selected", second.textureName);
+		Assert.True(name.transform.localScale.x < 1f);
+
+		// A shorter name that fits the box is shown at full size again.
+		MenuKit.Press("Achievement0");
+		Assert.Equal(1f, name.transform.localScale.x, 3);
 	}
 
 	[Fact]
