@@ -295,6 +295,7 @@ public class AlohaGuiWorldSelector : AlohaGuiWorld
                     newIndex = i;
             }
 
+            MenuFSM.initialWorldSelectionTarget = newIndex;
             signAnimation = signAnimations[newIndex];
             signAnimation.Play("WorldSignEnter");
             if (slideinSound != null)

@@ -20,8 +20,8 @@ public class InGameGuiRadar : ForgeGuiElement {
         maxCrowdDistance = LevelFSM.crowd.playInitialOffset;
         deltaCrowdDistance = maxCrowdDistance - minCrowdDistance;
         deltaGuiCrowdDistance = maxGuiCrowdDistance - minGuiCrowdDistance;
-        // The warning starts in the lowest 40% of the span, e.g. (5.0 - 0.7) * 0.4 = 1.72.
-        warningGuiCrowdDistance = deltaGuiCrowdDistance * 0.4f;
+        // The warning starts in the lowest 40% of the span, e.g. 0.7 + (5.0 - 0.7) * 0.4 = 2.42.
+        warningGuiCrowdDistance = minGuiCrowdDistance + deltaGuiCrowdDistance * 0.4f;
         anim2d = GetComponent<ForgeAnimation2d>();
         parentAnim2d = transform.parent.GetComponent<ForgeAnimation2d>();
     }

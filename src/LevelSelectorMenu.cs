@@ -450,6 +450,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 				this.sceneWrapper.RemoveGuiElement(this.currentSelected.GetActiveButton().GetComponent<ForgeTwoStateButton>());
 				this.currentSelected.Unselect();
 				this.sceneWrapper.AddGuiElement(this.currentSelected.GetActiveButton().GetComponent<ForgeTwoStateButton>());
+				this.currentSelected = null;
 			}
 		}
 
@@ -551,6 +552,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 				this.sceneWrapper.RemoveGuiElement(this.currentSelected.GetActiveButton().GetComponent<ForgeTwoStateButton>());
 				this.currentSelected.Unselect();
 				this.sceneWrapper.AddGuiElement(this.currentSelected.GetActiveButton().GetComponent<ForgeTwoStateButton>());
+				this.currentSelected = null;
 			}
 		}
 
@@ -653,6 +655,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 				this.sceneWrapper.RemoveGuiElement(this.currentSelected.GetActiveButton().GetComponent<ForgeTwoStateButton>());
 				this.currentSelected.Unselect();
 				this.sceneWrapper.AddGuiElement(this.currentSelected.GetActiveButton().GetComponent<ForgeTwoStateButton>());
+				this.currentSelected = null;
 			}
 		}
 		

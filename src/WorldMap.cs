@@ -44,9 +44,13 @@ public class WorldMap : ForgeGuiElement
         }
 
         // Old track objects are cleared before drawing, so tracks do not stack up across rebuilds.
-        foreach (Transform track in tracksParent)
+        // Edit mode allows no Destroy, so there they go at once, from the last child back.
+        for (int i = tracksParent.childCount - 1; i >= 0; --i)
         {
-            Destroy(track.gameObject);
+            if (Application.isPlaying)
+                Destroy(tracksParent.GetChild(i).gameObject);
+            else
+                DestroyImmediate(tracksParent.GetChild(i).gameObject);
         }
 
         // Marker positions are keyed by level name; a duplicate level name makes Add throw, and a
@@ -133,7 +137,7 @@ public class WorldMap : ForgeGuiElement
         // Depth is flattened so the track stays on the root's plane whatever the markers' z.
         position.z = 0.0f;
         Vector3 direction = end - start;
-        Quaternion rotation = Quaternion.FromToRotation(track.right, direction);
+        Quaternion rotation = Quaternion.FromToRotation(Vector3.right, direction);
 
         track.localRotation = rotation;
         track.localPosition = position;

@@ -30,8 +30,8 @@ public class _TextFilter : MonoBehaviour {
 
         if (textAsset == null)
         {
-            // Only logged; a missing asset still reaches GetTextAsset and throws there.
             Debug.LogError("File Missing: " + resourcePath);
+            return;
         }
 
         XmlDocument doc = new XmlDocument();
@@ -73,8 +73,7 @@ public class _TextFilter : MonoBehaviour {
         string result = string.Empty;
         for (int i = 0; i < charList.Count; i++)
         {
-            // The short cast prints code values above 32767 as negative numbers.
-            Debug.Log("Found: " + charList[i] + ", unicode = " + (short)charList[i]);
+            Debug.Log("Found: " + charList[i] + ", unicode = " + (int)charList[i]);
             result += charList[i];
         }
 

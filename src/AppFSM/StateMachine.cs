@@ -205,6 +205,7 @@ namespace AppFSM
                 state.OnExit();
             }
             statesStack.Clear();
+            transitionsList.Clear();
         }
 
         public override void OnUpdate()
@@ -250,8 +251,8 @@ namespace AppFSM
         }
 
         /// <summary>
-        /// Pops and exits states until the named one is popped; on an empty stack Pop throws right
-        /// after the log.
+        /// Pops and exits states until the named one is popped; on an empty stack it logs and
+        /// returns.
         /// </summary>
         private void DoReturn(State state)
         {
@@ -261,6 +262,7 @@ namespace AppFSM
                 if (statesStack.Count == 0)
                 {
                     Utils.LogError("Error: state stack is empty");
+                    return;
                 }
                 poped = statesStack.Pop();
                 poped.OnExit();

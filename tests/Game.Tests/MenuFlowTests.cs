@@ -214,6 +214,18 @@ public class MenuFlowTests : EngineTest
 		globe = GameObject.Find("WorldBackground");
 		Assert.Equal(0f, globe.GetComponent<AlohaGuiWorldSelector>().jungleWorld.realAngle, 1);
 
+		// Too slow for a swipe: the globe settles on the nearest world, which is kept for the next visit.
+		Vector2 p = ScreenOf(globe);
+		EngineHost.AddTouch(0, TouchPhase.Began, p);
+		EngineHost.Step();
+		EngineHost.AddTouch(0, TouchPhase.Moved, p - new Vector2(250f, 0f));
+		EngineHost.Step(30);
+		EngineHost.AddTouch(0, TouchPhase.Ended, p - new Vector2(250f, 0f));
+		EngineHost.Step(30);
+		Assert.Equal(0f, globe.GetComponent<AlohaGuiWorldSelector>().desertWorld.realAngle, 1);
+		Assert.Equal(2, MenuFSM.initialWorldSelectionTarget);
+		Drag(globe, 200f);
+
 		Drag(globe, 200f);
 		EngineHost.Step(30);
 		Press("WorldBackground");
@@ -252,6 +264,9 @@ public class MenuFlowTests : EngineTest
 		EngineHost.Step(30);
 		Assert.True(Lit("UnlockLevelText") && !Lit("RunButton") && !Lit("BuyButton"));
 		Assert.Equal("", Shows("LevelNameText"));
+		Press("Antarctic_03/UnlockedButton");
+		EngineHost.Step(30);
+		Assert.NotNull(GameObject.Find("Antarctic_03/SelectedButton"));
 
 		Press("Antarctic_Endless/LockedButton");
 		Assert.True(Lit("UnlockText") && Lit("BuyButton"));
@@ -264,6 +279,10 @@ public class MenuFlowTests : EngineTest
 		Assert.Equal(new[] { "GuiWorldMapRoot" }, Shown());
 		Assert.True(GameObject.Find("Antarctic_03/SelectedButton").activeSelf);
 		Assert.Equal(GameObject.Find("Antarctic_03").transform.position, GameObject.Find("PlayerLocator").transform.position);
+		Press("Antarctic_Endless/LockedButton");
+		Press("Antarctic_03/UnlockedButton");
+		EngineHost.Step(30);
+		Assert.NotNull(GameObject.Find("Antarctic_03/SelectedButton"));
 
 		Restart();
 		OpenMap("Antarctic_Endless");
