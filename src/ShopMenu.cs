@@ -466,8 +466,7 @@ public class ShopMenu : AnimatedMenuState
                // high with orthographicSize 5 gives 10 / 960 world units per pixel.
                float num2 = (2f * Camera.mainCamera.orthographicSize) / Camera.mainCamera.GetScreenHeight();
                // The delta is scaled by this frame's time over the touch's own delta time, so a
-               // drag moves the list about the same distance whatever the touch sampling rate; a
-               // touch deltaTime of zero makes this divide by zero.
+               // drag moves the list about the same distance whatever the touch sampling rate.
                targetSliderPosition += num2 * (touchEvent.deltaPosition.y * (Time.deltaTime / touchEvent.deltaTime));
                return true;
             }
