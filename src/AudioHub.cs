@@ -12,11 +12,13 @@ public class AudioHub : MonoBehaviour {
 	private const int NUM_CLIPS = 35;
 	private AudioSource[] channels;
 	private AudioClip[] clips;
+	private bool[] pausedChannels;
 	private Vector2 nearestSourcePosition;
 
 	void Awake() {
 		channels = GetComponents<AudioSource>();
 		clips = new AudioClip[NUM_CLIPS];
+		pausedChannels = new bool[NUM_CHANNELS];
 		// Infinity makes the first PlayIfNearest call always win, since any real distance is
 		// smaller.
 		nearestSourcePosition = new Vector2(float.PositiveInfinity, float.PositiveInfinity);
@@ -146,17 +148,18 @@ public class AudioHub : MonoBehaviour {
 
 	void OnPause() {
 		for(int i=0; i<NUM_CHANNELS; i++) {
+			pausedChannels[i] = channels[i].isPlaying;
 			channels[i].Pause();
 		}
 	}
 
 	/// <summary>
-	/// Calls Play on every channel, including ones that were idle when paused, so a stopped channel
-	/// with a clip still assigned starts again on resume.
+	/// Resumes only the channels the last OnPause paused; one that had finished its clip stays
+	/// stopped.
 	/// </summary>
 	void OnResume() {
 		for(int i=0; i<NUM_CHANNELS; i++) {
-			channels[i].Play();
+			if(pausedChannels[i]) channels[i].Play();
 		}
 	}
 

@@ -374,6 +374,7 @@ public class ForgeSprite : MonoBehaviour
 		{
 			_size = _textureInfo.size;
 		}
+		_ComputeAnchorOffset();
 
 		// Width/height are calculated taking into account texture size only		
 		float halfWidth = _size.x / 2f * _spriteScale.x;
@@ -431,9 +432,9 @@ public class ForgeSprite : MonoBehaviour
 			float top = _textureInfo.topLeftUV.y;
 			float right = _textureInfo.bottomRightUV.x;
 		
-			// Vertex 0 is the top-left corner but takes the bottom V, so a texture with top V
-			// above bottom V shows flipped vertically on screen. The untextured fallback below
-			// uses top-left (0,1) instead.
+			// ForgeTextureManager stores the bottom-left UV as topLeftUV and the top-right UV as
+			// bottomRightUV, so 'bottom' holds the top V and vertex 0, the top-left corner, maps
+			// as in the untextured fallback below.
 			_meshUvs[0] = new Vector2(left, bottom);
 			_meshUvs[1] = new Vector2(right, bottom);
 			_meshUvs[2] = new Vector2(right, top);
@@ -491,6 +492,7 @@ public class ForgeSprite : MonoBehaviour
 			if (_boxCollider != null)
 			{
 				Vector3 colliderOffset = new Vector3(pivotX + anchorX, pivotY + anchorY, 0);
+				colliderOffset.Scale(kTextureToWorldScale);
 				Vector3 colliderSize = new Vector3(mesh.bounds.size.x, mesh.bounds.size.y, colliderDepth);
 				_boxCollider.size = colliderSize;
 				_boxCollider.center = colliderOffset;
@@ -653,8 +655,16 @@ public class ForgeSprite : MonoBehaviour
 
 		if(_spriteMesh != null)
 		{
-			Object.Destroy(_mesh1);
-			Object.Destroy(_mesh2);
+			if (Application.isPlaying)
+			{
+				Object.Destroy(_mesh1);
+				Object.Destroy(_mesh2);
+			}
+			else
+			{
+				Object.DestroyImmediate(_mesh1);
+				Object.DestroyImmediate(_mesh2);
+			}
 			_spriteMesh = null;
 		}
 	}

@@ -160,8 +160,9 @@ public class MusicHandler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Remembers the play position and restores it after Play, since Play can restart the clip.
-	/// Fading is suspended while paused.
+	/// Pauses every track, the one still fading out too, since fading is suspended while paused.
+	/// Remembers the current track's play position and restores it after Play, since Play can
+	/// restart the clip.
 	/// </summary>
 	public void PauseMusic (bool paused) {
 		if (currentMusic != null) {
@@ -169,10 +170,17 @@ public class MusicHandler : MonoBehaviour {
 			
 			if (paused) {
 				pauseTime = sources[currentMusic].time;
-				sources[currentMusic].Pause();
+				foreach (var source in sources.Values) {
+					source.Pause();
+				}
 			}
 			else {
-				sources[currentMusic].Play();
+				// A track keeps its clip until it has faded out.
+				foreach (var source in sources.Values) {
+					if (source.clip != null) {
+						source.Play();
+					}
+				}
 				sources[currentMusic].time = pauseTime;
 			}
 		}

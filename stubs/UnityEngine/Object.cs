@@ -31,6 +31,7 @@ namespace UnityEngine
 		internal Object CloneAsset() { Object o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
 
 		public static void Destroy(Object obj) { Runtime.Destroy(obj); }
+		public static void DestroyImmediate(Object obj) { Runtime.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object obj)
 		{

@@ -222,7 +222,7 @@ namespace UnityEngine
 				destroyQueue.Add(obj);
 		}
 
-		static void DestroyNow(Object obj)
+		internal static void DestroyNow(Object obj)
 		{
 			if (obj.destroyed)
 				return;

@@ -54,6 +54,12 @@ public class ServiceTests : EngineTest
 		Assert.Equal("alh_s_totem_hit", ch[0].clip.name);
 		Assert.True(ch[0].isPlaying);
 
+		EngineHost.Step();
+		hub.Play(ClipId.COLLECTIBLE);
+		hub.SendMessage("OnPause");
+		hub.SendMessage("OnResume");
+		Assert.Equal(new[] { true, false, false, false, false }, System.Array.ConvertAll(ch, c => c.isPlaying));
+
 		hub.UnloadSounds();
 		Assert.DoesNotContain(ch, c => c.isPlaying);
 		hub.Play(ClipId.PIRANHA_ATTACK);
@@ -126,6 +132,16 @@ public class ServiceTests : EngineTest
 		Object.Destroy(totem);
 		EngineHost.Step(2);
 		Assert.True(material == null);
+
+		GameObject marker = MenuKit.Obj("Marker", null).With<MeshRenderer>().With<BoxCollider>().With<ForgeSprite>();
+		ForgeSprite quad = marker.GetComponent<ForgeSprite>();
+		quad._textureName = totemFrame;
+		quad._anchorType = ForgeSprite.AnchorType.TopLeft;
+		quad._pivot = new Vector2(8f, 0f);
+		quad._forceColliderSize = true;
+		EngineHost.Step();
+		Assert.Equal(new Vector3(0.125f, 0f, 0f), marker.GetComponent<MeshFilter>().sharedMesh.vertices[0]);
+		Assert.Equal(new Vector3(0.625f, -0.5f, 0f), marker.GetComponent<BoxCollider>().center);
 
 		ForgeAnimationManager.UnloadLibrary(jungle);
 		Assert.Null(ForgeAnimationManager.GetAnimation("totem_atk"));
