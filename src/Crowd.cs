@@ -45,6 +45,7 @@ public class Crowd : Actor {
 	private bool isVisible;
 	private bool achievementUnlocked;
 	private AudioSource audioSource;
+	private bool audioPaused;
 	private Level endlessLevel;
 
 	void Start () {
@@ -152,12 +153,15 @@ public class Crowd : Actor {
 	}
 	
 	private void OnPause() {
+		audioPaused = audioSource.isPlaying;
 		audioSource.Pause();
 		ChangeState(CrowdState.PAUSED);
 	}
 	
 	private void OnResume() {
-		audioSource.Play();
+		if (audioPaused) {
+			audioSource.Play();
+		}
 		ChangeState(previousState);
 	}
 

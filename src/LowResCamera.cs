@@ -47,6 +47,7 @@ public class LowResCamera : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		Destroy(renderTexture);
 		renderTexture = null;
 	}
 }

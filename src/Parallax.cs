@@ -49,7 +49,7 @@ public class Parallax : MonoBehaviour {
 		}
 		else {
 			randomBlockCount = introBlocks.Length;
-			elem = 0;
+			elem = Random.Range(0, randomBlockCount);
 
 			if (randomBlockCount == 1) {
 				lastIntroBlock = null;

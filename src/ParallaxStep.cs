@@ -13,7 +13,7 @@ public class ParallaxStep : MonoBehaviour {
 	public ParallaxStep next;
 
 	/// <summary>
-	/// blockDifficultyIndex[d] is the first index in sortedChoices with difficulty d, or
+	/// blockDifficultyIndex[d] is the first index in sortedChoices with difficulty d or higher, or
 	/// sortedChoices.Length if none.
 	/// </summary>
 	private int[] blockDifficultyIndex;
@@ -49,8 +49,8 @@ public class ParallaxStep : MonoBehaviour {
 		}
 		for (int i = 0; i < sortedChoices.Length; i++) {
 			int difficulty = sortedChoices[i].block.GetComponent<Block>().difficulty;
-			if (blockDifficultyIndex[difficulty] == sortedChoices.Length) {
-				blockDifficultyIndex[difficulty] = i;
+			for (int d = difficulty; d >= 0 && blockDifficultyIndex[d] == sortedChoices.Length; d--) {
+				blockDifficultyIndex[d] = i;
 			}
 		}
 	}
@@ -58,8 +58,7 @@ public class ParallaxStep : MonoBehaviour {
 	// Handle Input Methods
 
 	public GameObject GetRandomChoice(int lowerDifficulty, int upperDifficulty) {
-		// upperDifficulty+1 must have an entry, so upperDifficulty is at most 5, and that next
-		// difficulty must exist for the range end to be right.
+		// upperDifficulty+1 must have an entry, so upperDifficulty is at most 5.
 		return _GetRandomChoice(blockDifficultyIndex[lowerDifficulty], blockDifficultyIndex[upperDifficulty + 1] - 1);
 	}
 
@@ -109,10 +108,10 @@ public class ParallaxStep : MonoBehaviour {
 			thissum = prevsum + sortedChoices[i].p;
 			if (rnd > prevsum && rnd <= thissum)
 			{
-				// The chosen block drops to weight 0 and others gain 10, so repeats are unlikely;
-				// if all weights in range are 0 the draw fails.
+				// The chosen block drops to weight 0, unless it is alone in the range, and others gain
+				// 10, so repeats are unlikely; if all weights in range are 0 the draw fails.
 				for (int j = lower; j <= upper; j++) {
-					if (i == j) {
+					if (i == j && lower < upper) {
 						sortedChoices[j].p = 0;
 					}
 					else {

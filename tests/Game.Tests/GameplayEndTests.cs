@@ -196,14 +196,16 @@ public class GameplayEndTests : EngineTest
 		closing.minEndlessDistance = 300f;
 		closing.maxEndlessDistance = 310f;
 		Screens();
-		// One step drawing forever from blocks of difficulty 0 to 3, the hardest weighing most; the
-		// run is measured from the start trigger.
-		ParallaxStep.Choice[] choices = new ParallaxStep.Choice[4];
-		for (int d = 0; d < 4; d++) {
+		// Two steps in turn, drawing forever: one from blocks of difficulty 0 to 3, the hardest
+		// weighing most, one from blocks of difficulty 1 and 4 alone; the run is measured from the
+		// start trigger. The intro draws its first block at random from two.
+		ParallaxStep.Choice[] choices = new ParallaxStep.Choice[5];
+		for (int d = 0; d < 5; d++) {
 			GameObject block = LevelKit.Block("Difficulty" + d);
 			block.GetComponent<Block>().difficulty = d;
 			choices[d] = new ParallaxStep.Choice { block = block, p = d == 3 ? 10000 : 1 };
 		}
+		GameObject[] intros = { LevelKit.Block("Intro0"), LevelKit.Block("Intro1") };
 		EngineHost.RegisterScene("Antarctic_Endless", () => {
 			GameObject go = new GameObject("Antarctic_Endless");
 			go.SetActive(false);
@@ -214,16 +216,21 @@ public class GameplayEndTests : EngineTest
 			Obj("Instances", layer);
 			Parallax parallax = layer.AddComponent<Parallax>();
 			parallax.isGameLayer = true;
-			parallax.introBlocks = new[] { (GameObject)Resources.Load("Blocks/Intro") };
+			parallax.introBlocks = intros;
 			parallax.start = Obj("Step", layer).AddComponent<ParallaxStep>();
-			parallax.start.choices = choices;
-			parallax.start.next = parallax.start;
+			parallax.start.choices = new[] { choices[0], choices[1], choices[2], choices[3] };
+			parallax.start.next = Obj("Sparse", layer).AddComponent<ParallaxStep>();
+			parallax.start.next.choices = new[] { new ParallaxStep.Choice { block = choices[1].block, p = 1 }, choices[4] };
+			parallax.start.next.next = parallax.start;
 			LevelKit.Box("Start", new Vector3(10f, 1f, 0f), Vector3.one, true, go.transform).AddComponent<StartLevelTrigger>().id = ActorId.START_LEVEL;
 			go.SetActive(true);
 		});
 		LevelKit.EnterBuilt("Antarctic_Endless");
+		// Reseeded after the app's own seeding from the clock: this seed draws the second intro block first.
+		UnityEngine.Random.seed = 2;
 		AlohaFSM.gameState.shop.ReviveEndless = 1;
 		AlohaPlayer player = LevelKit.Begin();
+		Assert.Equal("Intro1(Clone)", Under(1f).name);
 		Coin(15f);
 		Level level = LevelFSM.level;
 		Transform blocks = GameObject.Find("Antarctic_Endless/Game/Instances").transform;
