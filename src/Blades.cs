@@ -66,15 +66,15 @@ public class Blades : Actor {
 	
 	void Update() {
 
-		// While the player is respawning the damage collider stays off, and comes back only once
-		// respawn ends and no move is pending.
+		// While the player is respawning the damage collider stays off; once respawn ends it comes
+		// back only if the blades stand up (while a move is pending they stand opposite to state).
 		if (isRespawning) {
 			switch(fsmState) {
 				case BladesFSMState.IDLE:
 				case BladesFSMState.WAITING:
 					if (LevelFSM.player.isRespawning() == false) {
 						this.isRespawning = false;
-						this.damage.enabled = true;
+						this.damage.enabled = (this.state == BladesState.UP) == (this.fsmState == BladesFSMState.IDLE);
 					}
 					break;
 			}

@@ -207,11 +207,15 @@ public class Bodyguard : Actor {
     }
 
 	/// <summary>
-	/// Undoes disable(); falling speed and height are not reset here.
+	/// Undoes disable() and puts the guard back on its start height.
 	/// </summary>
 	void OnReset() {
 		this.collider.enabled = true;
 		this.state = BodyguardState.IDLE;
+		Vector3 pos = transform.position;
+		pos.y = this.idlePosition;
+		transform.position = pos;
+		this.fallingSpeed = 0f;
 		this.animation.PlayAnimation (this.idle, true);
 	}
 

@@ -110,6 +110,7 @@ public class CrocodileGuard : ActorBounceable
 				if (controller.isGrounded)
 				{
 					shadowOffCounter = 0.0f;
+					shadow.renderer.enabled = true;
 
 					soundStepTimer += Time.deltaTime;
 					if (soundStepTimer >= SOUND_STEP_TIME)

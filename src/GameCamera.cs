@@ -197,6 +197,7 @@ public class GameCamera : MonoBehaviour
 			Vector3 newPos = oldPos;
 			newPos.x = Mathf.Lerp (gameOverStartX, gameOverEndX, gameOverPosition);
 			cameraTransform.position = newPos;
+			LevelFSM.gameCameraMovement = cameraTransform.position - oldPos;
 			if (!myAnimation.IsPlaying ("CameraGameOver"))
 			{
 				LevelFSM.gameOverAnimationEnded = true;
@@ -647,7 +648,7 @@ public class GameCamera : MonoBehaviour
 						float distance0 = targetY - raycastDistances[0] - terrainSightOffset;
 						if(distance0 < -cameraSize)
 						{
-							float risingFactor = cameraSize - distance0;
+							float risingFactor = -cameraSize - distance0;
 							targetY += risingFactor;
 						}
 					}

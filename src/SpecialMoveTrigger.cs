@@ -71,7 +71,7 @@ public class SpecialMoveTrigger : Actor {
         BoxCollider boxCollider = (BoxCollider)this.collider;
         // World-space left edge of the box. Example: position 5, center 0, size 4, scale 2 gives 5
         // - 4 = 1.
-        triggerLeft = this.transform.position.x + boxCollider.center.x - boxCollider.size.x * 0.5f * this.transform.localScale.x;
+        triggerLeft = this.transform.position.x + (boxCollider.center.x - boxCollider.size.x * 0.5f) * this.transform.localScale.x;
         // The right bound is the platform's left edge, not the box's right edge.
         triggerRight = platformCenter - platformRadius;
 

@@ -80,5 +80,26 @@ public class ActorTests : EngineTest
 		EngineHost.Step(60);
 		Assert.Equal(end.position, mover.transform.position);
 		Assert.Equal(1, player.getNumTriggerPlatforms());
+
+		// Standing blades let the blinking player through; lowered meanwhile, as a moving trigger tells them,
+		// they stay harmless after.
+		x = player.transform.position.x;
+		player.respawnTime = 4f;
+		GameObject spikes = LevelKit.Box("Spikes", new Vector3(x + 10f, -0.25f, 0f), new Vector3(1f, 0.5f, 10f));
+		spikes.AddComponent<Actor>().id = ActorId.DAMAGE_COLLISION;
+		GameObject trap = new GameObject("Blades");
+		trap.transform.position = new Vector3(x + 16f, 0.5f, 0f);
+		Collider edge = LevelKit.Box("Damage", trap.transform.position, Vector3.one, false, trap.transform).With<HitRelay>().With<Actor>().collider;
+		edge.GetComponent<Actor>().id = ActorId.DAMAGE_COLLISION;
+		LevelKit.Child(trap, "BladesGfx1Pivot").AddComponent<Animation>();
+		LevelKit.Child(trap, "BladesGfx2Pivot").AddComponent<Animation>();
+		trap.AddComponent<Blades>().loop = true;
+		LevelKit.StepUntil(() => player.isInDamage());
+		Object.Destroy(spikes);
+		LevelKit.StepUntil(() => !edge.enabled);
+		trap.SendMessage("TriggerNotify");
+		LevelKit.StepUntil(() => !player.isRespawning());
+		EngineHost.Step();
+		Assert.False(edge.enabled);
 	}
 }

@@ -216,13 +216,21 @@ public class GameplayHitTests : EngineTest
 		death.respawnPoint = new GameObject("RespawnPoint").transform;
 		death.respawnPoint.position = pit.position + new Vector3(-8f, 0.6f, 0f);
 		ActorState running = player.GetCurrentState();
+		// A boss move's guard far below, triggered as its zone does: it rises toward the player until the respawn puts it back.
+		GameObject guard = LevelKit.Box("Bodyguard", pit.position + new Vector3(0f, -100f, 0f), Vector3.one, true).With<MeshRenderer>().With<ForgeAnimation2d>();
+		Bodyguard bodyguard = guard.AddComponent<Bodyguard>();
+		bodyguard.maxDisplacement = 0.01f;
+		EngineHost.Step();
+		bodyguard.trigger();
 
 		LevelKit.StepUntil(() => player.GetHeartCount() == 2);
 		int fellAt = Time.frameCount;
+		Assert.True(guard.transform.position.y > pit.position.y - 100f);
 		LevelKit.StepUntil(() => player.transform.position.x < pit.position.x);
 		Assert.True(Time.frameCount - fellAt >= 90);
 		Assert.Equal(death.respawnPoint.position, player.transform.position);
 		Assert.Same(running, player.GetCurrentState());
+		Assert.Equal(pit.position.y - 100f, guard.transform.position.y, 3);
 
 		LevelKit.StepUntil(() => player.GetHeartCount() == 0);
 		LevelKit.StepUntil(() => LevelFSM.gameOver);
@@ -242,5 +250,11 @@ public class GameplayHitTests : EngineTest
 		Assert.Equal(3, player.GetHeartCount());
 		Assert.False(LevelFSM.gameOver);
 		LevelKit.StepUntil(() => LevelFSM.gameOver);
+
+		// The game-over screen's camera pan, half way as its animation sets it: the layers are told the move.
+		AlohaFSM.gameCamera.onGameOver();
+		AlohaFSM.gameCamera.gameOverPosition = 0.5f;
+		EngineHost.Step();
+		Assert.Equal(1.1f, LevelFSM.gameCameraMovement.x, 3);
 	}
 }

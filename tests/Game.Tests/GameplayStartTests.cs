@@ -66,6 +66,15 @@ public class GameplayStartTests : EngineTest
 		LevelKit.StepUntil(() => player.getSpeed() == player.speed2, 60);
 		LevelKit.StepUntil(() => player.getSpeed() == player.speed3, 80);
 		Assert.True(crowd.position.x < player.transform.position.x - 1f);
+
+		// Camera surfaces under the floor, too far apart to frame both: the camera sinks as far as the upper
+		// one stays in view, here to the level's bottom limit.
+		x = player.transform.position.x;
+		foreach (float top in new[] { -1f, -21f })
+			LevelKit.Box("CameraFloor", new Vector3(x + 25f, top - 0.5f, 0f), new Vector3(40f, 1f, 10f), true).layer = LayerMask.NameToLayer("CameraLayer");
+		LevelKit.StepUntil(() => player.transform.position.x > x + 30f);
+		Assert.True(player.IsGrounded());
+		Assert.Equal(0f, camera.position.y, 2);
 	}
 
 	[Fact]
