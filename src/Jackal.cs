@@ -98,6 +98,7 @@ public class Jackal : ActorBounceable
             {
                 if (controller.isGrounded)
                 {
+	                shadow.renderer.enabled = true;
 	                soundStepTimer += Time.deltaTime;
 	                if (soundStepTimer >= SOUND_STEP_TIME)
 	                {
@@ -112,7 +113,6 @@ public class Jackal : ActorBounceable
 				}
 				else
 				{
-					// The shadow is switched off once airborne and nothing here turns it back on.
 					shadow.renderer.enabled = false;
 				}
 

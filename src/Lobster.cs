@@ -109,6 +109,7 @@ public class Lobster : ActorBounceable
             if(controller.isGrounded)
             {
                 shadowOffCounter = 0.0f;
+                shadow.renderer.enabled = true;
 
 				// play step sound
                 soundStepTimer += Time.deltaTime;

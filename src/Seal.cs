@@ -88,6 +88,7 @@ public class Seal : ActorBounceable
 				displacement.y = fallingSpeed * Time.deltaTime;
 				
 				if (controller.isGrounded) {
+					shadow.renderer.enabled = true;
 					soundStepTimer += Time.deltaTime;
 					if (soundStepTimer >= SOUND_STEP_TIME) {
 						soundStepTimer = 0;
@@ -99,8 +100,6 @@ public class Seal : ActorBounceable
 						AlohaFSM.audioHub.Play(ClipId.SEAL_SLIDE, true, false, Mathf.Lerp(1.0f, 0.0f, distance));
 					}
 				} else {
-					// The shadow stays off after the first airborne frame, because nothing here
-					// turns it back on.
 					shadow.renderer.enabled = false;
 				}
 				
