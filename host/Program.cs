@@ -14,11 +14,11 @@ public static class Program
 		string line;
 		while (!EngineHost.QuitRequested && app != null && (line = Console.ReadLine()) != null)
 		{
-			string[] w = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			string cmd = w.Length > 0 ? w[0] : "";
+			string[] words = line.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			string cmd = words.Length > 0 ? words[0] : "";
 			if (cmd == "tap")
 			{
-				EngineHost.Tap(new Vector2(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture)));
+				EngineHost.Tap(new Vector2(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture)));
 				EngineHost.Step(2);
 			}
 			else if (cmd == "back")
@@ -28,7 +28,7 @@ public static class Program
 			}
 			else
 			{
-				EngineHost.Step(cmd == "wait" ? int.Parse(w[1]) : 1);
+				EngineHost.Step(cmd == "wait" ? int.Parse(words[1]) : 1);
 			}
 		}
 		EngineHost.Shutdown();
