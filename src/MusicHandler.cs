@@ -77,35 +77,35 @@ public class MusicHandler : MonoBehaviour {
 		if (isFading) {
 			isFading = false;
 			masterVolumeChanged = false;
-			foreach (var source in sources.Keys) {
-				if (!sources[source].isPlaying) {
+			foreach (var music in sources.Keys) {
+				if (!sources[music].isPlaying) {
 					// Ignore this source and continue
 				}
-				else if (source == currentMusic) {
-					volumes[source] += fadeAmount * Time.deltaTime;
+				else if (music == currentMusic) {
+					volumes[music] += fadeAmount * Time.deltaTime;
 					
-					if (volumes[source] >= 1) {
-						volumes[source] = 1;
+					if (volumes[music] >= 1) {
+						volumes[music] = 1;
 					}
 					else {
 						isFading = true;
 					}
 					
-					sources[source].volume = volumes[source] * masterVolume;
+					sources[music].volume = volumes[music] * masterVolume;
 				}
 				else {
-					volumes[source] -= fadeAmount * Time.deltaTime;
+					volumes[music] -= fadeAmount * Time.deltaTime;
 					
-					if (volumes[source] <= 0) {
-						volumes[source] = 0;
-						sources[source].Stop();
-						sources[source].clip = null;
+					if (volumes[music] <= 0) {
+						volumes[music] = 0;
+						sources[music].Stop();
+						sources[music].clip = null;
 					}
 					else {
 						isFading = true;
 					}
 					
-					sources[source].volume = volumes[source] * masterVolume;
+					sources[music].volume = volumes[music] * masterVolume;
 				}
 			}
 		}
