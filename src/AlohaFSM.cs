@@ -65,13 +65,13 @@ public class AlohaFSM : AppFSMBase
         const float LIMIT = 960.0f;
         Resolution r = Screen.currentResolution;
         
-        int l = Mathf.Max(r.width, r.height);
-        if (l > LIMIT)
+        int longerSide = Mathf.Max(r.width, r.height);
+        if (longerSide > LIMIT)
         {
             // Scales both sides by the same factor so the aspect ratio holds and the longer side
             // becomes 960; for example 1920x1080 gives factor 0.5 and 960x540. Casting truncates,
             // so a side can lose up to one pixel.
-            float factor = LIMIT / l;
+            float factor = LIMIT / longerSide;
             Screen.SetResolution((int)(r.width * factor), (int)(r.height * factor), true);
         }
 
