@@ -195,22 +195,22 @@ public class GameState : MonoBehaviour {
 	private void GenerateLevelDict() {
 		levelDict = new Dictionary<string, LevelStruct>();
 
-		LevelStruct l;
+		LevelStruct entry;
 		foreach (WorldState world in worlds) {
-			l.level = world.endless;
-			l.index = -1;
-			levelDict.Add(world.endless.name, l);
+			entry.level = world.endless;
+			entry.index = -1;
+			levelDict.Add(world.endless.name, entry);
 
 			for (int i = 0; i < world.levels.Length; i++) {
-				l.level = world.levels[i];
-				l.index = i;
-				levelDict.Add(l.level.name, l);
+				entry.level = world.levels[i];
+				entry.index = i;
+				levelDict.Add(entry.level.name, entry);
 			}
 
 			foreach (BonusLevelState bonus in world.bonuses) {
-				l.level = bonus;
-				l.index = -1;
-				levelDict.Add(bonus.name, l);
+				entry.level = bonus;
+				entry.index = -1;
+				levelDict.Add(bonus.name, entry);
 			}
 		}
 	}
@@ -246,7 +246,7 @@ public class WorldState {
 	public int GetStarCount() {
 		int count = 0;
 		foreach (LevelState level in levels) {
-			for (int i = 0; i < 3; i++) {
+			for (int i = 0; i < AppSettings.STARS_PER_LEVEL; i++) {
 				if (level.IsStarFound(i)) {
 					count++;
 				}
@@ -258,7 +258,7 @@ public class WorldState {
 	public bool AllStarsFound {
 		get {
 			foreach (LevelState level in levels) {
-				for (int i = 0; i < 3; i++) {
+				for (int i = 0; i < AppSettings.STARS_PER_LEVEL; i++) {
 					if (!level.IsStarFound(i)) {
 						return false;
 					}
