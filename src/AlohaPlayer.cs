@@ -719,9 +719,9 @@ public class AlohaPlayer : ActorFSM
 			// releasing halfway through jumpingTime uses the midpoint speed plus gravity times the
 			// elapsed time. A release after jumpingTime keeps full height.
 			if (player.endJump && player.jumpingTimer <= player.jumpingTime) {
-				float aux1 = player.jumpingTimer / player.jumpingTime;
-				float aux2 = player.minJumpingVelocity + aux1 * (player.maxJumpingVelocity - player.minJumpingVelocity);
-				player.velocity.y = aux2 + player.gravity * player.jumpingTimer;
+				float holdRatio = player.jumpingTimer / player.jumpingTime;
+				float startVelocity = player.minJumpingVelocity + holdRatio * (player.maxJumpingVelocity - player.minJumpingVelocity);
+				player.velocity.y = startVelocity + player.gravity * player.jumpingTimer;
 				player.endJump = false;
 			}
 
@@ -1464,9 +1464,9 @@ public class AlohaPlayer : ActorFSM
 			case SwingingState.FALLING:
 				// Falling happens along the parent bone's local x axis (the player is rotated -90
 				// degrees about z), so velocity.y is applied as -x in the bone's space.
-				float uu = player.velocity.y * Time.deltaTime;
+				float verticalDisplacement = player.velocity.y * Time.deltaTime;
 				//Same as: displacement = player.velocity * Time.deltaTime
-				player.transform.Translate (-uu, 0, 0, player.transform.parent);
+				player.transform.Translate (-verticalDisplacement, 0, 0, player.transform.parent);
 				Vector2 endPos = player.currentRope.endLocator.position;
 				// Sliding stops at the rope's end locator; the jump button is only enabled from
 				// then on.
@@ -1570,12 +1570,12 @@ public class AlohaPlayer : ActorFSM
 		public override void onExit()
 		{
 			if (player.currentState != PAUSED && player.currentState != SWINGING) {
-				GameObject rope = player.transform.parent.gameObject;
+				GameObject ropeBone = player.transform.parent.gameObject;
 				// Climbs up the RopeBone chain disabling every bone, so the rope cannot grab the
 				// player again while it is still in reach.
-				while (rope.tag=="RopeBone") {
-					rope.collider.enabled = false;
-					rope = rope.transform.parent.gameObject;
+				while (ropeBone.tag=="RopeBone") {
+					ropeBone.collider.enabled = false;
+					ropeBone = ropeBone.transform.parent.gameObject;
 				}
 
 				// The original parent, rotation and depth stored in Start are put back.
@@ -3090,8 +3090,8 @@ public class AlohaPlayer : ActorFSM
 		myTransform = transform;
 		
 		//Hang locators
-		GameObject hangLocatorsAux = (GameObject)Resources.Load ("Common/Platforms/HangLocators");
-		hangLocators = ((GameObject)Instantiate(hangLocatorsAux)).GetComponent<HangLocators>();
+		GameObject hangLocatorsPrefab = (GameObject)Resources.Load ("Common/Platforms/HangLocators");
+		hangLocators = ((GameObject)Instantiate(hangLocatorsPrefab)).GetComponent<HangLocators>();
 		
 		// dust
 		GameObject dustPrefab = null;
@@ -3114,10 +3114,10 @@ public class AlohaPlayer : ActorFSM
 		else if(levelType == 2) {
 			dustPrefab = (GameObject)Resources.Load("Worlds/Desert/particles/DESERT_powder_floor");
 		}
-		GameObject dustAux = (GameObject)Instantiate (dustPrefab);
-		dustAux.transform.parent = transform;
-		dustAux.transform.localPosition = dustPrefab.transform.position;
-		dust = dustAux.GetComponent<Dust>();
+		GameObject fxInstance = (GameObject)Instantiate (dustPrefab);
+		fxInstance.transform.parent = transform;
+		fxInstance.transform.localPosition = dustPrefab.transform.position;
+		dust = fxInstance.GetComponent<Dust>();
 		
 		//Baloon
 		baloon = transform.FindChild("Baloon").gameObject.GetComponent<Baloon>();
@@ -3130,9 +3130,9 @@ public class AlohaPlayer : ActorFSM
 		GameObject fx = (GameObject)Resources.Load("Common/Actors/AnnieFlower");
 		flower = (GameObject)Instantiate(fx);
 		flower.transform.parent = transform;
-		Vector3 new_fx_position = transform.position;
-		new_fx_position.z -= 0.1f;
-		flower.transform.position = new_fx_position;
+		Vector3 flowerPosition = transform.position;
+		flowerPosition.z -= 0.1f;
+		flower.transform.position = flowerPosition;
 		flower.SetActive(false);
 		
 		//Flower death animation
@@ -3148,10 +3148,10 @@ public class AlohaPlayer : ActorFSM
 		else if(levelType == 2) {
 			fx = (GameObject)Resources.Load("Worlds/Desert/particles/ANNIE_special_scia des");
 		}
-		dustAux = (GameObject)Instantiate(fx);
-		dustAux.transform.parent = transform;
-		dustAux.transform.localPosition = fx.transform.position;
-		annieSmTrail = dustAux.GetComponent<ParticleSystem>();
+		fxInstance = (GameObject)Instantiate(fx);
+		fxInstance.transform.parent = transform;
+		fxInstance.transform.localPosition = fx.transform.position;
+		annieSmTrail = fxInstance.GetComponent<ParticleSystem>();
 		if (levelType == 0) {
 			fx = (GameObject)Resources.Load("Worlds/Antarctic/Particles/ATLETA_special art");
 		}
@@ -3161,10 +3161,10 @@ public class AlohaPlayer : ActorFSM
 		else if(levelType == 2) {
 			fx = (GameObject)Resources.Load("Worlds/Desert/particles/ATLETA_special des");
 		}
-		dustAux = (GameObject)Instantiate(fx);
-		dustAux.transform.parent = transform;
-		dustAux.transform.localPosition = fx.transform.position;
-		athleteSmTrail = dustAux.GetComponent<ParticleSystem>();
+		fxInstance = (GameObject)Instantiate(fx);
+		fxInstance.transform.parent = transform;
+		fxInstance.transform.localPosition = fx.transform.position;
+		athleteSmTrail = fxInstance.GetComponent<ParticleSystem>();
 		
 		//Shadow
 		shadow = transform.FindChild ("Shadow").gameObject;
@@ -3290,33 +3290,33 @@ public class AlohaPlayer : ActorFSM
 		// there.
 		for (int i = 0; i < 4; i++) {
 			//Animation prefix
-			string suffix = animationPrefixes[i];
+			string prefix = animationPrefixes[i];
 			
 			//Animations
-			anim [i,(int)AnimationId.RUN] = ForgeAnimationManager.GetAnimation (suffix + "_run1");
-			anim [i,(int)AnimationId.RUN2] = ForgeAnimationManager.GetAnimation (suffix + "_run2");
-			anim [i,(int)AnimationId.RUN3] = ForgeAnimationManager.GetAnimation (suffix + "_run3");
-			anim [i,(int)AnimationId.TOUCHING_GROUND] = ForgeAnimationManager.GetAnimation (suffix + "_touchingground");
-			anim [i,(int)AnimationId.JUMPING_DOWN] = ForgeAnimationManager.GetAnimation (suffix + "_jumping_start");
-			anim [i,(int)AnimationId.JUMPING_UP] = ForgeAnimationManager.GetAnimation (suffix + "_jumping_end");
-			anim [i,(int)AnimationId.DOUBLE_JUMPING_UP] = ForgeAnimationManager.GetAnimation (suffix + "_doublejumping_start");
-			anim [i,(int)AnimationId.DOUBLE_JUMPING_IDLE] = ForgeAnimationManager.GetAnimation (suffix + "_doublejumping_idle");
-			anim [i,(int)AnimationId.DOUBLE_JUMPING_DOWN] = ForgeAnimationManager.GetAnimation (suffix + "_doublejumping_fall");
-			anim [i,(int)AnimationId.DAMAGE_UP] = ForgeAnimationManager.GetAnimation (suffix + "_damage_start");
-			anim [i,(int)AnimationId.DAMAGE_DOWN] = ForgeAnimationManager.GetAnimation (suffix + "_damage_end");
-			anim [i,(int)AnimationId.STUNNING_IDLE] = ForgeAnimationManager.GetAnimation (suffix + "_stunning_idle");
-			anim [i,(int)AnimationId.STUNNING_END] = ForgeAnimationManager.GetAnimation (suffix + "_stunning_end");
-			anim [i,(int)AnimationId.HANGING] = ForgeAnimationManager.GetAnimation (suffix + "_hanging");
-			anim [i,(int)AnimationId.CLIMBING] = ForgeAnimationManager.GetAnimation (suffix + "_climbing");
-			anim [i,(int)AnimationId.SWINGING_IDLE] = ForgeAnimationManager.GetAnimation (suffix + "_swinging_hang");
-			anim [i,(int)AnimationId.SWINGING_START] = ForgeAnimationManager.GetAnimation (suffix + "_swinging_swing");
-			anim [i,(int)AnimationId.SWINGING_END] = ForgeAnimationManager.GetAnimation (suffix + "_jumping_start");
+			anim [i,(int)AnimationId.RUN] = ForgeAnimationManager.GetAnimation (prefix + "_run1");
+			anim [i,(int)AnimationId.RUN2] = ForgeAnimationManager.GetAnimation (prefix + "_run2");
+			anim [i,(int)AnimationId.RUN3] = ForgeAnimationManager.GetAnimation (prefix + "_run3");
+			anim [i,(int)AnimationId.TOUCHING_GROUND] = ForgeAnimationManager.GetAnimation (prefix + "_touchingground");
+			anim [i,(int)AnimationId.JUMPING_DOWN] = ForgeAnimationManager.GetAnimation (prefix + "_jumping_start");
+			anim [i,(int)AnimationId.JUMPING_UP] = ForgeAnimationManager.GetAnimation (prefix + "_jumping_end");
+			anim [i,(int)AnimationId.DOUBLE_JUMPING_UP] = ForgeAnimationManager.GetAnimation (prefix + "_doublejumping_start");
+			anim [i,(int)AnimationId.DOUBLE_JUMPING_IDLE] = ForgeAnimationManager.GetAnimation (prefix + "_doublejumping_idle");
+			anim [i,(int)AnimationId.DOUBLE_JUMPING_DOWN] = ForgeAnimationManager.GetAnimation (prefix + "_doublejumping_fall");
+			anim [i,(int)AnimationId.DAMAGE_UP] = ForgeAnimationManager.GetAnimation (prefix + "_damage_start");
+			anim [i,(int)AnimationId.DAMAGE_DOWN] = ForgeAnimationManager.GetAnimation (prefix + "_damage_end");
+			anim [i,(int)AnimationId.STUNNING_IDLE] = ForgeAnimationManager.GetAnimation (prefix + "_stunning_idle");
+			anim [i,(int)AnimationId.STUNNING_END] = ForgeAnimationManager.GetAnimation (prefix + "_stunning_end");
+			anim [i,(int)AnimationId.HANGING] = ForgeAnimationManager.GetAnimation (prefix + "_hanging");
+			anim [i,(int)AnimationId.CLIMBING] = ForgeAnimationManager.GetAnimation (prefix + "_climbing");
+			anim [i,(int)AnimationId.SWINGING_IDLE] = ForgeAnimationManager.GetAnimation (prefix + "_swinging_hang");
+			anim [i,(int)AnimationId.SWINGING_START] = ForgeAnimationManager.GetAnimation (prefix + "_swinging_swing");
+			anim [i,(int)AnimationId.SWINGING_END] = ForgeAnimationManager.GetAnimation (prefix + "_jumping_start");
 			//Death animations
-			anim [i,(int)AnimationId.DEATH] = ForgeAnimationManager.GetAnimation (suffix + "_death");
-			anim [i,(int)AnimationId.CLEAR1] = ForgeAnimationManager.GetAnimation (suffix + "_clear1");
-			anim [i,(int)AnimationId.CLEAR2] = ForgeAnimationManager.GetAnimation (suffix + "_2");
+			anim [i,(int)AnimationId.DEATH] = ForgeAnimationManager.GetAnimation (prefix + "_death");
+			anim [i,(int)AnimationId.CLEAR1] = ForgeAnimationManager.GetAnimation (prefix + "_clear1");
+			anim [i,(int)AnimationId.CLEAR2] = ForgeAnimationManager.GetAnimation (prefix + "_2");
 			//Animation for bounces and sarrondins
-			anim [i,(int)AnimationId.DEATH_LOOP] = ForgeAnimationManager.GetAnimation (suffix + "_death_loop");
+			anim [i,(int)AnimationId.DEATH_LOOP] = ForgeAnimationManager.GetAnimation (prefix + "_death_loop");
 		}
 		//Special moves
 		anim [2,(int)AnimationId.SPECIAL_MOVE1] = ForgeAnimationManager.GetAnimation ("annie_specialmove_start");

@@ -140,8 +140,8 @@ public class SpecialMoveTrigger : Actor {
 
     public void OnPerfect() {
         // Every call adds another emitter under the placeholder. OnReset does not remove them.
-        GameObject s = (GameObject)Instantiate(perfectEmitterPrefab, perfectEmitterPlaceholder.position, perfectEmitterPlaceholder.rotation);
-        s.transform.parent = perfectEmitterPlaceholder;
+        GameObject perfectEmitter = (GameObject)Instantiate(perfectEmitterPrefab, perfectEmitterPlaceholder.position, perfectEmitterPlaceholder.rotation);
+        perfectEmitter.transform.parent = perfectEmitterPlaceholder;
     }
 
     private void OnReset() {
