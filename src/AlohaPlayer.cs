@@ -2632,8 +2632,8 @@ public class AlohaPlayer : ActorFSM
 	private bool switchPenguin;
 	private bool actorCollided;
 	private bool playTurboSound;
-	private float numGroundedFrames;
-	private float numNotGroundedFrames;
+	private float groundedTime;
+	private float notGroundedTime;
 	private Vector3 fridgeSpawnPosition;
 	private byte levelType;
 	private int numPoints;
@@ -3068,7 +3068,7 @@ public class AlohaPlayer : ActorFSM
 		isGrounded = false;
 		endJump = switchPenguin = false;
 		playTurboSound = false;
-		numGroundedFrames = 0.0f;
+		groundedTime = 0.0f;
 		
 		//Store standard rotation
 		standardLocalRotation = transform.localRotation;
@@ -3447,7 +3447,7 @@ public class AlohaPlayer : ActorFSM
 	private void ground()
 	{
 		isGrounded = true;
-		numGroundedFrames = numNotGroundedFrames = 0;
+		groundedTime = notGroundedTime = 0;
 	}
 
 	/// <summary>
@@ -3616,19 +3616,19 @@ public class AlohaPlayer : ActorFSM
 	private void updateGroundedState()
 	{
 		if (controller.isGrounded) {
-			numGroundedFrames += Time.deltaTime;
-			numNotGroundedFrames = 0;
+			groundedTime += Time.deltaTime;
+			notGroundedTime = 0;
 		}
 		else {
-			numNotGroundedFrames += Time.deltaTime;
-			numGroundedFrames = 0;
+			notGroundedTime += Time.deltaTime;
+			groundedTime = 0;
 		}
 		// Grounded changes only after about 0.27 s of a steady controller reading, which filters
 		// out single-frame contact loss on slopes and edges.
-		if (isGrounded && numNotGroundedFrames > 0.266666f) {
+		if (isGrounded && notGroundedTime > 0.266666f) {
 			isGrounded = false;
 		}
-		else if (!isGrounded && numGroundedFrames > 0.266666f) {
+		else if (!isGrounded && groundedTime > 0.266666f) {
 			isGrounded = true;
 		}
 	}
