@@ -3757,7 +3757,7 @@ public class AlohaPlayer : ActorFSM
 				} else {
 					playSpecialMoveSound(switchSfx);
 					float platformRelativeDistance = specialMoveTrigger.getPlatformRelativeDistance(transform.position.x);
-					addPoints(Mathf.RoundToInt(Mathf.Lerp((float)AppSettings.SM_MIN_POINTS, (float)AppSettings.SM_MAX_POINTS, platformRelativeDistance)));
+					addPoints(Mathf.RoundToInt(Mathf.Lerp(AppSettings.SM_MIN_POINTS, AppSettings.SM_MAX_POINTS, platformRelativeDistance)));
 				}
 
 				// A new penguin takes over the current animation slot and keeps the looping state.
