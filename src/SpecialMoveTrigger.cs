@@ -62,10 +62,10 @@ public class SpecialMoveTrigger : Actor {
     // Use this for initialization
     protected void Start() {
 
-        CapsuleCollider collider = actionPlatform.GetComponent<CapsuleCollider>();
+        CapsuleCollider platformCollider = actionPlatform.GetComponent<CapsuleCollider>();
 
         platformCenter = actionPlatform.transform.position.x;
-        platformRadius = collider.radius;
+        platformRadius = platformCollider.radius;
         endSpecialMove = endPoint.position.x;
        
         BoxCollider boxCollider = (BoxCollider)this.collider;
