@@ -62,10 +62,10 @@ public class SpecialMoveTrigger : Actor {
     // Use this for initialization
     protected void Start() {
 
-        CapsuleCollider collider = actionPlatform.GetComponent<CapsuleCollider>();
+        CapsuleCollider platformCollider = actionPlatform.GetComponent<CapsuleCollider>();
 
         platformCenter = actionPlatform.transform.position.x;
-        platformRadius = collider.radius;
+        platformRadius = platformCollider.radius;
         endSpecialMove = endPoint.position.x;
        
         BoxCollider boxCollider = (BoxCollider)this.collider;
@@ -140,8 +140,8 @@ public class SpecialMoveTrigger : Actor {
 
     public void OnPerfect() {
         // Every call adds another emitter under the placeholder. OnReset does not remove them.
-        GameObject s = (GameObject)Instantiate(perfectEmitterPrefab, perfectEmitterPlaceholder.position, perfectEmitterPlaceholder.rotation);
-        s.transform.parent = perfectEmitterPlaceholder;
+        GameObject perfectEmitter = (GameObject)Instantiate(perfectEmitterPrefab, perfectEmitterPlaceholder.position, perfectEmitterPlaceholder.rotation);
+        perfectEmitter.transform.parent = perfectEmitterPlaceholder;
     }
 
     private void OnReset() {
