@@ -221,7 +221,7 @@ public class LevelClearMenu : GuiSceneState
 			// hidden.
 			if (LevelFSM.currentLevel is LevelState)
 			{
-				LevelState newLevel = (LevelState)LevelFSM.currentLevel;
+				LevelState clearedLevel = (LevelState)LevelFSM.currentLevel;
 				
 				// activate mesh renderers
 				star1Renderer.enabled = true;
@@ -229,16 +229,16 @@ public class LevelClearMenu : GuiSceneState
 				star3Renderer.enabled = true;
 			
 				// enable stars value found
-				if (newLevel.IsStarFound(0))
+				if (clearedLevel.IsStarFound(0))
 				{
 					star1OnOff.SwitchOn();
 				}
 				
-				if (newLevel.IsStarFound(1))
+				if (clearedLevel.IsStarFound(1))
 				{
 					star2OnOff.SwitchOn();
 				}
-				if (newLevel.IsStarFound(2))
+				if (clearedLevel.IsStarFound(2))
 				{
 					star3OnOff.SwitchOn();
 				}

@@ -32,9 +32,9 @@ public class LevelPaused : AppFSM.GuiSceneState
 	    resumeButton.releasedAction = new ForgeDelegateAction(OnResumePressed);
 	    sceneWrapper.AddGuiElement(resumeButton);
         
-        ForgeTwoStateButton retartButton = (ForgeTwoStateButton)GameObject.Find("RestartButton").GetComponent<ForgeTwoStateButton>();
-	    retartButton.releasedAction = new ForgeDelegateAction(OnRestartPressed);
-	    sceneWrapper.AddGuiElement(retartButton);
+        ForgeTwoStateButton restartButton = (ForgeTwoStateButton)GameObject.Find("RestartButton").GetComponent<ForgeTwoStateButton>();
+	    restartButton.releasedAction = new ForgeDelegateAction(OnRestartPressed);
+	    sceneWrapper.AddGuiElement(restartButton);
 		
         ForgeTwoStateButton optionButton = (ForgeTwoStateButton)GameObject.Find("OptionButton").GetComponent<ForgeTwoStateButton>();
 	    optionButton.releasedAction = new ForgeDelegateAction(OnOptionPressed);
