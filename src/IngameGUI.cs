@@ -162,7 +162,7 @@ public class IngameGUI : AppFSM.GuiSceneState
         perfectAnim = ForgeAnimationManager.GetAnimation("sm_button_2part");
 		
         SetSwitchButtonActive(false);
-        ForgeTwoStateButton pauseButton = (ForgeTwoStateButton)GameObject.Find("PauseButton").GetComponent<ForgeTwoStateButton>();
+        ForgeTwoStateButton pauseButton = GameObject.Find("PauseButton").GetComponent<ForgeTwoStateButton>();
 	    pauseButton.releasedAction = new ForgeDelegateAction(OnPausePressed);
 	    
         sceneWrapper.AddGuiElement(pauseButton);
@@ -438,8 +438,7 @@ public class IngameGUI : AppFSM.GuiSceneState
     
     public void ShowPerfectBonus()
     {
-        BonusText b = bonusPerfect;
-        b.spawn();
+        bonusPerfect.spawn();
     }
 	
     public void KeepUntilNextSceneLoaded(bool keep)

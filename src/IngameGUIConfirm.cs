@@ -66,11 +66,11 @@ public class IngameGUIConfirm : AppFSM.GuiSceneState
     {
         base.OnInit();
 		
-	    ForgeTwoStateButton yesButton = (ForgeTwoStateButton)GameObject.Find("YesButton").GetComponent<ForgeTwoStateButton>();
+	    ForgeTwoStateButton yesButton = GameObject.Find("YesButton").GetComponent<ForgeTwoStateButton>();
 	    yesButton.releasedAction = new ForgeDelegateAction(OnYesPressed);
 	    sceneWrapper.AddGuiElement(yesButton);
 		
-	    ForgeTwoStateButton noButton = (ForgeTwoStateButton)GameObject.Find("NoButton").GetComponent<ForgeTwoStateButton>();
+	    ForgeTwoStateButton noButton = GameObject.Find("NoButton").GetComponent<ForgeTwoStateButton>();
 	    noButton.releasedAction = new ForgeDelegateAction(OnNoPressed);
         sceneWrapper.AddGuiElement(noButton);
     }

@@ -45,7 +45,7 @@ public class IngameOptions : AppFSM.GuiSceneState {
 	public void OnMusicSliderMoved()
 	{
 		// For example, 75 percent gives a volume of 0.75.
-		float music = (float)musicSliderButton.percentage * 0.01f;
+		float music = musicSliderButton.percentage * 0.01f;
 
 		AlohaFSM.gameState.volume.SetMusicVolume(music);
 		AlohaFSM.musicHandler.SetMasterVolume(music);
@@ -53,7 +53,7 @@ public class IngameOptions : AppFSM.GuiSceneState {
 
 	public void OnSfxSliderMoved()
 	{
-		float sfx = (float)sfxSliderButton.percentage * 0.01f;
+		float sfx = sfxSliderButton.percentage * 0.01f;
 		
 		AlohaFSM.gameState.volume.SetSfxVolume(sfx);
 		

@@ -47,7 +47,7 @@ public class IngameReviveEndless : AppFSM.GuiSceneState
 		base.OnInit();
 
 		ForgeTwoStateButton revive = (ForgeTwoStateButton)GameObject.Find("ReviveButton").GetComponent("ForgeTwoStateButton");
-		((ForgeTwoStateButton)revive).releasedAction = new ForgeDelegateAction(OnRevivePressed);
+		revive.releasedAction = new ForgeDelegateAction(OnRevivePressed);
 		sceneWrapper.AddGuiElement(revive);
 
 		reviveIconAnimation = GameObject.Find("ReviveIcon").GetComponent<ForgeAnimation2d>();
@@ -60,7 +60,7 @@ public class IngameReviveEndless : AppFSM.GuiSceneState
 		countdownText = GameObject.Find("CountdownText").GetComponent<ForgeTextBase>();
 
 		ForgeTwoStateButton die = (ForgeTwoStateButton)GameObject.Find("DieButton").GetComponent("ForgeTwoStateButton");
-		((ForgeTwoStateButton)die).releasedAction = new ForgeDelegateAction(OnDiePressed);
+		die.releasedAction = new ForgeDelegateAction(OnDiePressed);
 		sceneWrapper.AddGuiElement(die);
 
 		timeout = 5.0f;

@@ -82,7 +82,7 @@ public class LevelClearMenu : GuiSceneState
 		// lookup fails.
 		AlohaFSM.advRevMob.ShowInterstitial();
 		
-		string sceneRootPath = ((UnityEngine.Object)this.sceneWrapper.GetSceneRoot()).name + "/";
+		string sceneRootPath = this.sceneWrapper.GetSceneRoot().name + "/";
 		
 		this.fade = GameObject.Find(sceneRootPath + "FadeIn").GetComponent<FadeOutManager>();
 		sceneRootPath += "Background/";
@@ -102,7 +102,7 @@ public class LevelClearMenu : GuiSceneState
 		this.star3Renderer = star3.GetComponent<Renderer>();
 		
 		// Hide the Gree button
-		GameObject.Find(((UnityEngine.Object)this.sceneWrapper.GetSceneRoot()).name + "/GreeButton").renderer.enabled = false;
+		GameObject.Find(this.sceneWrapper.GetSceneRoot().name + "/GreeButton").renderer.enabled = false;
 		
 		// Add new buttons to the scene
 		this.bestText = GameObject.Find(sceneRootPath + "Bar/BestScorePosition/BestScore").GetComponent<CCText>();
@@ -118,19 +118,19 @@ public class LevelClearMenu : GuiSceneState
 		continueButton.releasedAction = new ForgeDelegateAction(this.ToContinue);
 		this.sceneWrapper.AddGuiElement(continueButton);
 		
-		this.continueButtonAnimation = ((Component)continueButton).GetComponent<Animation>();
+		this.continueButtonAnimation = continueButton.GetComponent<Animation>();
 		
 		ForgeTwoStateButton exitButton = GameObject.Find(sceneRootPath + "GuiElement2/ExitButton").GetComponent<ForgeTwoStateButton>();
 		exitButton.releasedAction = new ForgeDelegateAction(this.ToExit);
 		this.sceneWrapper.AddGuiElement(exitButton);
 		
-		this.exitButtonAnimation = ((Component)exitButton).GetComponent<Animation>();
+		this.exitButtonAnimation = exitButton.GetComponent<Animation>();
 		
 		ForgeTwoStateButton exitButtonExchange = GameObject.Find(sceneRootPath + "GuiElement3/ExitButtonExchange").GetComponent<ForgeTwoStateButton>();
 		exitButtonExchange.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tExit);
 		this.sceneWrapper.AddGuiElement(exitButtonExchange);
 		
-		this.exitButtonExchangeAnimation = ((Component)exitButtonExchange).GetComponent<Animation>();
+		this.exitButtonExchangeAnimation = exitButtonExchange.GetComponent<Animation>();
 		
 		// Scores and stars are filled in on the next OnUpdate rather than here.
 		this.initScreen = true;
@@ -280,7 +280,7 @@ public class LevelClearMenu : GuiSceneState
 					shopButton.releasedAction = new ForgeDelegateAction(this.OnShopPressed);
 					this.sceneWrapper.AddGuiElement(shopButton);
 					
-					((Component)shopButton).animation.Play("LevelClearButtonEnter");
+					shopButton.animation.Play("LevelClearButtonEnter");
 					
 					this.showingPopup = true;
 				}

@@ -67,13 +67,13 @@ public class LevelClearMenuEndless : GuiSceneState
 		// Play level clear jingle
 		AlohaFSM.audioHub.Play(ClipId.LEVEL_CLEAR_JINGLE, true, false, 1);
 		
-		string sceneRootPath = ((UnityEngine.Object)this.sceneWrapper.GetSceneRoot()).name + "/";
+		string sceneRootPath = this.sceneWrapper.GetSceneRoot().name + "/";
 		
 		this.fade = GameObject.Find(sceneRootPath + "FadeIn").GetComponent<FadeOutManager>();
 		sceneRootPath += "Background/";
 		
 		// Hide the Gree button
-		GameObject.Find(((UnityEngine.Object)this.sceneWrapper.GetSceneRoot()).name + "/GreeButton").renderer.enabled = false;
+		GameObject.Find(this.sceneWrapper.GetSceneRoot().name + "/GreeButton").renderer.enabled = false;
 		
 		// Add new buttons to the scene
 		this.bestText = GameObject.Find(sceneRootPath + "Bar/BestScorePosition/BestScore").GetComponent<CCText>();
@@ -91,13 +91,13 @@ public class LevelClearMenuEndless : GuiSceneState
 		continueButton.releasedAction = new ForgeDelegateAction(this.PlayAgain);
 		this.sceneWrapper.AddGuiElement(continueButton);
 		
-		this.continueButtonAnimation = ((Component)continueButton).GetComponent<Animation>();
+		this.continueButtonAnimation = continueButton.GetComponent<Animation>();
 		
 		ForgeTwoStateButton exitButton = GameObject.Find(sceneRootPath + "GuiElement2/ExitButton").GetComponent<ForgeTwoStateButton>();
 		exitButton.releasedAction = new ForgeDelegateAction(this.ToContinue);
 		this.sceneWrapper.AddGuiElement(exitButton);
 		
-		this.exitButtonAnimation = ((Component)exitButton).GetComponent<Animation>();
+		this.exitButtonAnimation = exitButton.GetComponent<Animation>();
 		
 		this.initScreen = true;
 		

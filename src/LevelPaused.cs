@@ -28,19 +28,19 @@ public class LevelPaused : AppFSM.GuiSceneState
         // The interstitial is requested each time the pause menu opens.
         AlohaFSM.advRevMob.ShowInterstitial();
 		
-        ForgeTwoStateButton resumeButton = (ForgeTwoStateButton)GameObject.Find("ResumeButton").GetComponent<ForgeTwoStateButton>();
+        ForgeTwoStateButton resumeButton = GameObject.Find("ResumeButton").GetComponent<ForgeTwoStateButton>();
 	    resumeButton.releasedAction = new ForgeDelegateAction(OnResumePressed);
 	    sceneWrapper.AddGuiElement(resumeButton);
         
-        ForgeTwoStateButton restartButton = (ForgeTwoStateButton)GameObject.Find("RestartButton").GetComponent<ForgeTwoStateButton>();
+        ForgeTwoStateButton restartButton = GameObject.Find("RestartButton").GetComponent<ForgeTwoStateButton>();
 	    restartButton.releasedAction = new ForgeDelegateAction(OnRestartPressed);
 	    sceneWrapper.AddGuiElement(restartButton);
 		
-        ForgeTwoStateButton optionButton = (ForgeTwoStateButton)GameObject.Find("OptionButton").GetComponent<ForgeTwoStateButton>();
+        ForgeTwoStateButton optionButton = GameObject.Find("OptionButton").GetComponent<ForgeTwoStateButton>();
 	    optionButton.releasedAction = new ForgeDelegateAction(OnOptionPressed);
 	    sceneWrapper.AddGuiElement(optionButton);
 		
-	    ForgeTwoStateButton exitButton = (ForgeTwoStateButton)GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>();
+	    ForgeTwoStateButton exitButton = GameObject.Find("ExitButton").GetComponent<ForgeTwoStateButton>();
 	    exitButton.releasedAction = new ForgeDelegateAction(OnExitPressed);
 	    sceneWrapper.AddGuiElement(exitButton);
     }
