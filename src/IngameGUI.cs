@@ -427,8 +427,7 @@ public class IngameGUI : AppFSM.GuiSceneState
     public void SpawnPointsFromPlayer(int pointsToSpawn)
     {
         // Round-robin over bonusArray: 0, 1, 0, and so on.
-        BonusText b = bonusArray[bonusTextCounter];
-        b.spawn(pointsToSpawn);
+        bonusArray[bonusTextCounter].spawn(pointsToSpawn);
         
         bonusTextCounter++;
         if (bonusTextCounter >= bonusArray.Length)
