@@ -162,7 +162,7 @@ public class IngameGUI : AppFSM.GuiSceneState
         perfectAnim = ForgeAnimationManager.GetAnimation("sm_button_2part");
 		
         SetSwitchButtonActive(false);
-        ForgeTwoStateButton pauseButton = (ForgeTwoStateButton)GameObject.Find("PauseButton").GetComponent<ForgeTwoStateButton>();
+        ForgeTwoStateButton pauseButton = GameObject.Find("PauseButton").GetComponent<ForgeTwoStateButton>();
 	    pauseButton.releasedAction = new ForgeDelegateAction(OnPausePressed);
 	    
         sceneWrapper.AddGuiElement(pauseButton);
@@ -427,8 +427,7 @@ public class IngameGUI : AppFSM.GuiSceneState
     public void SpawnPointsFromPlayer(int pointsToSpawn)
     {
         // Round-robin over bonusArray: 0, 1, 0, and so on.
-        BonusText b = bonusArray[bonusTextCounter];
-        b.spawn(pointsToSpawn);
+        bonusArray[bonusTextCounter].spawn(pointsToSpawn);
         
         bonusTextCounter++;
         if (bonusTextCounter >= bonusArray.Length)
@@ -438,8 +437,7 @@ public class IngameGUI : AppFSM.GuiSceneState
     
     public void ShowPerfectBonus()
     {
-        BonusText b = bonusPerfect;
-        b.spawn();
+        bonusPerfect.spawn();
     }
 	
     public void KeepUntilNextSceneLoaded(bool keep)
