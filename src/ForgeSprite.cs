@@ -397,29 +397,29 @@ public class ForgeSprite : MonoBehaviour
 		quat.eulerAngles = new Vector3(0, 0, _ccwRotation);
 		// Corners are in the order top-left, top-right, bottom-right, bottom-left, matching the
 		// indices 0,1,2 and 2,3,0.
-		Vector3 vRotate = new Vector3(-halfWidth, halfHeight, 0);
-		Vector3 va = new Vector3(halfWidth, halfHeight, 0);
-		Vector3 vb = new Vector3(-halfWidth, -halfHeight, 0);
-		Vector3 vc = new Vector3(halfWidth, -halfHeight, 0);
+		Vector3 vTopLeft = new Vector3(-halfWidth, halfHeight, 0);
+		Vector3 vTopRight = new Vector3(halfWidth, halfHeight, 0);
+		Vector3 vBottomLeft = new Vector3(-halfWidth, -halfHeight, 0);
+		Vector3 vBottomRight = new Vector3(halfWidth, -halfHeight, 0);
 		Vector3 vpa = new Vector3(pivotX + anchorX, pivotY + anchorY, 0);
 
 		// Compute transformed vertices
-		vRotate = quat * vRotate + vpa;
-		va = quat * va + vpa;
-		vc = quat * vc + vpa;
-		vb = quat * vb + vpa;
+		vTopLeft = quat * vTopLeft + vpa;
+		vTopRight = quat * vTopRight + vpa;
+		vBottomRight = quat * vBottomRight + vpa;
+		vBottomLeft = quat * vBottomLeft + vpa;
 
 		// Scale
-		vRotate.Scale(kTextureToWorldScale);
-		va.Scale(kTextureToWorldScale);
-		vc.Scale(kTextureToWorldScale);
-		vb.Scale(kTextureToWorldScale);
+		vTopLeft.Scale(kTextureToWorldScale);
+		vTopRight.Scale(kTextureToWorldScale);
+		vBottomRight.Scale(kTextureToWorldScale);
+		vBottomLeft.Scale(kTextureToWorldScale);
 		
 		// update vertice positions
-		_meshVertices[0] = vRotate;
-		_meshVertices[1] = va;
-		_meshVertices[2] = vc;
-		_meshVertices[3] = vb;
+		_meshVertices[0] = vTopLeft;
+		_meshVertices[1] = vTopRight;
+		_meshVertices[2] = vBottomRight;
+		_meshVertices[3] = vBottomLeft;
 
 		// update vertex colours
 		_meshColors[0] = _meshColors[1] = _meshColors[2] = _meshColors[3] = _color;

@@ -188,11 +188,11 @@ public class ForgeTextureManager
 				uvBottomLeft.y + (texturePixelSize.y - 1.0f) * pixelSizeInUV.y);
 			
 			// the conversion above gives us the UV upside down			
-			float d = uvBottomLeft.y;
+			float bottomV = uvBottomLeft.y;
 			// Descriptor positions are measured from the top while UV v grows upward, so both y
 			// values are mirrored and swapped so that bottom stays below top.
 			uvBottomLeft.y = 1.0f - uvTopRight.y; 
-			uvTopRight.y = 1.0f - d;
+			uvTopRight.y = 1.0f - bottomV;
 			
 			TextureInfoEntry textureInfoEntry = null;
 			

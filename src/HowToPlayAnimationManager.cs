@@ -10,10 +10,10 @@ public class HowToPlayAnimationManager : InitialAnimationManager
     {
         if (MenuFSM.animateHowToPlayBackButton)
         {
-            GameObject gameObject = GameObject.Find("/HowToPlayRoot1/Background/BackButton");
-            if (gameObject != null)
+            GameObject backButton = GameObject.Find("/HowToPlayRoot1/Background/BackButton");
+            if (backButton != null)
             {
-                Animation animation = gameObject.animation;
+                Animation animation = backButton.animation;
                 if (animation != null)
                 {
                     animation.Play();

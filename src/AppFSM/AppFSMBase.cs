@@ -121,29 +121,29 @@ public class AppFSMBase : MonoBehaviour
 			mainState.OnConsumeInput(backEvent);
 		}
 		
-		foreach(var i in axisMap) 
+		foreach(var axis in axisMap) 
 		{
 			ButtonEvent b = new ButtonEvent();
 			
 			// Down, held and up are exclusive per button per frame, with Down taking priority over
 			// the held state.
-			if(Input.GetButtonDown(i.Key))
+			if(Input.GetButtonDown(axis.Key))
 			{
-				b.id = i.Value;
+				b.id = axis.Value;
 				b.phase = ButtonPhase.Down;
 				
 				mainState.OnConsumeInput(b);
 			}
-			else if(Input.GetButton(i.Key))
+			else if(Input.GetButton(axis.Key))
 			{
-				b.id = i.Value;
+				b.id = axis.Value;
 				b.phase = ButtonPhase.Pressed;
 
 				mainState.OnConsumeInput(b);
 			}
-			else if(Input.GetButtonUp(i.Key))
+			else if(Input.GetButtonUp(axis.Key))
 			{
-				b.id = i.Value;
+				b.id = axis.Value;
 				b.phase = ButtonPhase.Up;
 				
 				mainState.OnConsumeInput(b);

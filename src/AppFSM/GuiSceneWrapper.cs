@@ -29,12 +29,12 @@ public class GuiSceneWrapper
 	private List<ForgeGuiElement> guiElements;
 	private bool acceptInput;
 
-	public GuiSceneWrapper(string sn, string rootName, InitCallback c, LoadMode m)
+	public GuiSceneWrapper(string scene, string rootName, InitCallback callback, LoadMode mode)
 	{
-		sceneName = sn;
+		sceneName = scene;
 		sceneRootName = rootName;
-		initCallback = c;
-		loadMode = m;
+		initCallback = callback;
+		loadMode = mode;
 		acceptInput = true;
 		sceneRoot = null;
 		activeGuiElement = null;
