@@ -104,8 +104,7 @@ public class ForgeAnimation2d : MonoBehaviour
 		_currentFrame = 0;
 		
 		// Update all frame parameters...
-		ForgeAnimationFrame frame = GetCurrentFrame();
-		ApplyFrame(frame);
+		ApplyFrame(GetCurrentFrame());
 	}
 	
 	public bool IsPlaying()
@@ -200,8 +199,7 @@ public class ForgeAnimation2d : MonoBehaviour
 		// Checked again because UpdateLocalTime may have stopped a one-shot animation.
 		if (_currentAnimation != null)
 		{
-			ForgeAnimationFrame frame = GetCurrentFrame();
-			ApplyFrame(frame);
+			ApplyFrame(GetCurrentFrame());
 		}
 	}
 }

@@ -61,9 +61,7 @@ public class ForgeGuiRoot : MonoBehaviour
 			// Example: an orthographic size of 10 against a reference size of 5 scales the GUI by
 			// 2, so sprites keep their on-screen pixel size.
 			float cameraScale = mainCamera.orthographicSize / referenceCameraSize;
-			Vector3 cameraScaleVector = new Vector3(cameraScale, cameraScale, 1.0f);
-			
-			transform.localScale = cameraScaleVector;
+			transform.localScale = new Vector3(cameraScale, cameraScale, 1.0f);
 		}
 	}
 	

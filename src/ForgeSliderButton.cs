@@ -75,7 +75,7 @@ public class ForgeSliderButton : ForgeGuiElement
 		
 		// This uses the screen aspect, while the base class uses the camera aspect; the two can
 		// differ when the camera does not fill the screen.
-		float aspectRatio = (float)Screen.width / (float)Screen.height;
+		float aspectRatio = (float)Screen.width / Screen.height;
 		float scaleX = aspectRatio /  originalAspectRatio;
 		
 		ForgeGuiElement ourParent = null;

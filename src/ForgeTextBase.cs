@@ -114,7 +114,7 @@ public class ForgeTextBase : MonoBehaviour
         //Get the reference aspect ratio
         float originalAspectRatio = GetOriginalAspectRatio();
         // Cast before dividing, otherwise integer division would round the ratio down.
-        float currentAspectRatio = (float)Screen.width / (float)Screen.height;
+        float currentAspectRatio = (float)Screen.width / Screen.height;
 
         float scaleFactorX = 1.0f; //Aspect ratio contraction / expansion
         float scaleFactorY = 1.0f;

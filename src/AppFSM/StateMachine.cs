@@ -291,8 +291,7 @@ namespace AppFSM
 
         public override String ToString()
         {
-            String s = "transition[from: '" + from + "', to: '" + to + "', type: " + type + "]";
-            return s;
+            return "transition[from: '" + from + "', to: '" + to + "', type: " + type + "]";
         }
     }
 }
