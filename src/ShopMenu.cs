@@ -122,26 +122,18 @@ public class ShopMenu : AnimatedMenuState
       isErrorInput = false;
       alphaColor = new Color(1f, 1f, 1f, 0.5f);
       string path = sceneWrapper.GetSceneRoot().name + "/Background";
-      GameObject gameObject = GameObject.Find(path + "/MessageBackground");
-      messageBackgroundRenderer = gameObject.renderer;
-      GameObject gameObject2 = GameObject.Find(path + "/MessageBackground/LoadingText");
-      loadingTextEffect = gameObject2.GetComponent<ForgeTextEffect>();
-      GameObject gameObject3 = GameObject.Find(path + "/MessageBackground/LoadingImageRoot/LoadingImage");
-      loadingImageRenderer = gameObject3.renderer;
-      GameObject gameObject4 = GameObject.Find(path + "/MessageBackground/ErrorText");
-      errorText = gameObject4.GetComponent<ForgeTextBase>();
-      GameObject gameObject5 = GameObject.Find(path + "/MessageBackground/ErrorButton");
-      errorButton = gameObject5.GetComponent<ForgeTwoStateButton>();
-      errorButtonRenderer = gameObject5.renderer;
-      GameObject gameObject6 = GameObject.Find(path + "/MessageBackground/ErrorButton/ErrorButtonText");
-      errorButtonTextEffect = gameObject6.GetComponent<ForgeTextEffect>();
-      GameObject gameObject7 = GameObject.Find(path + "/MessageBackground/ErrorButton/ErrorButtonText");
-      CCText component = gameObject7.GetComponent<CCText>();
-      component.Text = ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_BUTTON_TEXT);
-      GameObject gameObject8 = GameObject.Find(path + "/ShopBackButton");
-      ForgeTwoStateButton forgeTwoStateButton = gameObject8.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton.releasedAction = new ForgeDelegateAction(OnBackPressed);
-      sceneWrapper.AddGuiElement(forgeTwoStateButton);
+      messageBackgroundRenderer = GameObject.Find(path + "/MessageBackground").renderer;
+      loadingTextEffect = GameObject.Find(path + "/MessageBackground/LoadingText").GetComponent<ForgeTextEffect>();
+      loadingImageRenderer = GameObject.Find(path + "/MessageBackground/LoadingImageRoot/LoadingImage").renderer;
+      errorText = GameObject.Find(path + "/MessageBackground/ErrorText").GetComponent<ForgeTextBase>();
+      GameObject errorButtonObject = GameObject.Find(path + "/MessageBackground/ErrorButton");
+      errorButton = errorButtonObject.GetComponent<ForgeTwoStateButton>();
+      errorButtonRenderer = errorButtonObject.renderer;
+      errorButtonTextEffect = GameObject.Find(path + "/MessageBackground/ErrorButton/ErrorButtonText").GetComponent<ForgeTextEffect>();
+      GameObject.Find(path + "/MessageBackground/ErrorButton/ErrorButtonText").GetComponent<CCText>().Text = ForgeTextManager.GetText(AppSettings.TEXT_ID_STORE_ERROR_BUTTON_TEXT);
+      ForgeTwoStateButton backButton = GameObject.Find(path + "/ShopBackButton").GetComponent<ForgeTwoStateButton>();
+      backButton.releasedAction = new ForgeDelegateAction(OnBackPressed);
+      sceneWrapper.AddGuiElement(backButton);
       sliderRoot = GameObject.Find(path + "/SlidingRoot");
       item1 = GameObject.Find(path + "/SlidingRoot/Item1");
       item2 = GameObject.Find(path + "/SlidingRoot/Item2");
@@ -150,38 +142,29 @@ public class ShopMenu : AnimatedMenuState
       item5 = GameObject.Find(path + "/SlidingRoot/Item5");
       item6 = GameObject.Find(path + "/SlidingRoot/Item6");
       sliding = false;
-      GameObject gameObject9 = GameObject.Find(path + "/SlidingRoot/Item1/BuyButton");
-      ForgeTwoStateButton forgeTwoStateButton2 = gameObject9.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton2.releasedAction = new ForgeDelegateAction(OnBuy1Pressed);
-      buyText1 = forgeTwoStateButton2.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
-      GameObject gameObject10 = GameObject.Find(path + "/SlidingRoot/Item2/BuyButton");
-      ForgeTwoStateButton forgeTwoStateButton3 = gameObject10.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton3.releasedAction = new ForgeDelegateAction(OnBuy2Pressed);
-      buyText2 = forgeTwoStateButton3.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
-      GameObject gameObject11 = GameObject.Find(path + "/SlidingRoot/Item3/BuyButton");
-      ForgeTwoStateButton forgeTwoStateButton4 = gameObject11.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton4.releasedAction = new ForgeDelegateAction(OnBuy3Pressed);
-      buyText3 = forgeTwoStateButton4.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
-      GameObject gameObject12 = GameObject.Find(path + "/SlidingRoot/Item4/BuyButton");
-      ForgeTwoStateButton forgeTwoStateButton5 = gameObject12.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton5.releasedAction = new ForgeDelegateAction(OnBuy4Pressed);
-      buyText4 = forgeTwoStateButton5.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
-      GameObject gameObject13 = GameObject.Find(path + "/SlidingRoot/Item5/BuyButton");
-      ForgeTwoStateButton forgeTwoStateButton6 = gameObject13.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton6.releasedAction = new ForgeDelegateAction(OnBuy5Pressed);
-      buyText5 = forgeTwoStateButton6.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
-      GameObject gameObject14 = GameObject.Find(path + "/SlidingRoot/Item5/Number/NumberText");
-      numberText5 = gameObject14.GetComponent<ForgeTextBase>();
-      GameObject gameObject15 = GameObject.Find(path + "/SlidingRoot/Item6/BuyButton");
-      ForgeTwoStateButton forgeTwoStateButton7 = gameObject15.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton7.releasedAction = new ForgeDelegateAction(OnBuy6Pressed);
-      buyText6 = forgeTwoStateButton7.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
-      GameObject gameObject16 = GameObject.Find(path + "/SlidingRoot/Item6/Number/NumberText");
-      numberText6 = gameObject16.GetComponent<ForgeTextBase>();
-      GameObject gameObject17 = GameObject.Find(path + "/SlidingRoot/RestoreButton");
-      ForgeTwoStateButton forgeTwoStateButton8 = gameObject17.GetComponent<ForgeTwoStateButton>();
-      forgeTwoStateButton8.releasedAction = new ForgeDelegateAction(OnRestoreButtonPressed);
-      sceneWrapper.AddGuiElement(forgeTwoStateButton8);
+      ForgeTwoStateButton buyButton1 = GameObject.Find(path + "/SlidingRoot/Item1/BuyButton").GetComponent<ForgeTwoStateButton>();
+      buyButton1.releasedAction = new ForgeDelegateAction(OnBuy1Pressed);
+      buyText1 = buyButton1.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      ForgeTwoStateButton buyButton2 = GameObject.Find(path + "/SlidingRoot/Item2/BuyButton").GetComponent<ForgeTwoStateButton>();
+      buyButton2.releasedAction = new ForgeDelegateAction(OnBuy2Pressed);
+      buyText2 = buyButton2.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      ForgeTwoStateButton buyButton3 = GameObject.Find(path + "/SlidingRoot/Item3/BuyButton").GetComponent<ForgeTwoStateButton>();
+      buyButton3.releasedAction = new ForgeDelegateAction(OnBuy3Pressed);
+      buyText3 = buyButton3.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      ForgeTwoStateButton buyButton4 = GameObject.Find(path + "/SlidingRoot/Item4/BuyButton").GetComponent<ForgeTwoStateButton>();
+      buyButton4.releasedAction = new ForgeDelegateAction(OnBuy4Pressed);
+      buyText4 = buyButton4.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      ForgeTwoStateButton buyButton5 = GameObject.Find(path + "/SlidingRoot/Item5/BuyButton").GetComponent<ForgeTwoStateButton>();
+      buyButton5.releasedAction = new ForgeDelegateAction(OnBuy5Pressed);
+      buyText5 = buyButton5.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      numberText5 = GameObject.Find(path + "/SlidingRoot/Item5/Number/NumberText").GetComponent<ForgeTextBase>();
+      ForgeTwoStateButton buyButton6 = GameObject.Find(path + "/SlidingRoot/Item6/BuyButton").GetComponent<ForgeTwoStateButton>();
+      buyButton6.releasedAction = new ForgeDelegateAction(OnBuy6Pressed);
+      buyText6 = buyButton6.transform.FindChild("ButtonText").GetComponent<ForgeTextBase>();
+      numberText6 = GameObject.Find(path + "/SlidingRoot/Item6/Number/NumberText").GetComponent<ForgeTextBase>();
+      ForgeTwoStateButton restoreButton = GameObject.Find(path + "/SlidingRoot/RestoreButton").GetComponent<ForgeTwoStateButton>();
+      restoreButton.releasedAction = new ForgeDelegateAction(OnRestoreButtonPressed);
+      sceneWrapper.AddGuiElement(restoreButton);
       // The screen starts as loading with input blocked until the store reports back through one
       // of the callbacks below.
       ShowLoading();
@@ -435,14 +418,14 @@ public class ShopMenu : AnimatedMenuState
          }
          return true;
       }
-      bool flag = false;
+      bool consumed = false;
       // Buttons get no input once a drag has started, so releasing a finger over a buy button
       // after scrolling does not buy it.
       if (!sliding)
       {
-         flag = sceneWrapper.OnConsumeInput(e);
+         consumed = sceneWrapper.OnConsumeInput(e);
       }
-      if (flag)
+      if (consumed)
       {
          return true;
       }
@@ -464,16 +447,16 @@ public class ShopMenu : AnimatedMenuState
                sliding = false;
                // Converts pixels to world units for an orthographic camera: a screen 960 pixels
                // high with orthographicSize 5 gives 10 / 960 world units per pixel.
-               float num2 = (2f * Camera.mainCamera.orthographicSize) / Camera.mainCamera.GetScreenHeight();
+               float worldUnitsPerPixel = (2f * Camera.mainCamera.orthographicSize) / Camera.mainCamera.GetScreenHeight();
                // The delta is scaled by this frame's time over the touch's own delta time, so a
                // drag moves the list about the same distance whatever the touch sampling rate.
-               targetSliderPosition += num2 * (touchEvent.deltaPosition.y * (Time.deltaTime / touchEvent.deltaTime));
+               targetSliderPosition += worldUnitsPerPixel * (touchEvent.deltaPosition.y * (Time.deltaTime / touchEvent.deltaTime));
                return true;
             }
             case TouchPhase.Moved:
             {
-               float num = (2f * Camera.mainCamera.orthographicSize) / Camera.mainCamera.GetScreenHeight();
-               targetSliderPosition += num * (touchEvent.deltaPosition.y * (Time.deltaTime / touchEvent.deltaTime));
+               float worldUnitsPerPixel = (2f * Camera.mainCamera.orthographicSize) / Camera.mainCamera.GetScreenHeight();
+               targetSliderPosition += worldUnitsPerPixel * (touchEvent.deltaPosition.y * (Time.deltaTime / touchEvent.deltaTime));
                return true;
             }
          }
@@ -566,107 +549,99 @@ public class ShopMenu : AnimatedMenuState
    /// </summary>
    protected void SetItemState(GameObject item, ShopItemState itemState)
    {
-      Transform gameObject = item.transform.FindChild("BuyButton");
-      ForgeTwoStateButton component = gameObject.GetComponent<ForgeTwoStateButton>();
-      Collider component2 = component.GetComponent<Collider>();
-      ForgeSprite component3 = component.GetComponent<ForgeSprite>();
-      Transform gameObject2 = component.transform.FindChild("ButtonText");
-      ForgeTextEffect component4 = gameObject2.GetComponent<ForgeTextEffect>();
-      ForgeSprite component5 = item.GetComponent<ForgeSprite>();
-      Transform gameObject3 = item.transform.FindChild("Patch");
-      ForgeSprite component6 = gameObject3.GetComponent<ForgeSprite>();
-      Transform gameObject4 = item.transform.FindChild("Icon");
-      ForgeSprite component7 = gameObject4.GetComponent<ForgeSprite>();
-      ForgeOnOffGuiImage component8 = component7.GetComponent<ForgeOnOffGuiImage>();
-      Transform gameObject5 = item.transform.FindChild("Lock");
-      MeshRenderer meshRenderer = (MeshRenderer)gameObject5.renderer;
-      Transform gameObject6 = item.transform.FindChild("Description");
-      CCText component9 = gameObject6.GetComponent<CCText>();
-      Transform gameObject7 = item.transform.FindChild("Number");
-      MeshRenderer meshRenderer2 = (MeshRenderer)gameObject7.renderer;
-      Transform gameObject8 = meshRenderer2.transform.FindChild("NumberText");
-      ForgeTextEffect component10 = gameObject8.GetComponent<ForgeTextEffect>();
+      ForgeTwoStateButton buyButton = item.transform.FindChild("BuyButton").GetComponent<ForgeTwoStateButton>();
+      Collider buyButtonCollider = buyButton.GetComponent<Collider>();
+      ForgeSprite buyButtonSprite = buyButton.GetComponent<ForgeSprite>();
+      ForgeTextEffect buyTextEffect = buyButton.transform.FindChild("ButtonText").GetComponent<ForgeTextEffect>();
+      ForgeSprite itemSprite = item.GetComponent<ForgeSprite>();
+      ForgeSprite patchSprite = item.transform.FindChild("Patch").GetComponent<ForgeSprite>();
+      ForgeSprite iconSprite = item.transform.FindChild("Icon").GetComponent<ForgeSprite>();
+      ForgeOnOffGuiImage iconImage = iconSprite.GetComponent<ForgeOnOffGuiImage>();
+      MeshRenderer lockRenderer = (MeshRenderer)item.transform.FindChild("Lock").renderer;
+      CCText descriptionText = item.transform.FindChild("Description").GetComponent<CCText>();
+      MeshRenderer numberRenderer = (MeshRenderer)item.transform.FindChild("Number").renderer;
+      ForgeTextEffect numberTextEffect = numberRenderer.transform.FindChild("NumberText").GetComponent<ForgeTextEffect>();
       switch (itemState)
       {
          case ShopItemState.BUYABLE:
             // Removing before adding keeps the button from being registered twice when the list is
             // refreshed several times.
-            sceneWrapper.RemoveGuiElement(component);
-            sceneWrapper.AddGuiElement(component);
-            component2.enabled = true;
-            component3.color = Color.white;
-            component3.renderer.enabled = true;
-            component4.visible = true;
-            component5.color = Color.white;
-            component6.color = Color.white;
-            component7.color = Color.white;
-            component8.SwitchOn();
-            meshRenderer.enabled = false;
-            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
-            meshRenderer2.enabled = false;
-            component10.visible = false;
+            sceneWrapper.RemoveGuiElement(buyButton);
+            sceneWrapper.AddGuiElement(buyButton);
+            buyButtonCollider.enabled = true;
+            buyButtonSprite.color = Color.white;
+            buyButtonSprite.renderer.enabled = true;
+            buyTextEffect.visible = true;
+            itemSprite.color = Color.white;
+            patchSprite.color = Color.white;
+            iconSprite.color = Color.white;
+            iconImage.SwitchOn();
+            lockRenderer.enabled = false;
+            descriptionText.Color = new Color(descriptionText.Color.r, descriptionText.Color.g, descriptionText.Color.b, 1f);
+            numberRenderer.enabled = false;
+            numberTextEffect.visible = false;
             break;
          case ShopItemState.BOUGHT:
-            sceneWrapper.RemoveGuiElement(component);
-            component2.enabled = false;
-            component3.color = Color.white;
-            component3.renderer.enabled = true;
-            component4.visible = true;
-            component5.color = Color.white;
-            component6.color = Color.white;
-            component7.color = Color.white;
-            component8.SwitchOn();
-            meshRenderer.enabled = false;
-            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
-            meshRenderer2.enabled = false;
-            component10.visible = false;
+            sceneWrapper.RemoveGuiElement(buyButton);
+            buyButtonCollider.enabled = false;
+            buyButtonSprite.color = Color.white;
+            buyButtonSprite.renderer.enabled = true;
+            buyTextEffect.visible = true;
+            itemSprite.color = Color.white;
+            patchSprite.color = Color.white;
+            iconSprite.color = Color.white;
+            iconImage.SwitchOn();
+            lockRenderer.enabled = false;
+            descriptionText.Color = new Color(descriptionText.Color.r, descriptionText.Color.g, descriptionText.Color.b, 1f);
+            numberRenderer.enabled = false;
+            numberTextEffect.visible = false;
             break;
          case ShopItemState.UNBUYABLE:
-            sceneWrapper.RemoveGuiElement(component);
-            component2.enabled = false;
-            component3.color = alphaColor;
-            component3.renderer.enabled = false;
-            component4.visible = false;
-            component5.color = alphaColor;
-            component6.color = alphaColor;
-            component7.color = alphaColor;
-            component8.SwitchOff();
-            meshRenderer.enabled = false;
+            sceneWrapper.RemoveGuiElement(buyButton);
+            buyButtonCollider.enabled = false;
+            buyButtonSprite.color = alphaColor;
+            buyButtonSprite.renderer.enabled = false;
+            buyTextEffect.visible = false;
+            itemSprite.color = alphaColor;
+            patchSprite.color = alphaColor;
+            iconSprite.color = alphaColor;
+            iconImage.SwitchOff();
+            lockRenderer.enabled = false;
             // Greyed-out items keep their text color but drop the alpha to 0.455.
-            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 0.455f);
-            meshRenderer2.enabled = false;
-            component10.visible = false;
+            descriptionText.Color = new Color(descriptionText.Color.r, descriptionText.Color.g, descriptionText.Color.b, 0.455f);
+            numberRenderer.enabled = false;
+            numberTextEffect.visible = false;
             break;
          case ShopItemState.LOCKED:
-            sceneWrapper.RemoveGuiElement(component);
-            component2.enabled = false;
-            component3.color = Color.white;
-            component3.renderer.enabled = true;
-            component4.visible = true;
-            component5.color = Color.white;
-            component6.color = Color.white;
-            component7.color = Color.white;
-            component8.SwitchOn();
-            meshRenderer.enabled = true;
-            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
-            meshRenderer2.enabled = false;
-            component10.visible = false;
+            sceneWrapper.RemoveGuiElement(buyButton);
+            buyButtonCollider.enabled = false;
+            buyButtonSprite.color = Color.white;
+            buyButtonSprite.renderer.enabled = true;
+            buyTextEffect.visible = true;
+            itemSprite.color = Color.white;
+            patchSprite.color = Color.white;
+            iconSprite.color = Color.white;
+            iconImage.SwitchOn();
+            lockRenderer.enabled = true;
+            descriptionText.Color = new Color(descriptionText.Color.r, descriptionText.Color.g, descriptionText.Color.b, 1f);
+            numberRenderer.enabled = false;
+            numberTextEffect.visible = false;
             break;
          case ShopItemState.REBUYABLE:
-            sceneWrapper.RemoveGuiElement(component);
-            sceneWrapper.AddGuiElement(component);
-            component2.enabled = true;
-            component3.color = Color.white;
-            component3.renderer.enabled = true;
-            component4.visible = true;
-            component5.color = Color.white;
-            component6.color = Color.white;
-            component7.color = Color.white;
-            component8.SwitchOn();
-            meshRenderer.enabled = false;
-            component9.Color = new Color(component9.Color.r, component9.Color.g, component9.Color.b, 1f);
-            meshRenderer2.enabled = true;
-            component10.visible = true;
+            sceneWrapper.RemoveGuiElement(buyButton);
+            sceneWrapper.AddGuiElement(buyButton);
+            buyButtonCollider.enabled = true;
+            buyButtonSprite.color = Color.white;
+            buyButtonSprite.renderer.enabled = true;
+            buyTextEffect.visible = true;
+            itemSprite.color = Color.white;
+            patchSprite.color = Color.white;
+            iconSprite.color = Color.white;
+            iconImage.SwitchOn();
+            lockRenderer.enabled = false;
+            descriptionText.Color = new Color(descriptionText.Color.r, descriptionText.Color.g, descriptionText.Color.b, 1f);
+            numberRenderer.enabled = true;
+            numberTextEffect.visible = true;
             break;
       }
    }
