@@ -57,20 +57,19 @@ public class MainMenu : AnimatedMenuState
 		AlohaFSM.advChartBoost.ShowInterstitial();
 		AlohaFSM.musicHandler.SetCurrentMusic("Common/Sounds/Musics/alh_m_menu");
 		// This button is hidden and has no action bound.
-		GameObject gameObject = GameObject.Find(this.sceneWrapper.GetSceneRoot().name + "/GreeButton");
-		gameObject.renderer.enabled = false;
-		ForgeTwoStateButton component = GameObject.Find("GuiElement_play/PlayButton").GetComponent<ForgeTwoStateButton>();
-		component.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tPlay);
-		this.sceneWrapper.AddGuiElement(component);
-		component = GameObject.Find("GuiElement_options/OptionButton").GetComponent<ForgeTwoStateButton>();
-		component.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tOptions);
-		this.sceneWrapper.AddGuiElement(component);
-		component = GameObject.Find("GuiElement_extras/ExtrasButton").GetComponent<ForgeTwoStateButton>();
-		component.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tExtras);
-		this.sceneWrapper.AddGuiElement(component);
-		component = GameObject.Find("GuiElement_moregames/MoreGamesButton").GetComponent<ForgeTwoStateButton>();
-		component.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tShop);
-		this.sceneWrapper.AddGuiElement(component);
+		GameObject.Find(this.sceneWrapper.GetSceneRoot().name + "/GreeButton").renderer.enabled = false;
+		ForgeTwoStateButton button = GameObject.Find("GuiElement_play/PlayButton").GetComponent<ForgeTwoStateButton>();
+		button.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tPlay);
+		this.sceneWrapper.AddGuiElement(button);
+		button = GameObject.Find("GuiElement_options/OptionButton").GetComponent<ForgeTwoStateButton>();
+		button.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tOptions);
+		this.sceneWrapper.AddGuiElement(button);
+		button = GameObject.Find("GuiElement_extras/ExtrasButton").GetComponent<ForgeTwoStateButton>();
+		button.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tExtras);
+		this.sceneWrapper.AddGuiElement(button);
+		button = GameObject.Find("GuiElement_moregames/MoreGamesButton").GetComponent<ForgeTwoStateButton>();
+		button.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tShop);
+		this.sceneWrapper.AddGuiElement(button);
 		this.promobarController = GameObject.Find("PromobarMoving").GetComponent<PromobarController>();
 		this.promobarButtonImage = GameObject.Find("PromobarButtonImage").GetComponent<ForgeOnOffGuiImage>();
 		this.promobarButtonImage.SwitchOff();
@@ -78,21 +77,21 @@ public class MainMenu : AnimatedMenuState
 		// each time it fires.
 		this.promoHintTimeoutValue = 5f;
 		this.promoHintTimeout = this.promoHintTimeoutValue;
-		ForgeTwoStateButton component2 = GameObject.Find("PromobarButton").GetComponent<ForgeTwoStateButton>();
-		component2.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(this.OnPromobarPressed));
-		this.sceneWrapper.AddGuiElement(component2);
-		component2 = GameObject.Find("PromobarFacebookButton").GetComponent<ForgeTwoStateButton>();
-		component2.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(this.OnPromobarFacebookPressed));
-		this.sceneWrapper.AddGuiElement(component2);
-		component2 = GameObject.Find("PromobarTwitterButton").GetComponent<ForgeTwoStateButton>();
-		component2.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(this.OnPromobarTwitterPressed));
-		this.sceneWrapper.AddGuiElement(component2);
-		component2 = GameObject.Find("PromobarYoutubeButton").GetComponent<ForgeTwoStateButton>();
-		component2.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(this.OnPromobarYoutubePressed));
-		this.sceneWrapper.AddGuiElement(component2);
-		component2 = GameObject.Find("PromobarMoreGamesButton").GetComponent<ForgeTwoStateButton>();
-		component2.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(this.OnPromobarMoreGamesPressed));
-		this.sceneWrapper.AddGuiElement(component2);
+		ForgeTwoStateButton promobarButton = GameObject.Find("PromobarButton").GetComponent<ForgeTwoStateButton>();
+		promobarButton.releasedAction = new ForgeDelegateAction(this.OnPromobarPressed);
+		this.sceneWrapper.AddGuiElement(promobarButton);
+		promobarButton = GameObject.Find("PromobarFacebookButton").GetComponent<ForgeTwoStateButton>();
+		promobarButton.releasedAction = new ForgeDelegateAction(this.OnPromobarFacebookPressed);
+		this.sceneWrapper.AddGuiElement(promobarButton);
+		promobarButton = GameObject.Find("PromobarTwitterButton").GetComponent<ForgeTwoStateButton>();
+		promobarButton.releasedAction = new ForgeDelegateAction(this.OnPromobarTwitterPressed);
+		this.sceneWrapper.AddGuiElement(promobarButton);
+		promobarButton = GameObject.Find("PromobarYoutubeButton").GetComponent<ForgeTwoStateButton>();
+		promobarButton.releasedAction = new ForgeDelegateAction(this.OnPromobarYoutubePressed);
+		this.sceneWrapper.AddGuiElement(promobarButton);
+		promobarButton = GameObject.Find("PromobarMoreGamesButton").GetComponent<ForgeTwoStateButton>();
+		promobarButton.releasedAction = new ForgeDelegateAction(this.OnPromobarMoreGamesPressed);
+		this.sceneWrapper.AddGuiElement(promobarButton);
 	}
 
 	/// <summary>
