@@ -63,28 +63,27 @@ public class HowToPlay : AnimatedMenuState
 		if (this.initScene)
 		{
 			this.initScene = false;
-			string str = this.sceneWrapper.GetSceneRoot().name + "/Background";
+			string path = this.sceneWrapper.GetSceneRoot().name + "/Background";
 			if (this.isFromOptions)
 			{
-				ForgeTwoStateButton component = GameObject.Find(str + "/PrevButton").GetComponent<ForgeTwoStateButton>();
-				component.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tPrev);
-				this.sceneWrapper.AddGuiElement(component);
-				component.renderer.enabled = true;
-				ForgeTwoStateButton component2 = GameObject.Find(str + "/NextButton").GetComponent<ForgeTwoStateButton>();
-				component2.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tNext);
-				this.sceneWrapper.AddGuiElement(component2);
-				component2.renderer.enabled = true;
-				ForgeTwoStateButton component3 = GameObject.Find(str + "/BackButton").GetComponent<ForgeTwoStateButton>();
-				component3.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tBack);
-				this.sceneWrapper.AddGuiElement(component3);
-				component3.renderer.enabled = true;
+				ForgeTwoStateButton prevButton = GameObject.Find(path + "/PrevButton").GetComponent<ForgeTwoStateButton>();
+				prevButton.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tPrev);
+				this.sceneWrapper.AddGuiElement(prevButton);
+				prevButton.renderer.enabled = true;
+				ForgeTwoStateButton nextButton = GameObject.Find(path + "/NextButton").GetComponent<ForgeTwoStateButton>();
+				nextButton.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tNext);
+				this.sceneWrapper.AddGuiElement(nextButton);
+				nextButton.renderer.enabled = true;
+				ForgeTwoStateButton backButton = GameObject.Find(path + "/BackButton").GetComponent<ForgeTwoStateButton>();
+				backButton.releasedAction = new ForgeFsmTransitionAction(this.parent, this.tBack);
+				this.sceneWrapper.AddGuiElement(backButton);
+				backButton.renderer.enabled = true;
 			}
 			else
 			{
-				GameObject gameObject = GameObject.Find(str + "/ArrowAnimation");
-				gameObject.renderer.enabled = true;
-				ForgeAnimation2d component4 = gameObject.GetComponent<ForgeAnimation2d>();
-				component4.PlayAnimation("how_to_play_arrow", true);
+				GameObject arrow = GameObject.Find(path + "/ArrowAnimation");
+				arrow.renderer.enabled = true;
+				arrow.GetComponent<ForgeAnimation2d>().PlayAnimation("how_to_play_arrow", true);
 			}
 			this.canConsumeInput = true;
 		}
@@ -138,13 +137,13 @@ public class HowToPlay : AnimatedMenuState
 		this.tNext.to = to;
 	}
 
-	public void SetExitGroupOnNext(bool flag)
+	public void SetExitGroupOnNext(bool exitGroupOnNext)
 	{
-		this.exitGroupOnNext = flag;
+		this.exitGroupOnNext = exitGroupOnNext;
 	}
 
-	public void SetIsFromOptions(bool flag)
+	public void SetIsFromOptions(bool isFromOptions)
 	{
-		this.isFromOptions = flag;
+		this.isFromOptions = isFromOptions;
 	}
 }
