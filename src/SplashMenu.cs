@@ -35,11 +35,11 @@ public class SplashMenu : AnimatedMenuState
 		base.OnInit();
 		Utils.Log("SplashMenu -> OnInit (request ChartBoost Ad)", new object[0]);
 		AlohaFSM.advChartBoost.ShowInterstitial();
-		string str = this.sceneWrapper.GetSceneRoot().name + "/Background";
-		ForgeTwoStateButton component = GameObject.Find(str + "/GuiElement/StartButton").GetComponent<ForgeTwoStateButton>();
-		component.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(this.OnExitSplash));
-		this.sceneWrapper.AddGuiElement(component);
-		this.buttonAnimationController = GameObject.Find(str + "/GuiElement/ButtonAnimation").GetComponent<ForgeAnimation2d>();
+		string path = this.sceneWrapper.GetSceneRoot().name + "/Background";
+		ForgeTwoStateButton startButton = GameObject.Find(path + "/GuiElement/StartButton").GetComponent<ForgeTwoStateButton>();
+		startButton.releasedAction = new ForgeDelegateAction(this.OnExitSplash);
+		this.sceneWrapper.AddGuiElement(startButton);
+		this.buttonAnimationController = GameObject.Find(path + "/GuiElement/ButtonAnimation").GetComponent<ForgeAnimation2d>();
 		this.buttonAnimation = ForgeAnimationManager.GetAnimation("splash_button_blink");
 		// Matches kPauseBetweenBlinkAndHand: the start button blinks 2 seconds after the scene
 		// initialises.
@@ -55,8 +55,7 @@ public class SplashMenu : AnimatedMenuState
 	public void OnExitSplash()
 	{
 		this.buttonAnimationController.renderer.enabled = false;
-		ForgeFsmTransitionAction forgeFsmTransitionAction = new ForgeFsmTransitionAction(this.parent, this.tStart);
-		forgeFsmTransitionAction.PerformAction();
+		new ForgeFsmTransitionAction(this.parent, this.tStart).PerformAction();
 	}
 
 	public override void OnUpdate()
