@@ -40,7 +40,7 @@ public class LevelSelector : LevelSelectorBase
     private void SetStarsFound(LevelState s)
     {
         // Always three stars, numbered 0 to 2 in child names.
-        for (int i = 0; i < 3; ++i)
+        for (int i = 0; i < AppSettings.STARS_PER_LEVEL; ++i)
         {
             if (s.IsStarFound(i))
                 GetStar(i).GetComponent<LevelSelectorStar>().SetFound();

@@ -389,7 +389,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 		{
 			// Only a full route starts the walk. OnPlayerSelectorStopped re-enables input when it
 			// ends.
-			this.playerLocator.Move (10.0f);
+			this.playerLocator.Move (AppSettings.PLAYER_LOCATOR_SPEED);
 		}
 
 		SelectLevel(levelSelector);
@@ -434,7 +434,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 
 		if(validRoute)
 		{
-			this.playerLocator.Move (10.0f);
+			this.playerLocator.Move (AppSettings.PLAYER_LOCATOR_SPEED);
 		}
 
 		// If this selector is already current, the method returns before touching the panel, so
@@ -460,7 +460,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 
 		ForgeTextBase 		levelNameText 			= 	GameObject.Find("LevelStatusRoot/LevelNameText").GetComponent<ForgeTextBase>();
 
-		ForgeTextBase 		regularName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
+		ForgeTextBase 		endlessName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
 
 		ForgeTextBase 		bestText 				= 	GameObject.Find("LevelStatusRoot/BestText").GetComponent<ForgeTextBase>();
 		ForgeTextEffect 	bestLabel 				= 	GameObject.Find("LevelStatusRoot/BestLabel").GetComponent<ForgeTextEffect>();
@@ -477,7 +477,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 
 		levelNameText.textString = String.Empty;
 
-		regularName.textString = String.Empty;
+		endlessName.textString = String.Empty;
 
 		bestText.textString = String.Empty;
 		bestLabel.visible = false;
@@ -538,7 +538,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 
 		if(validRoute)
 		{
-			this.playerLocator.Move (10.0f);
+			this.playerLocator.Move (AppSettings.PLAYER_LOCATOR_SPEED);
 		}
 
 		if (this.currentSelected != null)
@@ -562,7 +562,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 
 		ForgeTextBase 		levelNameText 			= 	GameObject.Find("LevelStatusRoot/LevelNameText").GetComponent<ForgeTextBase>();
 		
-		ForgeTextBase 		regularName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
+		ForgeTextBase 		endlessName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
 		
 		ForgeTextBase 		bestText 				= 	GameObject.Find("LevelStatusRoot/BestText").GetComponent<ForgeTextBase>();
 		ForgeTextEffect 	bestLabel 				= 	GameObject.Find("LevelStatusRoot/BestLabel").GetComponent<ForgeTextEffect>();
@@ -580,7 +580,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 
 		levelNameText.textString = String.Empty;
 		
-		regularName.textString = String.Empty;
+		endlessName.textString = String.Empty;
 		
 		bestText.textString = String.Empty;
 		bestLabel.visible = false;
@@ -641,7 +641,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 		
 		if(validRoute)
 		{
-			this.playerLocator.Move (10.0f);
+			this.playerLocator.Move (AppSettings.PLAYER_LOCATOR_SPEED);
 		}
 		
 		if (this.currentSelected != null)
@@ -665,7 +665,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 		
 		ForgeTextBase 		levelNameText 			= 	GameObject.Find("LevelStatusRoot/LevelNameText").GetComponent<ForgeTextBase>();
 		
-		ForgeTextBase 		regularName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
+		ForgeTextBase 		endlessName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
 		
 		ForgeTextBase 		bestText 				= 	GameObject.Find("LevelStatusRoot/BestText").GetComponent<ForgeTextBase>();
 		ForgeTextEffect 	bestLabel 				= 	GameObject.Find("LevelStatusRoot/BestLabel").GetComponent<ForgeTextEffect>();
@@ -683,7 +683,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 		
 		levelNameText.textString = String.Empty;
 		
-		regularName.textString = String.Empty;
+		endlessName.textString = String.Empty;
 		
 		bestText.textString = String.Empty;
 		bestLabel.visible = false;
@@ -716,7 +716,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 	{
 		ForgeTextBase 		levelNameText 			= 	GameObject.Find("LevelStatusRoot/LevelNameText").GetComponent<ForgeTextBase>();
 		
-		ForgeTextBase 		regularName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
+		ForgeTextBase 		endlessName 			= 	GameObject.Find("LevelStatusRoot/EndlessNameText").GetComponent<ForgeTextBase>();
 
 		ForgeTextBase 		bestText 				= 	GameObject.Find("LevelStatusRoot/BestText").GetComponent<ForgeTextBase>();
 		ForgeTextBase 		bestLabelObj 			= 	GameObject.Find("LevelStatusRoot/BestLabel").GetComponent<ForgeTextBase>();
@@ -736,7 +736,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 
 		levelNameText.textString = String.Empty;
 
-		regularName.textString = String.Empty;
+		endlessName.textString = String.Empty;
 
 		bestText.textString = String.Empty;
 		bestLabelObj.textString = String.Empty;
@@ -763,7 +763,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 	
 		if (LevelFSM.currentLevel is EndlessLevelState)
 		{
-			regularName.textString = ForgeTextManager.GetText(LevelFSM.currentLevel.textId);
+			endlessName.textString = ForgeTextManager.GetText(LevelFSM.currentLevel.textId);
 
 			bestTextEndless.textString = LevelFSM.currentLevel.BestScore.ToString();
 			bestLabelEndlessObj.textString = ForgeTextManager.GetText(AppSettings.TEXT_ID_BEST_SCORE);
@@ -785,7 +785,7 @@ public class LevelSelectorMenu : AnimatedMenuState
 		// All fields are refreshed, including the emptied ones, so the unused layout renders
 		// blank.
 		levelNameText.UpdateText();
-		regularName.UpdateText();
+		endlessName.UpdateText();
 
 		bestText.UpdateText();
 		bestLabel.UpdateEffects();
