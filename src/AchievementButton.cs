@@ -15,15 +15,15 @@ public class AchievementButton : MonoBehaviour
 	public void Awake()
 	{
 		// Texture names are 1-based: achievement index 0 uses "a1_achieved" or "a1_locked".
-		int num = achievementIndex + 1;
+		int textureNumber = achievementIndex + 1;
 		
 		// The unlocked state is read only here, so an achievement unlocked while the menu is open
 		// keeps its locked texture.
 		if (AlohaFSM.gameState.achievements[achievementIndex].Unlocked) {
-			normalTexture = "a" + num + "_achieved";
+			normalTexture = "a" + textureNumber + "_achieved";
 			selectedTexture = normalTexture + "_selected";
 		} else {
-			normalTexture = "a" + num + "_locked";
+			normalTexture = "a" + textureNumber + "_locked";
 			selectedTexture = normalTexture + "_selected";
 		}
 		

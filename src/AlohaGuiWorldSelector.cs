@@ -162,10 +162,10 @@ public class AlohaGuiWorldSelector : AlohaGuiWorld
         {
             // World units per screen pixel: the ortho camera spans 2*orthographicSize vertically,
             // e.g. size 5 over 1000 pixels gives 0.01.
-            float onePixelPixel = (2.0f*Camera.mainCamera.orthographicSize)/Camera.mainCamera.GetScreenHeight();
+            float worldUnitsPerPixel = (2.0f*Camera.mainCamera.orthographicSize)/Camera.mainCamera.GetScreenHeight();
             // Dragging right (positive delta) lowers rotationAmount; the factor 10 sets the drag
             // sensitivity.
-            rotationAmount -= 10.0f*te.deltaPosition.x*(Time.deltaTime/te.deltaTime)*onePixelPixel;
+            rotationAmount -= 10.0f*te.deltaPosition.x*(Time.deltaTime/te.deltaTime)*worldUnitsPerPixel;
         }
     }
 

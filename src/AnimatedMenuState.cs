@@ -29,10 +29,10 @@ public class AnimatedMenuState : GuiSceneState
     public override void OnInit()
     {
         base.OnInit();
-        InitialAnimationManager componentInChildren = this.sceneWrapper.GetSceneRoot().GetComponentInChildren<InitialAnimationManager>();
-        if (componentInChildren != null && componentInChildren.IsAnimationPlaying())
+        InitialAnimationManager animationManager = this.sceneWrapper.GetSceneRoot().GetComponentInChildren<InitialAnimationManager>();
+        if (animationManager != null && animationManager.IsAnimationPlaying())
         {
-            this.animationTime = componentInChildren.animationTime;
+            this.animationTime = animationManager.animationTime;
             this.sceneWrapper.AcceptInput(false);
             this.animPhase = AnimatedMenuState.AnimationPhase.INITIAL_ANIM;
         }

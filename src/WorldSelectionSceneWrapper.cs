@@ -25,10 +25,10 @@ public class WorldSelectionSceneWrapper : MenuSceneWrapper
 		bool result = base.OnConsumeInput(e);
 		if (e is AppFSM.TouchEvent)
 		{
-			AppFSM.TouchEvent touchEvent2 = e as AppFSM.TouchEvent;
+			AppFSM.TouchEvent touchEvent = e as AppFSM.TouchEvent;
 			// The active element is cleared after every ended touch, so the next touch starts
 			// fresh.
-			if (touchEvent2.phase == TouchPhase.Ended)
+			if (touchEvent.phase == TouchPhase.Ended)
 			{
 				this.activeGuiElement = null;
 			}
