@@ -12,9 +12,9 @@ public class Bullet : Actor
 	private Transform myTransform;
 	private CapsuleCollider myCollider;
 
-	public void SetCaster(GameObject obj)
+	public void SetCaster(GameObject caster)
 	{
-		myCaster = obj;
+		myCaster = caster;
 	}
 
 	protected void Start()

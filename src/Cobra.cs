@@ -141,8 +141,8 @@ public class Cobra : ActorBounceable
 		detectionArea.collider.enabled = false;
 
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true, false, 1f);
-		GameObject o = (GameObject)Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
-		o.transform.parent = transform;
+		GameObject explosion = (GameObject)Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
+		explosion.transform.parent = transform;
 	}
 
 	private void OnPlayerStunned()

@@ -82,9 +82,9 @@ public class Column : Actor
 
 	public void explode()
 	{
-		GameObject o = (GameObject) Instantiate (dustEmitterPrefab, dustEmitterPlaceholder.position, Quaternion.identity);
+		GameObject dust = (GameObject) Instantiate (dustEmitterPrefab, dustEmitterPlaceholder.position, Quaternion.identity);
 
-		o.transform.parent = dustEmitterPlaceholder;
+		dust.transform.parent = dustEmitterPlaceholder;
 
 		collider.enabled = false;
 

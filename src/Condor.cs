@@ -88,8 +88,8 @@ public class Condor : ActorBounceable
 		currentSpeed = fallingSpeed;
 		displacement.x = 0.0f;
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true, false, 1f);
-		GameObject o = (GameObject)Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
-		o.transform.parent = transform;
+		GameObject explosion = (GameObject)Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
+		explosion.transform.parent = transform;
 	}
 	
 	private void OnPlayerStunned()

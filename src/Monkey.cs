@@ -127,9 +127,9 @@ public class Monkey : ActorBounceable
 					bullet.SetCaster (gameObject);
 					
 					// Reproducir sonido
-					float daux = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
 					
-					AlohaFSM.audioHub.Play(ClipId.MONKEY_BULLET, true, false, Mathf.Lerp(1, 0, daux));
+					AlohaFSM.audioHub.Play(ClipId.MONKEY_BULLET, true, false, Mathf.Lerp(1, 0, distance));
 					
 					// timer is not cleared here; ATTACKING_LOADING resets it once it goes past
 					// attackTime.
@@ -195,10 +195,10 @@ public class Monkey : ActorBounceable
 		animation.PlayAnimation(die, false);
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true, false, 1);
 		
-		GameObject proj = (GameObject)Instantiate(explosionPrefab,
+		GameObject explosion = (GameObject)Instantiate(explosionPrefab,
 													transform.position,
                                                     explosionPrefab.transform.rotation);
-		proj.transform.parent = transform;
+		explosion.transform.parent = transform;
 	}
 	
 	void OnBarrierHit ()

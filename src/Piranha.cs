@@ -190,19 +190,19 @@ public class Piranha : ActorBounceable
 		animation.PlayAnimation(idle, true);
 		
 		// Instance Sfx Emitters
-		GameObject go = (GameObject) Resources.Load("Worlds/Jungle/Particles/bolle");
-		GameObject g;
-		g = (GameObject) Instantiate(go, waterFx.position, Quaternion.identity);
-		g.transform.parent = waterFx.transform;
-		bubblesEmitter = g.GetComponent<ParticleSystem>();
+		GameObject prefab = (GameObject) Resources.Load("Worlds/Jungle/Particles/bolle");
+		GameObject emitter;
+		emitter = (GameObject) Instantiate(prefab, waterFx.position, Quaternion.identity);
+		emitter.transform.parent = waterFx.transform;
+		bubblesEmitter = emitter.GetComponent<ParticleSystem>();
 		
-		go = (GameObject) Resources.Load("Worlds/Jungle/Particles/splash");
-		g = (GameObject) Instantiate(go, waterFx.position, Quaternion.identity);
-		g.transform.parent = waterFx.transform;
-		splashEmitter = g.GetComponent<ParticleSystem>();
+		prefab = (GameObject) Resources.Load("Worlds/Jungle/Particles/splash");
+		emitter = (GameObject) Instantiate(prefab, waterFx.position, Quaternion.identity);
+		emitter.transform.parent = waterFx.transform;
+		splashEmitter = emitter.GetComponent<ParticleSystem>();
 		// The drops emitter stays disabled until the first splash, so it does not emit while the
 		// fish is idle.
-		dropsEmitter = g.transform.FindChild("gocce").GetComponent<ParticleEmitter>();
+		dropsEmitter = emitter.transform.FindChild("gocce").GetComponent<ParticleEmitter>();
 		dropsEmitter.enabled = false;
 
 		isRespawning = false;
@@ -316,8 +316,8 @@ public class Piranha : ActorBounceable
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true);
 		
 		// Instance Particle System
-		GameObject go = (GameObject) Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
-		go.transform.parent = transform;
+		GameObject explosion = (GameObject) Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
+		explosion.transform.parent = transform;
 
 		// All colliders are turned off so the dead fish cannot be hit or score a second time.
 		myHitCollider.enabled = false;

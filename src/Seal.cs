@@ -129,8 +129,8 @@ public class Seal : ActorBounceable
 		disable();
 		
 		// Instance Particle System
-		GameObject go = (GameObject) Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
-		go.transform.parent = transform;
+		GameObject explosion = (GameObject) Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
+		explosion.transform.parent = transform;
 		
 		animation.PlayAnimation(die, false);
 	}
