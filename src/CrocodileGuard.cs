@@ -151,7 +151,7 @@ public class CrocodileGuard : ActorBounceable
 	
 	private void OnPlayerHit()
 	{
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_GUARD_POINTS);
 
 		state = CrocodileGuardState.DEAD;
 		disable();
@@ -180,7 +180,7 @@ public class CrocodileGuard : ActorBounceable
 	
 	private void OnBarrierHit()
 	{
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_GUARD_POINTS);
 		LevelFSM.player.barrierImpact();
 		
 		disable();

@@ -206,7 +206,7 @@ public class CrocodileShaman : ActorBounceable
 	/// and plays the death animation, after which Update hides the sprites.
 	/// </summary>
 	private void OnPlayerHit() {
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_SHAMAN_POINTS);
 		state = CrocodileShamanState.DEAD;
 		disable();
 		detectionArea.enabled = false;
@@ -223,7 +223,7 @@ public class CrocodileShaman : ActorBounceable
 	/// The barrier knocks the shaman away; BouncingUpdate drives its motion from then on.
 	/// </summary>
 	private void OnBarrierHit() {
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_SHAMAN_POINTS);
 		LevelFSM.player.barrierImpact();
 		state = CrocodileShamanState.BOUNCED;
 		shadow.renderer.enabled = false;

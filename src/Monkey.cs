@@ -250,7 +250,7 @@ public class Monkey : ActorBounceable
 			previousState = state;
 			state = MonkeyState.PAUSED;
 			
-			((ForgeAnimation2d)this.animation).IsPaused = true;
+			this.animation.IsPaused = true;
 		}
 	}
 	
@@ -261,7 +261,7 @@ public class Monkey : ActorBounceable
 			// Resume last state
 			state = previousState;
 			
-			((ForgeAnimation2d)this.animation).IsPaused = false;
+			this.animation.IsPaused = false;
 		}
 	}
 	

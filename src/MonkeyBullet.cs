@@ -19,7 +19,7 @@ public class MonkeyBullet : Bullet
 		animation.PlayAnimation(idle, true);
 		
 		// Starting at the step time makes the first flying frame play the sound at once.
-		soundStepTimer = 1f;
+		soundStepTimer = SOUND_STEP_TIME;
 	}
 	
 	private const float SOUND_STEP_TIME = 1.0f;

@@ -310,7 +310,7 @@ public class Piranha : ActorBounceable
 	
 	void OnPlayerHit()
 	{
-		LevelFSM.player.addPoints(100);
+		LevelFSM.player.addPoints(AppSettings.PIRANHA_POINTS);
 		
 		// Play sound effect
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true);
@@ -352,7 +352,7 @@ public class Piranha : ActorBounceable
 	
 	void OnBarrierHit()
 	{
-		LevelFSM.player.addPoints(100);
+		LevelFSM.player.addPoints(AppSettings.PIRANHA_POINTS);
 		LevelFSM.player.barrierImpact();
 		ChangeState(PiranhaState.BOUNCING);
 		

@@ -114,7 +114,7 @@ public class Totem : Actor {
 		// OFF is final, because OnReset destroys bullets but leaves the state unchanged.
 		if (state != TotemState.OFF) {
 			AlohaFSM.audioHub.Play(ClipId.TOTEM_HIT);
-			LevelFSM.player.addPoints(150);
+			LevelFSM.player.addPoints(AppSettings.TOTEM_POINTS);
 			ChangeState(TotemState.OFF);
 			animation.PlayAnimation(die, false);
 		}
