@@ -85,8 +85,8 @@ public class Cobra : ActorBounceable
 			case CobraState.ASTONISHED:
 				if (!animation.IsPlaying())
 				{
-					float r = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10f) / 20f;
-					AlohaFSM.audioHub.Play(ClipId.COBRA_ATTACK, true, false, Mathf.Lerp(1f, 0f, r));
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+					AlohaFSM.audioHub.Play(ClipId.COBRA_ATTACK, true, false, Mathf.Lerp(1f, 0f, distance));
 
 					state = CobraState.ATTACKING;
 					animation.PlayAnimation(attack, false);
@@ -113,8 +113,8 @@ public class Cobra : ActorBounceable
 				{
 					soundStepTimer = 0.0f;
 					
-					float r = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10f) / 20f;
-					AlohaFSM.audioHub.Play(ClipId.COBRA_IDLE, true, false, Mathf.Lerp(1f, 0f, r));
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+					AlohaFSM.audioHub.Play(ClipId.COBRA_IDLE, true, false, Mathf.Lerp(1f, 0f, distance));
 				}
 
 				timer += Time.deltaTime;
@@ -123,8 +123,8 @@ public class Cobra : ActorBounceable
 					timer = 0.0f;
 					state = CobraState.ATTACKING;
 
-					float r = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10f) / 20f;
-					AlohaFSM.audioHub.Play(ClipId.COBRA_ATTACK, true, false, Mathf.Lerp(1f, 0f, r));
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+					AlohaFSM.audioHub.Play(ClipId.COBRA_ATTACK, true, false, Mathf.Lerp(1f, 0f, distance));
 					animation.PlayAnimation(attack, false);
 				}
 				break;

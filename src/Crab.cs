@@ -99,8 +99,8 @@ public class Crab : ActorBounceable
 				{
 					soundStepTimer = 0.0f;
 
-					float r = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10f) / 20f;
-					AlohaFSM.audioHub.PlayIfNearest(ClipId.CRAB, new Vector2(transform.position.x, transform.position.y), Mathf.Lerp(1f, 0f, r));
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+					AlohaFSM.audioHub.PlayIfNearest(ClipId.CRAB, new Vector2(transform.position.x, transform.position.y), Mathf.Lerp(1f, 0f, distance));
 				}
 				break;
 			
@@ -143,8 +143,8 @@ public class Crab : ActorBounceable
 					if (!isRespawning)
 						damageHead.collider.enabled = true;
 
-					float r = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10f) / 20f;
-					AlohaFSM.audioHub.PlayIfNearest(ClipId.CRAB, new Vector2(transform.position.x, transform.position.y), Mathf.Lerp(1f, 0f, r));
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+					AlohaFSM.audioHub.PlayIfNearest(ClipId.CRAB, new Vector2(transform.position.x, transform.position.y), Mathf.Lerp(1f, 0f, distance));
 					animation.PlayAnimation(attack, false);
 				}
 				break;

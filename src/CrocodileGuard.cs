@@ -117,8 +117,8 @@ public class CrocodileGuard : ActorBounceable
 					{
 						soundStepTimer = 0.0f;
 
-						float r = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10f) / 20f;
-						AlohaFSM.audioHub.Play(ClipId.CROCODILE_GUARD, true, false, Mathf.Lerp(1f, 0f, r));
+						float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+						AlohaFSM.audioHub.Play(ClipId.CROCODILE_GUARD, true, false, Mathf.Lerp(1f, 0f, distance));
 					}
 				}
 				else

@@ -132,11 +132,11 @@ public class CrocodileShaman : ActorBounceable
                 Bullet bulletFSM = bullet.GetComponent<Bullet>();
                 bulletFSM.SetCaster(gameObject);
 
-				// Volume falls off with horizontal distance: at 10 units m is 0 and the volume 1,
-				// at 20 units m is 0.5 and the volume 0.5, and from 30 units on Lerp clamps it to
-				// 0.
-				float m = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
-				AlohaFSM.audioHub.Play(ClipId.SHAMAN_MAGIC, true, false, Mathf.Lerp(1f, 0f, m));
+				// Volume falls off with horizontal distance: at 10 units distance is 0 and the
+				// volume 1, at 20 units distance is 0.5 and the volume 0.5, and from 30 units on
+				// Lerp clamps it to 0.
+				float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+				AlohaFSM.audioHub.Play(ClipId.SHAMAN_MAGIC, true, false, Mathf.Lerp(1f, 0f, distance));
 
 				GameObject casting = (GameObject) Instantiate(castingExplosionPrefab, bulletSpawnPoint.position, castingExplosionPrefab.transform.rotation);
 				casting.transform.parent = transform;

@@ -106,8 +106,8 @@ public class Jackal : ActorBounceable
 	                    // Volume fades with horizontal distance: full up to 10 units away, silent
 	                    // at 30 units or more, so at 20 units away it is (20-10)/20 = 0.5, giving
 	                    // volume 0.5.
-	                    float distanceToPlayer = Mathf.Abs(LevelFSM.player.transform.position.x - this.transform.position.x) - 10.0f;
-	                    float normalizedDistanceToPlayer = distanceToPlayer / 20.0f;
+	                    float distanceToPlayer = Mathf.Abs(LevelFSM.player.transform.position.x - this.transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE;
+	                    float normalizedDistanceToPlayer = distanceToPlayer / AppSettings.SOUND_FADE_DELTA_DISTANCE;
 	                    AlohaFSM.audioHub.Play(ClipId.CROCODILE_GUARD, true, false, Mathf.Lerp(1.0f, 0.0f, normalizedDistanceToPlayer));
 	                }
 				}

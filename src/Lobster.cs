@@ -120,7 +120,7 @@ public class Lobster : ActorBounceable
 					soundStepTimer = 0.0f;
 					// Volume fades with horizontal distance: full within 10 units, silent at 30 or
 					// more (25 units gives 0.75 before the lerp, so volume 0.25).
-					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10.0f) / 20.0f;
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
 					AlohaFSM.audioHub.Play(ClipId.LOBSTER, true, false, Mathf.Lerp(1.0f,0.0f,distance));
 				}
             }

@@ -127,7 +127,7 @@ public class Monkey : ActorBounceable
 					bullet.SetCaster (gameObject);
 					
 					// Reproducir sonido
-					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
 					
 					AlohaFSM.audioHub.Play(ClipId.MONKEY_BULLET, true, false, Mathf.Lerp(1, 0, distance));
 					

@@ -40,7 +40,7 @@ public class MonkeyBullet : Bullet
 				
 				// Uses the same distance falloff as the throw sound in Monkey: full volume within
 				// 10 units, silent beyond 30.
-				float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
+				float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
 				
 				// Play sound sonido
 				AlohaFSM.audioHub.Play(ClipId.MONKEY_BULLET_IDLE, true, false, Mathf.Lerp(1, 0, distance));

@@ -95,7 +95,7 @@ public class Seal : ActorBounceable
 						// Volume falls off with horizontal distance: full up to 10 units, silent
 						// from 30. At 20 units distance is 0.5, giving volume 0.5, and Lerp clamps
 						// the values outside that range.
-						float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10.0f) / 20.0f;
+						float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
 						
 						AlohaFSM.audioHub.Play(ClipId.SEAL_SLIDE, true, false, Mathf.Lerp(1.0f, 0.0f, distance));
 					}

@@ -66,7 +66,7 @@ public class Totem : Actor {
                 
                 // Lerp clamps, so the sound is at full volume within 10 units and silent beyond
                 // 30. At 20 units dist is 0.5 and the volume is 0.5.
-                float dist = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20f;
+                float dist = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
                 AlohaFSM.audioHub.Play(ClipId.TOTEM_FIREBALL, true, false, Mathf.Lerp(1f, 0f, dist));
 			}
 		}
