@@ -79,8 +79,7 @@ public class CrocodileShaman : ActorBounceable
 		tailDie = ForgeAnimationManager.GetAnimation("tail_shaman_death");
 		animation.PlayAnimation(idle, true);
 		tailAnimation.PlayAnimation(tailIdle, true);
-		GameObject detectionObject = transform.FindChild("DetectionArea").gameObject;
-		detectionArea = detectionObject.collider;
+		detectionArea = transform.FindChild("DetectionArea").gameObject.collider;
 		InitBounceDirection();
 		shadow = transform.FindChild("Shadow");
 		// Registered so the level can send OnReset on respawn; OnDestroy removes it again.

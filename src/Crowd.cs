@@ -100,11 +100,10 @@ public class Crowd : Actor {
 			switch (state) {
 			case CrowdState.INTRO_MOVING:
 				// Player speed as a fraction of speed3 selects a crowd speed between min and max.
-				float velocity = LevelFSM.player.getSpeed() / LevelFSM.player.speed3;
-				speed = Mathf.Lerp(minSpeed, maxSpeed, velocity);
+				float speedFraction = LevelFSM.player.getSpeed() / LevelFSM.player.speed3;
+				speed = Mathf.Lerp(minSpeed, maxSpeed, speedFraction);
 				audioSource.volume = Mathf.Lerp(1, MIN_VOLUME, (AlohaFSM.gameCamera.transform.position.x - transform.position.x) / soundOffset);
-				float intro = speed * Time.deltaTime;
-				transform.Translate(intro, verticalMovement, 0);
+				transform.Translate(speed * Time.deltaTime, verticalMovement, 0);
 				break;
 			case CrowdState.MOVING:
 				if (!achievementUnlocked) {
@@ -126,14 +125,12 @@ public class Crowd : Actor {
 					}
 				}
 				audioSource.volume = Mathf.Lerp(1, MIN_VOLUME, (LevelFSM.player.transform.position.x - transform.position.x) / soundOffset);
-				velocity = LevelFSM.player.getSpeed() / LevelFSM.player.speed3;
-				speed = Mathf.Lerp(minSpeed, maxSpeed, velocity);
-				float moving = speed * Time.deltaTime;
-				transform.Translate(moving, verticalMovement, 0);
+				speedFraction = LevelFSM.player.getSpeed() / LevelFSM.player.speed3;
+				speed = Mathf.Lerp(minSpeed, maxSpeed, speedFraction);
+				transform.Translate(speed * Time.deltaTime, verticalMovement, 0);
 				break;
 			case CrowdState.DEAD:
-				float dead = speed * Time.deltaTime;
-				transform.Translate(dead, verticalMovement, 0);
+				transform.Translate(speed * Time.deltaTime, verticalMovement, 0);
 				// After the player dies the crowd runs at maxSpeed to the death point and then
 				// stops.
 				if (transform.position.x > onDeathTarget) {
@@ -142,8 +139,7 @@ public class Crowd : Actor {
 				break;
 			case CrowdState.TURBO_MOVING:
 				audioSource.volume -= 0.5f * Time.deltaTime;
-				float turbo = speed * Time.deltaTime;
-				transform.Translate(turbo, 0, 0);
+				transform.Translate(speed * Time.deltaTime, 0, 0);
 				break;
 			case CrowdState.STAYING:
 				audioSource.volume -= 0.5f * Time.deltaTime;

@@ -44,8 +44,7 @@ public class Monkey : ActorBounceable
 		attack = ForgeAnimationManager.GetAnimation("monkey_atk");
 		die = ForgeAnimationManager.GetAnimation("monkey_death");
 				
-		GameObject area = transform.FindChild("DetectionArea").gameObject;
-		detectionArea = area.collider;
+		detectionArea = transform.FindChild("DetectionArea").gameObject.collider;
 		
 		this.InitBounceDirection();
 		// Registering here lets OnReset run on player respawn; OnDestroy removes the entry.
