@@ -117,8 +117,8 @@ public class CrocodileGuard : ActorBounceable
 					{
 						soundStepTimer = 0.0f;
 
-						float r = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10f) / 20f;
-						AlohaFSM.audioHub.Play(ClipId.CROCODILE_GUARD, true, false, Mathf.Lerp(1f, 0f, r));
+						float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+						AlohaFSM.audioHub.Play(ClipId.CROCODILE_GUARD, true, false, Mathf.Lerp(1f, 0f, distance));
 					}
 				}
 				else
@@ -151,7 +151,7 @@ public class CrocodileGuard : ActorBounceable
 	
 	private void OnPlayerHit()
 	{
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_GUARD_POINTS);
 
 		state = CrocodileGuardState.DEAD;
 		disable();
@@ -162,8 +162,8 @@ public class CrocodileGuard : ActorBounceable
 		LevelFSM.player.updateCrocodilesKilledCounter();
 		
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true, false, 1f);
-		GameObject o = (GameObject)Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
-		o.transform.parent = transform;
+		GameObject explosion = (GameObject)Instantiate(explosionPrefab, transform.position, explosionPrefab.transform.rotation);
+		explosion.transform.parent = transform;
 	}
 	
 	private void OnPlayerStunned()
@@ -180,7 +180,7 @@ public class CrocodileGuard : ActorBounceable
 	
 	private void OnBarrierHit()
 	{
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_GUARD_POINTS);
 		LevelFSM.player.barrierImpact();
 		
 		disable();

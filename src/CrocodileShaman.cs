@@ -79,8 +79,7 @@ public class CrocodileShaman : ActorBounceable
 		tailDie = ForgeAnimationManager.GetAnimation("tail_shaman_death");
 		animation.PlayAnimation(idle, true);
 		tailAnimation.PlayAnimation(tailIdle, true);
-		GameObject detectionObject = transform.FindChild("DetectionArea").gameObject;
-		detectionArea = detectionObject.collider;
+		detectionArea = transform.FindChild("DetectionArea").gameObject.collider;
 		InitBounceDirection();
 		shadow = transform.FindChild("Shadow");
 		// Registered so the level can send OnReset on respawn; OnDestroy removes it again.
@@ -132,11 +131,11 @@ public class CrocodileShaman : ActorBounceable
                 Bullet bulletFSM = bullet.GetComponent<Bullet>();
                 bulletFSM.SetCaster(gameObject);
 
-				// Volume falls off with horizontal distance: at 10 units m is 0 and the volume 1,
-				// at 20 units m is 0.5 and the volume 0.5, and from 30 units on Lerp clamps it to
-				// 0.
-				float m = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
-				AlohaFSM.audioHub.Play(ClipId.SHAMAN_MAGIC, true, false, Mathf.Lerp(1f, 0f, m));
+				// Volume falls off with horizontal distance: at 10 units distance is 0 and the
+				// volume 1, at 20 units distance is 0.5 and the volume 0.5, and from 30 units on
+				// Lerp clamps it to 0.
+				float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
+				AlohaFSM.audioHub.Play(ClipId.SHAMAN_MAGIC, true, false, Mathf.Lerp(1f, 0f, distance));
 
 				GameObject casting = (GameObject) Instantiate(castingExplosionPrefab, bulletSpawnPoint.position, castingExplosionPrefab.transform.rotation);
 				casting.transform.parent = transform;
@@ -206,7 +205,7 @@ public class CrocodileShaman : ActorBounceable
 	/// and plays the death animation, after which Update hides the sprites.
 	/// </summary>
 	private void OnPlayerHit() {
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_SHAMAN_POINTS);
 		state = CrocodileShamanState.DEAD;
 		disable();
 		detectionArea.enabled = false;
@@ -223,7 +222,7 @@ public class CrocodileShaman : ActorBounceable
 	/// The barrier knocks the shaman away; BouncingUpdate drives its motion from then on.
 	/// </summary>
 	private void OnBarrierHit() {
-		LevelFSM.player.addPoints(200);
+		LevelFSM.player.addPoints(AppSettings.CROCODILE_SHAMAN_POINTS);
 		LevelFSM.player.barrierImpact();
 		state = CrocodileShamanState.BOUNCED;
 		shadow.renderer.enabled = false;

@@ -44,8 +44,7 @@ public class Monkey : ActorBounceable
 		attack = ForgeAnimationManager.GetAnimation("monkey_atk");
 		die = ForgeAnimationManager.GetAnimation("monkey_death");
 				
-		GameObject area = transform.FindChild("DetectionArea").gameObject;
-		detectionArea = area.collider;
+		detectionArea = transform.FindChild("DetectionArea").gameObject.collider;
 		
 		this.InitBounceDirection();
 		// Registering here lets OnReset run on player respawn; OnDestroy removes the entry.
@@ -127,9 +126,9 @@ public class Monkey : ActorBounceable
 					bullet.SetCaster (gameObject);
 					
 					// Reproducir sonido
-					float daux = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - 10) / 20;
+					float distance = (Mathf.Abs(LevelFSM.player.transform.position.x - transform.position.x) - AppSettings.SOUND_FADE_MIN_DISTANCE) / AppSettings.SOUND_FADE_DELTA_DISTANCE;
 					
-					AlohaFSM.audioHub.Play(ClipId.MONKEY_BULLET, true, false, Mathf.Lerp(1, 0, daux));
+					AlohaFSM.audioHub.Play(ClipId.MONKEY_BULLET, true, false, Mathf.Lerp(1, 0, distance));
 					
 					// timer is not cleared here; ATTACKING_LOADING resets it once it goes past
 					// attackTime.
@@ -195,10 +194,10 @@ public class Monkey : ActorBounceable
 		animation.PlayAnimation(die, false);
 		AlohaFSM.audioHub.Play(ClipId.ENEMY_EXPLOSION, true, false, 1);
 		
-		GameObject proj = (GameObject)Instantiate(explosionPrefab,
+		GameObject explosion = (GameObject)Instantiate(explosionPrefab,
 													transform.position,
                                                     explosionPrefab.transform.rotation);
-		proj.transform.parent = transform;
+		explosion.transform.parent = transform;
 	}
 	
 	void OnBarrierHit ()
@@ -250,7 +249,7 @@ public class Monkey : ActorBounceable
 			previousState = state;
 			state = MonkeyState.PAUSED;
 			
-			((ForgeAnimation2d)this.animation).IsPaused = true;
+			this.animation.IsPaused = true;
 		}
 	}
 	
@@ -261,7 +260,7 @@ public class Monkey : ActorBounceable
 			// Resume last state
 			state = previousState;
 			
-			((ForgeAnimation2d)this.animation).IsPaused = false;
+			this.animation.IsPaused = false;
 		}
 	}
 	
