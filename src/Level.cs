@@ -109,7 +109,7 @@ public class Level : MonoBehaviour
         float minSize = AlohaFSM.gameCamera.minSize;
         
         // Color stuff
-        GameObject lObj = (GameObject)Camera.mainCamera.transform.FindChild("LevelColor").gameObject;
+        GameObject lObj = Camera.mainCamera.transform.FindChild("LevelColor").gameObject;
         
         if (useColor)
         {
@@ -335,7 +335,7 @@ public class Level : MonoBehaviour
                 }
             }
 
-            LevelFSM.levelCompleted = Mathf.FloorToInt(((float)stepCounter / (float)totalSteps) * 100.0f);
+            LevelFSM.levelCompleted = Mathf.FloorToInt(((float)stepCounter / totalSteps) * 100.0f);
             if (LevelFSM.levelCompleted < 0)
             {
                 LevelFSM.levelCompleted = 0;

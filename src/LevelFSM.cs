@@ -676,7 +676,7 @@ public class LevelIntro : AppFSM.GuiSceneState
 
         phase = LevelIntroPhase.INTRO;
 
-        gameCamera = Camera.mainCamera.GetComponent<GameCamera>() as GameCamera;
+        gameCamera = Camera.mainCamera.GetComponent<GameCamera>();
 
         skipIntro = false;
 
@@ -767,11 +767,11 @@ public class LevelIntro : AppFSM.GuiSceneState
                                                     else
                                                     {
                                                         GameObject skipBtn = GameObject.Find("SkipButton");
-                                                        sceneWrapper.RemoveGuiElement((ForgeTwoStateButton) skipBtn.GetComponent<ForgeTwoStateButton>());
+                                                        sceneWrapper.RemoveGuiElement(skipBtn.GetComponent<ForgeTwoStateButton>());
                                                         skipBtn.SetActive(false);
 
                                                         tapToStartObj.SetActive(true);
-                                                        ForgeTwoStateButton iniButton = (ForgeTwoStateButton) tapToStartObj.GetComponent<ForgeTwoStateButton>();
+                                                        ForgeTwoStateButton iniButton = tapToStartObj.GetComponent<ForgeTwoStateButton>();
                                                         iniButton.pressedAction = new ForgeDelegateAction(OnTap);
                                                         sceneWrapper.AddGuiElement(iniButton);
 

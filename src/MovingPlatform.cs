@@ -96,7 +96,7 @@ public class MovingPlatform : Actor {
 				// logs an error if a target has no OnTrigger.
 				for (int i = 0; i < triggers.Length; i++) {
 					if (triggers[i] != null) {
-						triggers[i].SendMessage("OnTrigger", (object)null, SendMessageOptions.RequireReceiver);
+						triggers[i].SendMessage("OnTrigger", null, SendMessageOptions.RequireReceiver);
 					}
 				}
 			}

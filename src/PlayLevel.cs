@@ -68,7 +68,7 @@ public class PlayLevel : AppFSM.State
         // that ended in game over.
         if ((LevelFSM.levelEnded) || (LevelFSM.currentLevel is EndlessLevelState && LevelFSM.gameOver))
         {  
-            ((AchievementNotifier)Camera.mainCamera.GetComponent<AchievementNotifier>()).Pause();
+            Camera.mainCamera.GetComponent<AchievementNotifier>().Pause();
 			
             // Once a run has been completed, the how-to-play screen stops showing before runs.
             if (AlohaFSM.gameState.ShowHowToPlayBeforeRun)
