@@ -35,7 +35,7 @@ public class Fridge : MonoBehaviour {
 			{
 				// A constant gravity of 33 units per second squared, built up each frame from a
 				// speed starting at 0.
-				fallingSpeed += -33f * Time.deltaTime;
+				fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
 				displacement.y = fallingSpeed * Time.deltaTime;
 				controller.Move(displacement);
 				break;

@@ -31,7 +31,7 @@ public class HeartCollectible : Actor
     private void Start()
     {
         state = HeartCollectibleState.IDLE;
-        speed = 25.0f;
+        speed = AppSettings.HEART_SPEED;
         bubble = transform.FindChild("HeartBubble");
         bubbleAnimation = bubble.GetComponent<ForgeAnimation2d>();
         heart = transform.FindChild("HeartSprite");

@@ -130,9 +130,9 @@ public class Level : MonoBehaviour
         halfMinGameCameraWidth = minSize * aspect;
         // The buffer ahead of the camera edge is half a full view width; the intro buffer uses the
         // minimum camera size.
-        _blockBufferMinSizeIntro = 0.5f * halfMinGameCameraWidth * 2;
-        _blockBufferMinSize = 0.5f * halfMaxGameCameraWidth * 2;
-        _oldBlockBufferSize = 1.0f * halfMaxGameCameraWidth * 2;
+        _blockBufferMinSizeIntro = AppSettings.BLOCK_BUFFER_MIN_SIZE * halfMinGameCameraWidth * 2;
+        _blockBufferMinSize = AppSettings.BLOCK_BUFFER_MIN_SIZE * halfMaxGameCameraWidth * 2;
+        _oldBlockBufferSize = AppSettings.OLD_BLOCK_BUFFER_SIZE * halfMaxGameCameraWidth * 2;
         frameCounter = 0;
     }
 
@@ -393,12 +393,12 @@ public class Level : MonoBehaviour
     private void InitEndlessState()
     {
         endlessStateActive = false;
-        blockDifficultyLower = 0;
-        blockDifficultyUpper = 2;
+        blockDifficultyLower = AppSettings.BLOCK_DIFFICULTY_LOWER_MIN;
+        blockDifficultyUpper = AppSettings.BLOCK_DIFFICULTY_UPPER_MIN;
         // The difficulty window starts at [0,2]; each bound moves up after its partial distance
         // passes its delta.
-        blockDifficultyLowerDelta = 250;
-        blockDifficultyUpperDelta = 250;
+        blockDifficultyLowerDelta = AppSettings.BLOCK_DIFFICULTY_LOWER_DELTA_MAX;
+        blockDifficultyUpperDelta = AppSettings.BLOCK_DIFFICULTY_UPPER_DELTA_MAX;
         
         foreach (var p in parallax[gameLayerIndex].GetComponentsInChildren<ParallaxStep>())
         {
@@ -429,7 +429,7 @@ public class Level : MonoBehaviour
         }
 
         // The lower bound rises at most once, to 1, after 250 units.
-        if (blockDifficultyLower < 1)
+        if (blockDifficultyLower < AppSettings.BLOCK_DIFFICULTY_LOWER_MAX)
         {
             playerPartialDistanceLower += xOffset;
             if (playerPartialDistanceLower >= blockDifficultyLowerDelta)
@@ -437,28 +437,28 @@ public class Level : MonoBehaviour
                 playerPartialDistanceLower -= blockDifficultyLowerDelta;
                 // Each step shrinks the next delta by 200, floored at 50: 250, then 50, 50. So the
                 // upper bound reaches 3 at 250, 4 at 300 and 5 at 350 units.
-                blockDifficultyLowerDelta -= 200.0f;
+                blockDifficultyLowerDelta -= AppSettings.BLOCK_DIFFICULTY_DELTA_RATE;
 
-                if (blockDifficultyLowerDelta < 50.0f)
+                if (blockDifficultyLowerDelta < AppSettings.BLOCK_DIFFICULTY_LOWER_DELTA_MIN)
                 {
-                    blockDifficultyLowerDelta = 50.0f;
+                    blockDifficultyLowerDelta = AppSettings.BLOCK_DIFFICULTY_LOWER_DELTA_MIN;
                 }
 
                 blockDifficultyLower++;
             }
         }
         
-        if (blockDifficultyUpper < 5)
+        if (blockDifficultyUpper < AppSettings.BLOCK_DIFFICULTY_UPPER_MAX)
         {
             playerPartialDistanceUpper += xOffset;
             if (playerPartialDistanceUpper >= blockDifficultyUpperDelta)
             {
                 playerPartialDistanceUpper -= blockDifficultyUpperDelta;
-                blockDifficultyUpperDelta -= 200.0f;
+                blockDifficultyUpperDelta -= AppSettings.BLOCK_DIFFICULTY_DELTA_RATE;
 
-                if (blockDifficultyUpperDelta < 50.0f)
+                if (blockDifficultyUpperDelta < AppSettings.BLOCK_DIFFICULTY_UPPER_DELTA_MIN)
                 {
-                    blockDifficultyUpperDelta = 50.0f;
+                    blockDifficultyUpperDelta = AppSettings.BLOCK_DIFFICULTY_UPPER_DELTA_MIN;
                 }
 
                 blockDifficultyUpper++;

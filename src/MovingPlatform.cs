@@ -201,11 +201,11 @@ public class MovingPlatform : Actor {
 			ChangeState(PlatformState.COUNTDOWN);
 			triggerTimer = activationDelay;
 			if (shakeOnTrigger) {
-				shakeTimer = 0.1f;
+				shakeTimer = AppSettings.PLATFORM_SHAKE_TIME;
 			}
 			if (wobbleOntrigger) {
 				AlohaFSM.audioHub.Play(ClipId.FALLING_PLATFORM);
-				wobbleTimer = 0.2f;
+				wobbleTimer = AppSettings.PLATFORM_WOBBLE_TIME;
 			}
 		}
 	}
@@ -233,8 +233,8 @@ public class MovingPlatform : Actor {
 	void DoShake() {
 		shakeTimer -= Time.deltaTime;
 
-		float t = 0.1f - shakeTimer;
-		float newShakeAmt = 0.1f * Mathf.Sin(10 * Mathf.PI * t);
+		float t = AppSettings.PLATFORM_SHAKE_TIME - shakeTimer;
+		float newShakeAmt = AppSettings.PLATFORM_SHAKE_AMT * Mathf.Sin(10 * Mathf.PI * t);
 
 		Vector3 pos = myTr.position;
 		pos.y += newShakeAmt - oldShakeAmt;
@@ -249,9 +249,9 @@ public class MovingPlatform : Actor {
 	void DoWobble() {
 		wobbleTimer -= Time.deltaTime;
 
-		float t = 0.2f - wobbleTimer;
+		float t = AppSettings.PLATFORM_WOBBLE_TIME - wobbleTimer;
 
-		float newWobbleAmt = 0.065f * Mathf.Sin(20 * Mathf.PI * t);
+		float newWobbleAmt = AppSettings.PLATFORM_WOBBLE_AMT * Mathf.Sin(20 * Mathf.PI * t);
 
 		myTr.RotateAround(Vector3.forward, newWobbleAmt - oldWobbleAmt);
 

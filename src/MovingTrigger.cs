@@ -130,8 +130,8 @@ public class MovingTrigger : ActorFSM {
 	void DoShake() {
 		shakeTimer -= Time.deltaTime;
 		
-		float t = 0.1f - shakeTimer;
-		float newShakeAmt = 0.1f * Mathf.Sin(10 * Mathf.PI * t);
+		float t = AppSettings.PLATFORM_SHAKE_TIME - shakeTimer;
+		float newShakeAmt = AppSettings.PLATFORM_SHAKE_AMT * Mathf.Sin(10 * Mathf.PI * t);
 		
 		// Shake and wobble move only the child, so they never disturb the path interpolation on
 		// the parent.
@@ -145,8 +145,8 @@ public class MovingTrigger : ActorFSM {
 	void DoWobble() {
 		wobbleTimer -= Time.deltaTime;
 		
-		float t = 0.2f - wobbleTimer;
-		float newWobbleAmt = 0.065f * Mathf.Sin(20 * Mathf.PI * t);
+		float t = AppSettings.PLATFORM_WOBBLE_TIME - wobbleTimer;
+		float newWobbleAmt = AppSettings.PLATFORM_WOBBLE_AMT * Mathf.Sin(20 * Mathf.PI * t);
 		
 		myChildTr.RotateAround(Vector3.forward, newWobbleAmt - oldWobbleAmt);
 		
@@ -234,12 +234,12 @@ public class MovingTrigger : ActorFSM {
 					}
 				}
 
-				_owner.shakeTimer = 0.1f;
+				_owner.shakeTimer = AppSettings.PLATFORM_SHAKE_TIME;
 			}
 			
 			if (_owner.wobbleOntrigger) {
 				AlohaFSM.audioHub.Play(ClipId.FALLING_PLATFORM);
-				_owner.wobbleTimer = 0.2f;
+				_owner.wobbleTimer = AppSettings.PLATFORM_WOBBLE_TIME;
 			}
 			return _owner.COUNTDOWN;
 		}

@@ -84,7 +84,7 @@ public class PlayLevel : AppFSM.State
                 
                 // Three stars per level. The player's found flags are written before reading back,
                 // so stars found on earlier runs still count.
-                for (int i = 0; i < 3; ++i)
+                for (int i = 0; i < AppSettings.STARS_PER_LEVEL; ++i)
                 {
                     currentLevel.SetStarFound(i, LevelFSM.player.isStarFound(i));
                     allStarFound = allStarFound && currentLevel.IsStarFound(i);
@@ -104,7 +104,7 @@ public class PlayLevel : AppFSM.State
                         {
                             LevelState currentLevelInWorld = currentWorld.levels[j];
                             
-                            for (int p = 0; p < 3; ++p)
+                            for (int p = 0; p < AppSettings.STARS_PER_LEVEL; ++p)
                             {
                                 allStarFound = allStarFound && currentLevelInWorld.IsStarFound(p);
                             }

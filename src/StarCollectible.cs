@@ -16,7 +16,7 @@ public class StarCollectible : Actor {
             return;
         }
         state = StarCollectibleState.IDLE;
-        speed = 25.0f;
+        speed = AppSettings.STAR_SPEED;
 
         bubble = transform.FindChild("StarBubble");
         bubbleAnimation = bubble.GetComponent<ForgeAnimation2d>();
