@@ -595,26 +595,26 @@ public class GameCamera : MonoBehaviour
 			raycast = Physics.RaycastAll(playerTransform.position, Vector3.down, float.PositiveInfinity, layermask);
 		}
 		
-		float[] raycastDistances = null;
+		float[] hitHeights = null;
 		bool gotRaycast = false;
-		bool afterMatchCellDetected = false;
+		bool secondSurfaceDetected = false;
 		
 		if(raycast.Length > 0)
 		{	
 			gotRaycast = true;
 			
-			raycastDistances = new float[raycast.Length];
+			hitHeights = new float[raycast.Length];
 			for(int i=0; i<raycast.Length; i++)
 			{
-				raycastDistances[i] = raycast[i].point.y;
+				hitHeights[i] = raycast[i].point.y;
 			}
 			// After the sort and reverse, the hit heights run from highest to lowest, so [0] is
 			// the nearest surface below and [1] the next one.
-			Array.Sort(raycastDistances);
-			Array.Reverse(raycastDistances);
+			Array.Sort(hitHeights);
+			Array.Reverse(hitHeights);
 			if (raycast.Length > 1)
 			{
-				afterMatchCellDetected = true;
+				secondSurfaceDetected = true;
 			}
 		}
 		
@@ -628,24 +628,24 @@ public class GameCamera : MonoBehaviour
 				// targetY is lowered just enough that the ground, plus terrainSightOffset, stays
 				// inside the half-height cameraSize below centre. Example: targetY 10, ground at
 				// 2, offset 0.4, size 5 gives distance 8.4, so targetY drops by 3.4 to 6.6.
-				if(gotRaycast && !afterMatchCellDetected)
+				if(gotRaycast && !secondSurfaceDetected)
 				{
-					float distance = targetY - raycastDistances[0] + terrainSightOffset;
+					float distance = targetY - hitHeights[0] + terrainSightOffset;
 					if(distance > cameraSize)
 					{
 						float fallingFactor = distance - cameraSize;
 						targetY -= fallingFactor;
 					}
 				}
-				else if(afterMatchCellDetected)
+				else if(secondSurfaceDetected)
 				{
-					float distance1 = targetY - raycastDistances[1] + terrainSightOffset;
+					float distance1 = targetY - hitHeights[1] + terrainSightOffset;
 					if(distance1 > cameraSize)
 					{
 						float fallingFactor = distance1 - cameraSize;
 						targetY -= fallingFactor;
 						
-						float distance0 = targetY - raycastDistances[0] - terrainSightOffset;
+						float distance0 = targetY - hitHeights[0] - terrainSightOffset;
 						if(distance0 < -cameraSize)
 						{
 							float risingFactor = -cameraSize - distance0;
@@ -663,17 +663,17 @@ public class GameCamera : MonoBehaviour
 			if(gotRaycast)
 			{
 				float cameraSize = gameObject.GetComponent<Camera>().orthographicSize;
-				float distance0 = targetY - raycastDistances[0] + terrainSightOffset;
+				float distance0 = targetY - hitHeights[0] + terrainSightOffset;
 				float distance1 = 0;
-				if(afterMatchCellDetected)
+				if(secondSurfaceDetected)
 				{
-					distance1 = targetY - raycastDistances[1] + terrainSightOffset;	
+					distance1 = targetY - hitHeights[1] + terrainSightOffset;	
 				}
 				// The camera only descends while the ground is out of view. The speed ramps
 				// linearly from 0 to cameraFallingSpeed over fallingStartTime seconds. A zero
 				// fallingStartTime gives an infinite or NaN factor before the clamp.
 				if(distance0 > cameraSize 
-					|| (afterMatchCellDetected && distance1 > cameraSize) )
+					|| (secondSurfaceDetected && distance1 > cameraSize) )
 				{
 					currentFallingStartTime += Time.deltaTime;
 					float fallingFactor = currentFallingStartTime / this.fallingStartTime;
