@@ -33,11 +33,11 @@ public class BlockDestroyer : MonoBehaviour {
     /// Handler for destroy sensors. Add the GameObject to the list of
     /// objects to be destroyed.
     /// </summary>
-    void DestroyBlock(GameObject obj) {
-        if(obj.tag == "BlockEnd") {
+    void DestroyBlock(GameObject other) {
+        if(other.tag == "BlockEnd") {
             // OnTriggerStay can add the same block on several frames or twice in one frame;
             // Destroy on an object already queued for destruction is harmless.
-            this.destroyList.Add(obj.transform.parent.gameObject);
+            this.destroyList.Add(other.transform.parent.gameObject);
         }
     }
 

@@ -109,19 +109,19 @@ public class Level : MonoBehaviour
         float minSize = AlohaFSM.gameCamera.minSize;
         
         // Color stuff
-        GameObject lObj = Camera.mainCamera.transform.FindChild("LevelColor").gameObject;
+        GameObject levelColorObj = Camera.mainCamera.transform.FindChild("LevelColor").gameObject;
         
         if (useColor)
         {
-            lObj.renderer.enabled = true;
-            lObj.renderer.material.mainTexture = null;
-            lObj.renderer.material.color = multiplyColor;
+            levelColorObj.renderer.enabled = true;
+            levelColorObj.renderer.material.mainTexture = null;
+            levelColorObj.renderer.material.color = multiplyColor;
         }
         else
         {
-            lObj.renderer.enabled = false;
-            lObj.renderer.material.mainTexture = null;
-            lObj.renderer.material.color = Color.white;
+            levelColorObj.renderer.enabled = false;
+            levelColorObj.renderer.material.mainTexture = null;
+            levelColorObj.renderer.material.color = Color.white;
         }        
         
         // The values are named half widths, but they are orthographic size times aspect, which is
@@ -508,9 +508,9 @@ public class Level : MonoBehaviour
             // Placing the prefab at end minus its start locator offset makes the new block's start
             // meet the previous block's end.
             Vector3 position = s.parallaxEnd.position - block.startLocator.localPosition;
-            GameObject obj = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
-            obj.transform.parent = p.instances;
-            s.parallaxEnd = obj.GetComponent<Block>().endLocator;
+            GameObject newBlock = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
+            newBlock.transform.parent = p.instances;
+            s.parallaxEnd = newBlock.GetComponent<Block>().endLocator;
             
             if(!p.isGameLayer) s.nextStep = s.nextStep.next;
         }
@@ -538,9 +538,9 @@ public class Level : MonoBehaviour
 
             Block block = newStepPrefab.GetComponent<Block>();
             Vector3 position = s.parallaxEnd.position - block.startLocator.localPosition;
-            GameObject obj = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
-            obj.transform.parent = p.instances;
-            s.parallaxEnd = obj.GetComponent<Block>().endLocator;
+            GameObject newBlock = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
+            newBlock.transform.parent = p.instances;
+            s.parallaxEnd = newBlock.GetComponent<Block>().endLocator;
             s.nextStep = s.nextStep.next;
 
             if (p.isGameLayer)

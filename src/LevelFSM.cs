@@ -577,9 +577,9 @@ public class LoadLevel : AppFSM.GuiSceneState
 
             case LoadPhase.OBJECTS:
                 // Setting y to 0 moves the tap prompt into view once everything is loaded.
-                Vector3 tp1 = tapToStartObj.transform.localPosition;
-                tp1.y = 0.0f;
-                tapToStartObj.transform.localPosition = tp1;
+                Vector3 tapPosition = tapToStartObj.transform.localPosition;
+                tapPosition.y = 0.0f;
+                tapToStartObj.transform.localPosition = tapPosition;
                 phase = LoadPhase.WAITUSER;
                 break;
 

@@ -164,13 +164,13 @@ public class MovingPlatform : Actor {
 		ChangeState(previousState);
 	}
 
-	private void ResetMovement(float ms) {
+	private void ResetMovement(float speed) {
 		movedDistance = 0;
 		motionVec = Vector3.zero;
 		adjustPlayerPositionOnce = false;
 		shakeTimer = wobbleTimer = 0;
 		oldShakeAmt = oldWobbleAmt = 0;
-		_movingSpeed = ms;
+		_movingSpeed = speed;
 	}
 
 	void OnReset() {

@@ -96,16 +96,16 @@ public class MovingTrigger : ActorFSM {
 	// HANDLE INPUT METHODS
 
 	void OnReset() {
-		ActorState ts = ((MovingTriggerState)currentState).onReset();
-		if (ts != null) {
-			stateTransition(ts);
+		ActorState nextState = ((MovingTriggerState)currentState).onReset();
+		if (nextState != null) {
+			stateTransition(nextState);
 		}
 	}
 
 	void TriggerNotify() {
-		ActorState ts = ((MovingTriggerState)currentState).onTriggerNotify();
-		if (ts != null) {
-			stateTransition(ts);
+		ActorState nextState = ((MovingTriggerState)currentState).onTriggerNotify();
+		if (nextState != null) {
+			stateTransition(nextState);
 		}
 	}
 

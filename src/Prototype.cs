@@ -21,8 +21,8 @@ public class Prototype : MonoBehaviour
 		Random.seed = (int) System.DateTime.Now.Ticks;
 		
 		// Instance camera
-		GameObject go = (GameObject) Instantiate(Resources.Load("Common/Actors/GameCamera"));
-		AlohaFSM.gameCamera = go.GetComponent<GameCamera>();
+		GameObject cameraObj = (GameObject) Instantiate(Resources.Load("Common/Actors/GameCamera"));
+		AlohaFSM.gameCamera = cameraObj.GetComponent<GameCamera>();
 		
 		// Load common libraries
 		// Shared animation
@@ -88,7 +88,7 @@ public class Prototype : MonoBehaviour
 		AlohaFSM.gameCamera.StopIntro();
 		AlohaFSM.gameCamera.StartGame();
 		
-		Transform wallTrigger = go.transform.FindChild("BlockDestroyer");
+		Transform wallTrigger = cameraObj.transform.FindChild("BlockDestroyer");
 		// Moved back by the same 1000 units, presumably so the blocks are not destroyed while the
 		// crowd is kept away.
 		wallTrigger.Translate(-1000.0f, 0.0f, 0.0f);
