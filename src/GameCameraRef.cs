@@ -27,8 +27,7 @@ public class GameCameraRef : MonoBehaviour {
 	{
 		// The limits are read from the camera prefab, not from a scene instance, so the lines only
 		// update when Start runs again.
-		GameObject cameraObj = (GameObject)Resources.Load ("Common/Actors/GameCamera");
-		GameCamera cameraScript = cameraObj.GetComponent<GameCamera>();
+		GameCamera cameraScript = ((GameObject)Resources.Load ("Common/Actors/GameCamera")).GetComponent<GameCamera>();
 		topLimit = cameraScript.topPositionLimit;
 		bottomLimit = cameraScript.bottomPositionLimit;
 		

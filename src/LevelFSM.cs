@@ -500,8 +500,7 @@ public class LoadLevel : AppFSM.GuiSceneState
         // Bar width goes from 1.0 at 0% to 66.4 at 100%; for example 0.6 gives 1.0 + 0.6 * 65.4 =
         // 40.24. Any phase not listed in the switch leaves percent at 0, which draws the bar at
         // width 1.
-        Vector2 pbScale = new Vector2(Mathf.Lerp(1.0f, 66.4f, percent), progressBar.spriteScale.y);
-        progressBar.spriteScale = pbScale;
+        progressBar.spriteScale = new Vector2(Mathf.Lerp(1.0f, 66.4f, percent), progressBar.spriteScale.y);
     }
 
     public override bool OnConsumeInput(AppFSM.InputEvent e)
@@ -616,8 +615,7 @@ public class InitLevel : AppFSM.State
 
         if (LevelFSM.currentLevel is LevelState)
         {
-            var level = (LevelState) LevelFSM.currentLevel;
-            LevelFSM.playMovieBeforeIntro = level.introMovie;
+            LevelFSM.playMovieBeforeIntro = ((LevelState) LevelFSM.currentLevel).introMovie;
         }
     }
 

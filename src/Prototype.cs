@@ -63,8 +63,7 @@ public class Prototype : MonoBehaviour
 		LevelFSM.ingameGuiState = new IngameGUI("IngameGUI", IngameGUI.GuiType.NORMAL);
 		StartCoroutine(LoadIngameGui());
 
-		GameObject player = GameObject.FindGameObjectWithTag("Player");
-		LevelFSM.player = player.GetComponent<AlohaPlayer>();
+		LevelFSM.player = GameObject.FindGameObjectWithTag("Player").GetComponent<AlohaPlayer>();
 
 		string crowdPath = string.Empty;
 		

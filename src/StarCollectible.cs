@@ -35,8 +35,7 @@ public class StarCollectible : Actor {
         starId = LevelFSM.starCounter;
         LevelFSM.starCounter++;
         
-        LevelState level = (LevelState)LevelFSM.currentLevel;
-        isFound = level.IsStarFound(starId);
+        isFound = ((LevelState)LevelFSM.currentLevel).IsStarFound(starId);
         // A star found earlier can still be collected; it only shows the faded animation.
         if (isFound)
         {
