@@ -109,19 +109,19 @@ public class Level : MonoBehaviour
         float minSize = AlohaFSM.gameCamera.minSize;
         
         // Color stuff
-        GameObject lObj = (GameObject)Camera.mainCamera.transform.FindChild("LevelColor").gameObject;
+        GameObject levelColorObj = Camera.mainCamera.transform.FindChild("LevelColor").gameObject;
         
         if (useColor)
         {
-            lObj.renderer.enabled = true;
-            lObj.renderer.material.mainTexture = null;
-            lObj.renderer.material.color = multiplyColor;
+            levelColorObj.renderer.enabled = true;
+            levelColorObj.renderer.material.mainTexture = null;
+            levelColorObj.renderer.material.color = multiplyColor;
         }
         else
         {
-            lObj.renderer.enabled = false;
-            lObj.renderer.material.mainTexture = null;
-            lObj.renderer.material.color = Color.white;
+            levelColorObj.renderer.enabled = false;
+            levelColorObj.renderer.material.mainTexture = null;
+            levelColorObj.renderer.material.color = Color.white;
         }        
         
         // The values are named half widths, but they are orthographic size times aspect, which is
@@ -130,9 +130,9 @@ public class Level : MonoBehaviour
         halfMinGameCameraWidth = minSize * aspect;
         // The buffer ahead of the camera edge is half a full view width; the intro buffer uses the
         // minimum camera size.
-        _blockBufferMinSizeIntro = 0.5f * halfMinGameCameraWidth * 2;
-        _blockBufferMinSize = 0.5f * halfMaxGameCameraWidth * 2;
-        _oldBlockBufferSize = 1.0f * halfMaxGameCameraWidth * 2;
+        _blockBufferMinSizeIntro = AppSettings.BLOCK_BUFFER_MIN_SIZE * halfMinGameCameraWidth * 2;
+        _blockBufferMinSize = AppSettings.BLOCK_BUFFER_MIN_SIZE * halfMaxGameCameraWidth * 2;
+        _oldBlockBufferSize = AppSettings.OLD_BLOCK_BUFFER_SIZE * halfMaxGameCameraWidth * 2;
         frameCounter = 0;
     }
 
@@ -335,7 +335,7 @@ public class Level : MonoBehaviour
                 }
             }
 
-            LevelFSM.levelCompleted = Mathf.FloorToInt(((float)stepCounter / (float)totalSteps) * 100.0f);
+            LevelFSM.levelCompleted = Mathf.FloorToInt(((float)stepCounter / totalSteps) * 100.0f);
             if (LevelFSM.levelCompleted < 0)
             {
                 LevelFSM.levelCompleted = 0;
@@ -393,12 +393,12 @@ public class Level : MonoBehaviour
     private void InitEndlessState()
     {
         endlessStateActive = false;
-        blockDifficultyLower = 0;
-        blockDifficultyUpper = 2;
+        blockDifficultyLower = AppSettings.BLOCK_DIFFICULTY_LOWER_MIN;
+        blockDifficultyUpper = AppSettings.BLOCK_DIFFICULTY_UPPER_MIN;
         // The difficulty window starts at [0,2]; each bound moves up after its partial distance
         // passes its delta.
-        blockDifficultyLowerDelta = 250;
-        blockDifficultyUpperDelta = 250;
+        blockDifficultyLowerDelta = AppSettings.BLOCK_DIFFICULTY_LOWER_DELTA_MAX;
+        blockDifficultyUpperDelta = AppSettings.BLOCK_DIFFICULTY_UPPER_DELTA_MAX;
         
         foreach (var p in parallax[gameLayerIndex].GetComponentsInChildren<ParallaxStep>())
         {
@@ -429,7 +429,7 @@ public class Level : MonoBehaviour
         }
 
         // The lower bound rises at most once, to 1, after 250 units.
-        if (blockDifficultyLower < 1)
+        if (blockDifficultyLower < AppSettings.BLOCK_DIFFICULTY_LOWER_MAX)
         {
             playerPartialDistanceLower += xOffset;
             if (playerPartialDistanceLower >= blockDifficultyLowerDelta)
@@ -437,28 +437,28 @@ public class Level : MonoBehaviour
                 playerPartialDistanceLower -= blockDifficultyLowerDelta;
                 // Each step shrinks the next delta by 200, floored at 50: 250, then 50, 50. So the
                 // upper bound reaches 3 at 250, 4 at 300 and 5 at 350 units.
-                blockDifficultyLowerDelta -= 200.0f;
+                blockDifficultyLowerDelta -= AppSettings.BLOCK_DIFFICULTY_DELTA_RATE;
 
-                if (blockDifficultyLowerDelta < 50.0f)
+                if (blockDifficultyLowerDelta < AppSettings.BLOCK_DIFFICULTY_LOWER_DELTA_MIN)
                 {
-                    blockDifficultyLowerDelta = 50.0f;
+                    blockDifficultyLowerDelta = AppSettings.BLOCK_DIFFICULTY_LOWER_DELTA_MIN;
                 }
 
                 blockDifficultyLower++;
             }
         }
         
-        if (blockDifficultyUpper < 5)
+        if (blockDifficultyUpper < AppSettings.BLOCK_DIFFICULTY_UPPER_MAX)
         {
             playerPartialDistanceUpper += xOffset;
             if (playerPartialDistanceUpper >= blockDifficultyUpperDelta)
             {
                 playerPartialDistanceUpper -= blockDifficultyUpperDelta;
-                blockDifficultyUpperDelta -= 200.0f;
+                blockDifficultyUpperDelta -= AppSettings.BLOCK_DIFFICULTY_DELTA_RATE;
 
-                if (blockDifficultyUpperDelta < 50.0f)
+                if (blockDifficultyUpperDelta < AppSettings.BLOCK_DIFFICULTY_UPPER_DELTA_MIN)
                 {
-                    blockDifficultyUpperDelta = 50.0f;
+                    blockDifficultyUpperDelta = AppSettings.BLOCK_DIFFICULTY_UPPER_DELTA_MIN;
                 }
 
                 blockDifficultyUpper++;
@@ -508,9 +508,9 @@ public class Level : MonoBehaviour
             // Placing the prefab at end minus its start locator offset makes the new block's start
             // meet the previous block's end.
             Vector3 position = s.parallaxEnd.position - block.startLocator.localPosition;
-            GameObject obj = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
-            obj.transform.parent = p.instances;
-            s.parallaxEnd = obj.GetComponent<Block>().endLocator;
+            GameObject newBlock = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
+            newBlock.transform.parent = p.instances;
+            s.parallaxEnd = newBlock.GetComponent<Block>().endLocator;
             
             if(!p.isGameLayer) s.nextStep = s.nextStep.next;
         }
@@ -538,9 +538,9 @@ public class Level : MonoBehaviour
 
             Block block = newStepPrefab.GetComponent<Block>();
             Vector3 position = s.parallaxEnd.position - block.startLocator.localPosition;
-            GameObject obj = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
-            obj.transform.parent = p.instances;
-            s.parallaxEnd = obj.GetComponent<Block>().endLocator;
+            GameObject newBlock = (GameObject)Instantiate(newStepPrefab, position, Quaternion.identity);
+            newBlock.transform.parent = p.instances;
+            s.parallaxEnd = newBlock.GetComponent<Block>().endLocator;
             s.nextStep = s.nextStep.next;
 
             if (p.isGameLayer)

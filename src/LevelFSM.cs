@@ -500,8 +500,7 @@ public class LoadLevel : AppFSM.GuiSceneState
         // Bar width goes from 1.0 at 0% to 66.4 at 100%; for example 0.6 gives 1.0 + 0.6 * 65.4 =
         // 40.24. Any phase not listed in the switch leaves percent at 0, which draws the bar at
         // width 1.
-        Vector2 pbScale = new Vector2(Mathf.Lerp(1.0f, 66.4f, percent), progressBar.spriteScale.y);
-        progressBar.spriteScale = pbScale;
+        progressBar.spriteScale = new Vector2(Mathf.Lerp(1.0f, 66.4f, percent), progressBar.spriteScale.y);
     }
 
     public override bool OnConsumeInput(AppFSM.InputEvent e)
@@ -577,9 +576,9 @@ public class LoadLevel : AppFSM.GuiSceneState
 
             case LoadPhase.OBJECTS:
                 // Setting y to 0 moves the tap prompt into view once everything is loaded.
-                Vector3 tp1 = tapToStartObj.transform.localPosition;
-                tp1.y = 0.0f;
-                tapToStartObj.transform.localPosition = tp1;
+                Vector3 tapPosition = tapToStartObj.transform.localPosition;
+                tapPosition.y = 0.0f;
+                tapToStartObj.transform.localPosition = tapPosition;
                 phase = LoadPhase.WAITUSER;
                 break;
 
@@ -616,8 +615,7 @@ public class InitLevel : AppFSM.State
 
         if (LevelFSM.currentLevel is LevelState)
         {
-            var level = (LevelState) LevelFSM.currentLevel;
-            LevelFSM.playMovieBeforeIntro = level.introMovie;
+            LevelFSM.playMovieBeforeIntro = ((LevelState) LevelFSM.currentLevel).introMovie;
         }
     }
 
@@ -676,7 +674,7 @@ public class LevelIntro : AppFSM.GuiSceneState
 
         phase = LevelIntroPhase.INTRO;
 
-        gameCamera = Camera.mainCamera.GetComponent<GameCamera>() as GameCamera;
+        gameCamera = Camera.mainCamera.GetComponent<GameCamera>();
 
         skipIntro = false;
 
@@ -767,11 +765,11 @@ public class LevelIntro : AppFSM.GuiSceneState
                                                     else
                                                     {
                                                         GameObject skipBtn = GameObject.Find("SkipButton");
-                                                        sceneWrapper.RemoveGuiElement((ForgeTwoStateButton) skipBtn.GetComponent<ForgeTwoStateButton>());
+                                                        sceneWrapper.RemoveGuiElement(skipBtn.GetComponent<ForgeTwoStateButton>());
                                                         skipBtn.SetActive(false);
 
                                                         tapToStartObj.SetActive(true);
-                                                        ForgeTwoStateButton iniButton = (ForgeTwoStateButton) tapToStartObj.GetComponent<ForgeTwoStateButton>();
+                                                        ForgeTwoStateButton iniButton = tapToStartObj.GetComponent<ForgeTwoStateButton>();
                                                         iniButton.pressedAction = new ForgeDelegateAction(OnTap);
                                                         sceneWrapper.AddGuiElement(iniButton);
 

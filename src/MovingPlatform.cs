@@ -96,7 +96,7 @@ public class MovingPlatform : Actor {
 				// logs an error if a target has no OnTrigger.
 				for (int i = 0; i < triggers.Length; i++) {
 					if (triggers[i] != null) {
-						triggers[i].SendMessage("OnTrigger", (object)null, SendMessageOptions.RequireReceiver);
+						triggers[i].SendMessage("OnTrigger", null, SendMessageOptions.RequireReceiver);
 					}
 				}
 			}
@@ -164,13 +164,13 @@ public class MovingPlatform : Actor {
 		ChangeState(previousState);
 	}
 
-	private void ResetMovement(float ms) {
+	private void ResetMovement(float speed) {
 		movedDistance = 0;
 		motionVec = Vector3.zero;
 		adjustPlayerPositionOnce = false;
 		shakeTimer = wobbleTimer = 0;
 		oldShakeAmt = oldWobbleAmt = 0;
-		_movingSpeed = ms;
+		_movingSpeed = speed;
 	}
 
 	void OnReset() {
@@ -201,11 +201,11 @@ public class MovingPlatform : Actor {
 			ChangeState(PlatformState.COUNTDOWN);
 			triggerTimer = activationDelay;
 			if (shakeOnTrigger) {
-				shakeTimer = 0.1f;
+				shakeTimer = AppSettings.PLATFORM_SHAKE_TIME;
 			}
 			if (wobbleOntrigger) {
 				AlohaFSM.audioHub.Play(ClipId.FALLING_PLATFORM);
-				wobbleTimer = 0.2f;
+				wobbleTimer = AppSettings.PLATFORM_WOBBLE_TIME;
 			}
 		}
 	}
@@ -233,8 +233,8 @@ public class MovingPlatform : Actor {
 	void DoShake() {
 		shakeTimer -= Time.deltaTime;
 
-		float t = 0.1f - shakeTimer;
-		float newShakeAmt = 0.1f * Mathf.Sin(10 * Mathf.PI * t);
+		float t = AppSettings.PLATFORM_SHAKE_TIME - shakeTimer;
+		float newShakeAmt = AppSettings.PLATFORM_SHAKE_AMT * Mathf.Sin(10 * Mathf.PI * t);
 
 		Vector3 pos = myTr.position;
 		pos.y += newShakeAmt - oldShakeAmt;
@@ -249,9 +249,9 @@ public class MovingPlatform : Actor {
 	void DoWobble() {
 		wobbleTimer -= Time.deltaTime;
 
-		float t = 0.2f - wobbleTimer;
+		float t = AppSettings.PLATFORM_WOBBLE_TIME - wobbleTimer;
 
-		float newWobbleAmt = 0.065f * Mathf.Sin(20 * Mathf.PI * t);
+		float newWobbleAmt = AppSettings.PLATFORM_WOBBLE_AMT * Mathf.Sin(20 * Mathf.PI * t);
 
 		myTr.RotateAround(Vector3.forward, newWobbleAmt - oldWobbleAmt);
 

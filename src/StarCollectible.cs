@@ -16,7 +16,7 @@ public class StarCollectible : Actor {
             return;
         }
         state = StarCollectibleState.IDLE;
-        speed = 25.0f;
+        speed = AppSettings.STAR_SPEED;
 
         bubble = transform.FindChild("StarBubble");
         bubbleAnimation = bubble.GetComponent<ForgeAnimation2d>();
@@ -35,8 +35,7 @@ public class StarCollectible : Actor {
         starId = LevelFSM.starCounter;
         LevelFSM.starCounter++;
         
-        LevelState level = (LevelState)LevelFSM.currentLevel;
-        isFound = level.IsStarFound(starId);
+        isFound = ((LevelState)LevelFSM.currentLevel).IsStarFound(starId);
         // A star found earlier can still be collected; it only shows the faded animation.
         if (isFound)
         {
