@@ -26,7 +26,7 @@ public class HowToPlay : AnimatedMenuState
 
 	public HowToPlay(string name, string sceneName, AppFSM.Transition prev, AppFSM.Transition next, AppFSM.Transition back, int index) : base(name, null)
 	{
-		this.sceneWrapper = new MenuSceneWrapper(sceneName, "HowToPlayRoot" + index, new AppFSM.GuiSceneWrapper.InitCallback(this.OnInit));
+		this.sceneWrapper = new MenuSceneWrapper(sceneName, "HowToPlayRoot" + index, this.OnInit);
 		this.tPrev = prev;
 		this.tNext = next;
 		this.tBack = back;

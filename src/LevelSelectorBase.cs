@@ -69,10 +69,10 @@ public abstract class LevelSelectorBase : MonoBehaviour
     protected virtual void Start()
     {
         ForgeTwoStateButton ftsb = LockedButton.GetComponent<ForgeTwoStateButton>();
-        ftsb.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(LockedSelectionAction));
+        ftsb.releasedAction = new ForgeDelegateAction(LockedSelectionAction);
 
         ftsb = UnlockedButton.GetComponent<ForgeTwoStateButton>();
-        ftsb.releasedAction = new ForgeDelegateAction(new ForgeActionDelegate(UnlockedSelectionAction));
+        ftsb.releasedAction = new ForgeDelegateAction(UnlockedSelectionAction);
     }
 
     /// <summary>

@@ -24,7 +24,7 @@ public class MainMenu : AnimatedMenuState
 
 	public MainMenu(string name) : base(name, null)
 	{
-		this.sceneWrapper = new MenuSceneWrapper("GuiMainmenu", "GuiMainmenuRoot", new AppFSM.GuiSceneWrapper.InitCallback(this.OnInit));
+		this.sceneWrapper = new MenuSceneWrapper("GuiMainmenu", "GuiMainmenuRoot", this.OnInit);
 		this.tPlay = new AppFSM.Transition(name, "WorldSelectorMenu", AppFSM.TransitionType.TAILCALL);
 		this.tOptions = new AppFSM.Transition(name, "OptionsMenu", AppFSM.TransitionType.TAILCALL);
 		this.tExtras = new AppFSM.Transition(name, "ExtrasMenu", AppFSM.TransitionType.TAILCALL);
@@ -53,7 +53,7 @@ public class MainMenu : AnimatedMenuState
 	{
 		base.OnInit();
 		this.shouldInit = true;
-		Utils.Log("MainMenu -> OnInit (request ChartBoost Ad)", new object[0]);
+		Utils.Log("MainMenu -> OnInit (request ChartBoost Ad)");
 		AlohaFSM.advChartBoost.ShowInterstitial();
 		AlohaFSM.musicHandler.SetCurrentMusic("Common/Sounds/Musics/alh_m_menu");
 		// This button is hidden and has no action bound.

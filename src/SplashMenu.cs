@@ -12,7 +12,7 @@ public class SplashMenu : AnimatedMenuState
 
 	public SplashMenu(string name) : base(name, null)
 	{
-		this.sceneWrapper = new MenuSceneWrapper("GuiSplash", "GuiSplashRoot", new AppFSM.GuiSceneWrapper.InitCallback(this.OnInit));
+		this.sceneWrapper = new MenuSceneWrapper("GuiSplash", "GuiSplashRoot", this.OnInit);
 		this.tStart = new AppFSM.Transition(name, "MainMenu", AppFSM.TransitionType.TAILCALL);
 	}
 
@@ -33,7 +33,7 @@ public class SplashMenu : AnimatedMenuState
 	public override void OnInit()
 	{
 		base.OnInit();
-		Utils.Log("SplashMenu -> OnInit (request ChartBoost Ad)", new object[0]);
+		Utils.Log("SplashMenu -> OnInit (request ChartBoost Ad)");
 		AlohaFSM.advChartBoost.ShowInterstitial();
 		string path = this.sceneWrapper.GetSceneRoot().name + "/Background";
 		ForgeTwoStateButton startButton = GameObject.Find(path + "/GuiElement/StartButton").GetComponent<ForgeTwoStateButton>();
