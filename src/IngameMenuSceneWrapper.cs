@@ -11,7 +11,7 @@ public class IngameMenuSceneWrapper : AppFSM.GuiSceneWrapper
     
     public static List<GameObject> destroyList = new List<GameObject>();
 	
-    public IngameMenuSceneWrapper(string sn, string rootName, AppFSM.GuiSceneWrapper.InitCallback c, bool keep = false) : base(sn, rootName, c, AppFSM.GuiSceneWrapper.LoadMode.ADD)
+    public IngameMenuSceneWrapper(string scene, string rootName, AppFSM.GuiSceneWrapper.InitCallback callback, bool keep = false) : base(scene, rootName, callback, AppFSM.GuiSceneWrapper.LoadMode.ADD)
     {
         keepUntilNextSceneLoaded = keep;
     }

@@ -7,7 +7,7 @@ public class MenuSceneWrapper : AppFSM.GuiSceneWrapper
 
 	private bool replaceOnNextLoad;
 
-	public MenuSceneWrapper(string sn, string rootName, AppFSM.GuiSceneWrapper.InitCallback c) : base(sn, rootName, c, AppFSM.GuiSceneWrapper.LoadMode.ADD)
+	public MenuSceneWrapper(string scene, string rootName, AppFSM.GuiSceneWrapper.InitCallback callback) : base(scene, rootName, callback, AppFSM.GuiSceneWrapper.LoadMode.ADD)
 	{
 		this.replaceOnNextLoad = false;
 	}

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class WorldSelectionSceneWrapper : MenuSceneWrapper
 {
-	public WorldSelectionSceneWrapper(string sn, string rootName, AppFSM.GuiSceneWrapper.InitCallback c) : base(sn, rootName, c)
+	public WorldSelectionSceneWrapper(string scene, string rootName, AppFSM.GuiSceneWrapper.InitCallback callback) : base(scene, rootName, callback)
 	{
 	}
 
