@@ -3170,12 +3170,12 @@ public class AlohaPlayer : ActorFSM
 		shadow = transform.FindChild ("Shadow").gameObject;
 		
 		// Gravity is fixed here, and the athlete jump maths depend on it.
-		gravity = -33.0f;
+		gravity = AppSettings.GRAVITY;
 		numPoints = 0;
 		numHearts = maxNumHearts;
 		
 		//Stars
-		stars = new bool[3];
+		stars = new bool[AppSettings.STARS_PER_LEVEL];
 
 		if (LevelFSM.currentLevel is LevelState) {
 			for (int i = 0; i < 3; i++) {

@@ -153,7 +153,7 @@ public class Bodyguard : Actor {
 
 	private void fallingUpdate() {
 		// Constant downward acceleration of 33 units per second squared, integrated each frame.
-		this.fallingSpeed += -33f * Time.deltaTime;
+		this.fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
 
 		float translation = this.fallingSpeed * Time.deltaTime;
 

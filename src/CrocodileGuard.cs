@@ -83,7 +83,7 @@ public class CrocodileGuard : ActorBounceable
 		switch (state)
 		{
 			case CrocodileGuardState.IDLE:
-				fallingSpeed += -33f * Time.deltaTime;
+				fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
 				displacement.y = fallingSpeed * Time.deltaTime;
 				controller.Move(displacement);
 				break;
@@ -128,7 +128,7 @@ public class CrocodileGuard : ActorBounceable
 						shadow.renderer.enabled = false;
 				}
 
-				fallingSpeed += -33f * Time.deltaTime;
+				fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
 				displacement.x = -speed * Time.deltaTime;
 				displacement.y = fallingSpeed * Time.deltaTime;
 				controller.Move(displacement);

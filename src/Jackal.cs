@@ -69,7 +69,7 @@ public class Jackal : ActorBounceable
             {
                 // Gravity is -33 units/s², applied here and in RUNNING; the fall speed is reset
                 // only by a ground contact in OnControllerColliderHit.
-                fallingSpeed += -33.0f * Time.deltaTime;
+                fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
                 displacement.y = fallingSpeed * Time.deltaTime;
                 controller.Move(displacement);
             }break;
@@ -116,7 +116,7 @@ public class Jackal : ActorBounceable
 					shadow.renderer.enabled = false;
 				}
 
-                fallingSpeed += -33.0f * Time.deltaTime;
+                fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
                 // The jackal always runs toward negative x at the inspector speed.
                 displacement.x = -speed * Time.deltaTime;
                 displacement.y = fallingSpeed * Time.deltaTime;

@@ -71,7 +71,7 @@ public class Lobster : ActorBounceable
 		case LobsterState.IDLE:
             // Gravity of 33 units per second squared; when ground is hit the fall speed is set
             // back to zero.
-            fallingSpeed += -33.0f * Time.deltaTime;
+            fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
 
             displacement.y = fallingSpeed * Time.deltaTime;
 
@@ -101,7 +101,7 @@ public class Lobster : ActorBounceable
 			break;
 		case LobsterState.RUNNING:
 
-            fallingSpeed += -33.0f * Time.deltaTime;
+            fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
             
 			displacement.x = -speed * Time.deltaTime;
 			displacement.y = fallingSpeed * Time.deltaTime;

@@ -62,7 +62,7 @@ public class Seal : ActorBounceable
 			case SealState.IDLE:
 				// Gravity is applied while idle too, so the seal settles onto the ground before it
 				// is triggered.
-				fallingSpeed += -33.0f * Time.deltaTime;
+				fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
 				displacement.y = fallingSpeed * Time.deltaTime;
 				
 				controller.Move(displacement);
@@ -83,7 +83,7 @@ public class Seal : ActorBounceable
 				break;
 				
 			case SealState.ATTACKING:			
-				fallingSpeed += -33.0f * Time.deltaTime;
+				fallingSpeed += AppSettings.GRAVITY * Time.deltaTime;
 				displacement.x = -speed * Time.deltaTime;
 				displacement.y = fallingSpeed * Time.deltaTime;
 				
